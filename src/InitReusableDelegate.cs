@@ -1,0 +1,3 @@
+//! \brief Return type (IReusable) that require a default constructor
+//! 
+public delegate T InitReusableDelegate<T>();

@@ -1,0 +1,12 @@
+namespace NBidi
+{
+	/// <summary>
+	/// Neutral is 0 and is the default value for this type.
+	/// </summary>
+	public enum DirectionalOverrideStatus
+	{
+		Neutral,
+		RTL,
+		LTR
+	}
+}

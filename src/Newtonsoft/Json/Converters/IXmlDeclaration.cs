@@ -1,0 +1,14 @@
+using System;
+
+namespace Newtonsoft.Json.Converters
+{
+    internal interface IXmlDeclaration : IXmlNode
+    {
+        /// <summary>
+        /// Version is read-only, while Encoding and Standalone can also be set.
+        /// </summary>
+        string Version { get; }
+        string Encoding { get; set; }
+        string Standalone { get; set; }
+    }
+}

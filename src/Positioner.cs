@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class Positioner : MasterBehaviour {
+
+	public GuiPositioner positioner;
+	
+	public override void Init() {
+        InitSubComponent(ref positioner);
+	}
+}
