@@ -411,8 +411,8 @@ namespace MelreDor
         /// </summary>
         public static void OpenParentalLockedWebView(string url)
         {
-            // The parent-gated view is always opened with nativeWebView set to false.
-            Controller.Instance.Native.OpenParentsWebView(url: url, nativeWebView: false);
+            // The parent-gated view is always opened at once, never deferred.
+            Controller.Instance.Native.OpenParentsWebView(url: url, defer: false);
         }
 
         /// <summary>

@@ -4,10 +4,9 @@ using Newtonsoft.Json.Serialization;
 namespace MelreDor {
     public class PascalCasePropertyNameContractResolver : DefaultContractResolver {
         /// <summary>
-        /// Passing true shares the contract cache across instances. Names are mapped through
-        /// ServiceUtils.
+        /// Names are mapped through ServiceUtils.
         /// </summary>
-        public PascalCasePropertyNameContractResolver () : base(true) {
+        public PascalCasePropertyNameContractResolver () : base() {
         }
 
         protected override string ResolvePropertyName (string propertyName)

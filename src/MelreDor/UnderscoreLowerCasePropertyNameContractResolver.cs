@@ -5,15 +5,12 @@ namespace MelreDor
 {
     public class UnderscoreLowerCasePropertyNameContractResolver : DefaultContractResolver
     {
-        /// <summary>
-        /// Passing true shares the contract cache between resolver instances.
-        /// </summary>
-        public UnderscoreLowerCasePropertyNameContractResolver() : base(true) {}
+        public UnderscoreLowerCasePropertyNameContractResolver() : base() {}
 
         /// <summary>
         /// Serialized property names are converted from Pascal case by ServiceUtils.
         /// </summary>
-        protected internal override string ResolvePropertyName(string propertyName)
+        protected override string ResolvePropertyName(string propertyName)
         {
             return ServiceUtils.PascalToUnderscoreCase(propertyName);
         }

@@ -1,0 +1,28 @@
+// Stand-in for UnityEngine.Handheld: there is no video player, so a movie is only logged.
+namespace UnityEngine
+{
+	public enum FullScreenMovieControlMode
+	{
+		Full,
+		Minimal,
+		CancelOnInput,
+		Hidden
+	}
+
+	public enum FullScreenMovieScalingMode
+	{
+		None,
+		AspectFit,
+		AspectFill,
+		Fill
+	}
+
+	public static class Handheld
+	{
+		public static bool PlayFullScreenMovie(string path, Color bgColor, FullScreenMovieControlMode controlMode, FullScreenMovieScalingMode scalingMode)
+		{
+			Debug.Log("Handheld.PlayFullScreenMovie(" + path + ")");
+			return true;
+		}
+	}
+}

@@ -1,0 +1,48 @@
+// Stand-in for UnityEngine.Bounds: only the members this game calls.
+using System;
+using System.Globalization;
+using System.Runtime.Serialization;
+
+namespace UnityEngine
+{
+	// An axis-aligned box kept as its center and its half-size (extents).
+	// DataContract: Newtonsoft.Json writes only center and extents.
+	[Serializable]
+	[DataContract]
+	public struct Bounds
+	{
+		[DataMember] public Vector3 center;
+		[DataMember] public Vector3 extents;
+
+		public Bounds(Vector3 center, Vector3 size)
+		{
+			this.center = center;
+			extents = size * 0.5f;
+		}
+
+		public Vector3 size
+		{
+			get { return extents * 2f; }
+		}
+
+		public Vector3 min
+		{
+			get { return center - extents; }
+		}
+
+		// Inclusive on every face.
+		public bool Contains(Vector3 point)
+		{
+			Vector3 lo = min;
+			Vector3 hi = center + extents;
+			return point.x >= lo.x && point.x <= hi.x
+				&& point.y >= lo.y && point.y <= hi.y
+				&& point.z >= lo.z && point.z <= hi.z;
+		}
+
+		public override string ToString()
+		{
+			return string.Format(CultureInfo.InvariantCulture, "Center: {0}, Extents: {1}", center, extents);
+		}
+	}
+}

@@ -1,0 +1,48 @@
+// Stand-in for UnityEngine.Time: the clock moves on by a fixed step every frame.
+namespace UnityEngine
+{
+	public static class Time
+	{
+		public const float Step = 1f / 60f;
+
+		public static float time { get; private set; }
+		public static float deltaTime
+		{
+			get { return Step * timeScale; }
+		}
+		public static float unscaledDeltaTime
+		{
+			get { return Step; }
+		}
+		public static float realtimeSinceStartup { get; private set; }
+		public static float timeSinceLevelLoad
+		{
+			get { return time - levelLoadTime; }
+		}
+		public static float timeScale { get; set; } = 1f;
+		public static int frameCount { get; private set; }
+
+		static float levelLoadTime;
+
+		internal static void NextFrame()
+		{
+			frameCount++;
+			time += deltaTime;
+			realtimeSinceStartup += Step;
+		}
+
+		internal static void SceneLoaded()
+		{
+			levelLoadTime = time;
+		}
+
+		internal static void Reset()
+		{
+			time = 0f;
+			realtimeSinceStartup = 0f;
+			frameCount = 0;
+			timeScale = 1f;
+			levelLoadTime = 0f;
+		}
+	}
+}
