@@ -1,14 +1,19 @@
 // The host's scene builders: each creates the behaviours that its scene's code reaches, on plain
-// GameObjects, and binds the references between them that the code dereferences.
+// GameObjects, and binds the references between them that the code dereferences. Art is a blank
+// placeholder: an object that the code sizes or shows gets a renderer, nothing more.
 using UnityEngine;
 
 public static class Scenes
 {
 	public const string First = "Intro";
+	public const string Webview = "Webview";
 
 	public static void Register()
 	{
 		Player.RegisterScene(First, BuildIntro);
+		Player.RegisterScene("WorldSelect", BuildWorldSelect);
+		Player.RegisterScene("Loading", BuildLoading);
+		Player.RegisterScene(Webview, BuildWebview);
 	}
 
 	/// <summary>The first scene: the intro, and the SDK's controller that lives on across scenes.</summary>
@@ -16,5 +21,138 @@ public static class Scenes
 	{
 		new GameObject("MelreDor", typeof(MelreDor.Controller));
 		new GameObject("Intro", typeof(IntroController));
+	}
+
+	public static void BuildWorldSelect()
+	{
+		Camera camera = MainCamera();
+		camera.gameObject.AddComponent<WorldSelectCamera>();
+		Add<FadeQuad>("FadeQuad", null).gameObject.AddComponent<MeshRenderer>();
+		Add<JelliesAudioHubWorldSelect>("Audio", null);
+
+		WorldSelect root = Add<WorldSelect>("WorldSelect", null);
+		MusicBeats beats = root.gameObject.AddComponent<MusicBeats>();
+		root.camera = camera;
+		root.premadeWorldsPattern = Resources.Load("PremadeWorlds/Pattern") as PremadeWorldsPattern;
+
+		StartScreen start = Add<StartScreen>("StartScreen", null);
+		start._Camera = camera;
+		start.StarQuad = Art("StarQuad", start.transform);
+		start.Logo = new GameObject("Logo");
+		start.Logo.transform.parent = start.transform;
+		start.LogoTelvelix = new GameObject("LogoTelvelix");
+		start.LogoTelvelix.transform.parent = start.Logo.transform;
+		start.LogoTelvelix_B = Art("B", start.LogoTelvelix.transform);
+		start.LogoTelvelix_L = Art("L", start.LogoTelvelix.transform);
+		start.LogoTelvelix_O = Art("O", start.LogoTelvelix.transform);
+		start.LogoTelvelix_C = Art("C", start.LogoTelvelix.transform);
+		start.LogoTelvelix_K = Art("K", start.LogoTelvelix.transform);
+		start.LogoTelvelix_S = Art("S", start.LogoTelvelix.transform);
+		start.Background = Art("Background", start.transform);
+		start.PhotoTutorialButton = Art("PhotoTutorialButton", start.transform);
+		start.eyeAnimation = Art("Eyes", start.Logo.transform).AddComponent<Animation>();
+		start.eyeAnimationNames = new[] { "anim_eyeBlink", "anim_eyeLookAround" };
+
+		PlayButton play = Add<PlayButton>("PlayButton", start.transform);
+		play.gameObject.AddComponent<SphereCollider>();
+		start.PlayButton = play;
+		BeatButton pulse = Art("Button", play.transform).AddComponent<BeatButton>();
+		pulse.musicBeats = beats;
+		pulse.beatLength = 0.5f;
+
+		WorldGrid grid = Add<WorldGrid>("WorldGrid", null);
+		grid.CellsTransform = new GameObject("Cells").transform;
+		grid.CellsTransform.parent = grid.transform;
+		grid.PageIndicatorsTransform = new GameObject("PageIndicators").transform;
+		grid.PageIndicatorsTransform.parent = grid.transform;
+		WorldGridCell cell = Add<WorldGridCell>("WorldCell", grid.transform);
+		cell.gameObject.AddComponent<BoxCollider>();
+		cell.ScreenshotRenderer = Art("Screenshot", cell.transform).GetComponent<Renderer>();
+		cell.DeleteControl = Art("DeleteControl", cell.transform);
+		cell.gameObject.SetActive(false);
+		grid.GridCellTemplate = cell;
+		grid.NewWorldCell = Add<GridCell>("NewWorldCell", grid.CellsTransform);
+		grid.NewWorldCell.gameObject.AddComponent<BoxCollider>();
+		Art("Plus", grid.NewWorldCell.transform);
+		grid.PageIndicatorTemplate = Indicator("PageIndicator", grid.transform);
+		grid.PageIndicatorMoreTemplate = Indicator("PageIndicatorMore", grid.transform);
+		grid.DeleteModeButton = Button<DeleteModeToggleButton>("DeleteModeButton", grid.transform);
+		grid.DeleteModeButton.WorldGrid = grid;
+		grid.LeftPageButton = Button<WorldPageButton>("LeftPageButton", grid.transform);
+		grid.LeftPageButton.WorldGrid = grid;
+		grid.LeftPageButton.Direction = -1;
+		grid.RightPageButton = Button<WorldPageButton>("RightPageButton", grid.transform);
+		grid.RightPageButton.WorldGrid = grid;
+		grid.RightPageButton.Direction = 1;
+
+		root.Controller.StartScreen = start;
+		root.Controller.StartScreenTransform = start.transform;
+		root.Controller.WorldGrid = grid;
+		root.Controller.WorldGridTransform = grid.transform;
+	}
+
+	public static void BuildLoading()
+	{
+		Add<Loader>("Loader", null);
+		Add<FadeQuad>("FadeQuad", null).gameObject.AddComponent<MeshRenderer>();
+		Add<LoadingController>("LoadingController", null).loadingAnimation = Spinner();
+	}
+
+	public static void BuildWebview()
+	{
+		Add<FadeQuad>("FadeQuad", null).gameObject.AddComponent<MeshRenderer>();
+		Add<Webviewer>("Webviewer", null).loadingAnimation = Spinner();
+	}
+
+	static Camera MainCamera()
+	{
+		Camera camera = Add<Camera>("Camera", null);
+		camera.tag = "MainCamera";
+		camera.orthographic = true;
+		return camera;
+	}
+
+	static T Add<T>(string name, Transform parent) where T : Component
+	{
+		GameObject go = new GameObject(name);
+		go.transform.parent = parent;
+		return go.AddComponent<T>();
+	}
+
+	/// <summary>An object shown by a renderer, whose art is missing.</summary>
+	static GameObject Art(string name, Transform parent)
+	{
+		return Add<MeshRenderer>(name, parent).gameObject;
+	}
+
+	static T Button<T>(string name, Transform parent) where T : BaseButton
+	{
+		T button = Add<T>(name, parent);
+		button.gameObject.AddComponent<BoxCollider>();
+		Art("Icon", button.transform);
+		return button;
+	}
+
+	static PageIndicator Indicator(string name, Transform parent)
+	{
+		PageIndicator indicator = Add<PageIndicator>(name, parent);
+		Art("Dot", indicator.transform);
+		indicator.gameObject.SetActive(false);
+		return indicator;
+	}
+
+	/// <summary>
+	/// The loading spinner. Its spin clip has one event, at the point where the spinner faces
+	/// away, which changes its material.
+	/// </summary>
+	static LoadingAnimation Spinner()
+	{
+		LoadingAnimation spinner = Add<LoadingAnimation>("Spinner", null);
+		spinner.gameObject.AddComponent<MeshRenderer>();
+		spinner.Materials = new[] { new Material(), new Material() };
+		AnimationClip spin = new AnimationClip { length = 1f, wrapMode = WrapMode.Loop };
+		spin.AddEvent(new AnimationEvent { time = 0.5f, functionName = "changeMaterial" });
+		spinner.gameObject.AddComponent<Animation>().clip = spin;
+		return spinner;
 	}
 }

@@ -457,8 +457,8 @@ public class WorldGrid : MasterBehaviour
 
     void SetPageButtonsActive(bool active)
     {
-        LeftPageButton.SetActive(Page == 0 ? false : active, smooth: true);
-        RightPageButton.SetActive(Page == PageCount - 1 ? false : active, smooth: true);
+        LeftPageButton.SetActive(Page == 0 ? false : active, animated: true);
+        RightPageButton.SetActive(Page == PageCount - 1 ? false : active, animated: true);
     }
 
     void UpdatePage()

@@ -185,7 +185,7 @@ public class WorldSelectController : SubComponent
 		// Back is ignored while the parental lock is showing or a transition is running; on the
 		// start screen it quits.
 		if (ParentalLock.visible) return;
-		if (button == HardwareButtons.HardwareButton.BACK) {
+		if (button == HardwareButtons.HardwareButton.Back) {
 			if (inTransitions) return;
 			if (inStartScreen)
 				Application.Quit();

@@ -12,12 +12,11 @@ public class StartTests
 		using (Game game = new Game())
 		{
 			Player.LoadFirstScene(Scenes.First);
-			Player.Run(30);
+			Assert.True(Player.RunUntil(() => Player.ActiveScene == "WorldSelect", 30));
 			Assert.Contains("Handheld.PlayFullScreenMovie(TelvelixBlocks_Medium.mp4)", game.Log);
 			Assert.Equal(1, PlayerPrefs.GetInt("music_enabled", -1));
 			Assert.Equal(1, PlayerPrefs.GetInt(Promo.PromoPrefsKey, -1));
 			Assert.False(PlayerPrefs.HasKey("myblocks_enabled"));
-			Assert.Contains(game.Log, line => line.StartsWith("Scene \"WorldSelect\""));
 		}
 	}
 

@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine.Input: the touches and keys that the host injects. An injected event
+// Stand-in for UnityEngine.Input: the touches and keys that the host injects, and the mouse that
+// follows the first finger. An injected event
 // shows in the next frame; a finger takes one event a frame, and a key is down for one frame and
 // up the frame after.
 using System.Collections.Generic;
@@ -50,6 +51,22 @@ namespace UnityEngine
 		public static Touch GetTouch(int index)
 		{
 			return touchList[index];
+		}
+
+		/// <summary>The mouse follows the first finger, as on a device.</summary>
+		public static Vector3 mousePosition
+		{
+			get { return touchList.Count > 0 ? (Vector3)touchList[0].position : Vector3.zero; }
+		}
+
+		public static bool GetMouseButton(int button)
+		{
+			return button == 0 && touchList.Count > 0 && touchList[0].phase != TouchPhase.Ended && touchList[0].phase != TouchPhase.Canceled;
+		}
+
+		public static bool GetMouseButtonDown(int button)
+		{
+			return button == 0 && touchList.Count > 0 && touchList[0].phase == TouchPhase.Began;
 		}
 
 		public static bool GetKeyDown(KeyCode key)

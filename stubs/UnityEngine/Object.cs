@@ -207,12 +207,12 @@ namespace UnityEngine
 			return null;
 		}
 
-		public static T[] FindObjectsOfType<T>() where T : Object
+		public static T[] FindObjectsOfType<T>(bool includeInactive = false) where T : Object
 		{
 			List<T> found = new List<T>();
 			foreach (GameObject go in Player.SceneObjects())
 			{
-				if (!go.activeInHierarchy)
+				if (!includeInactive && !go.activeInHierarchy)
 				{
 					continue;
 				}

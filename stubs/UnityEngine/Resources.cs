@@ -68,6 +68,25 @@ namespace UnityEngine
 			return asset;
 		}
 
+		/// <summary>The assets of the type in the folder, named by their files.</summary>
+		public static T[] LoadAll<T>(string path) where T : Object
+		{
+			List<T> found = new List<T>();
+			string dir = Path.Combine(Root, path);
+			if (Directory.Exists(dir))
+			{
+				foreach (string file in Directory.GetFiles(dir))
+				{
+					T asset = Load<T>(Path.Combine(path, Path.GetFileNameWithoutExtension(file)));
+					if (asset != null)
+					{
+						found.Add(asset);
+					}
+				}
+			}
+			return found.ToArray();
+		}
+
 		static Object Read(string path, Type type)
 		{
 			string dir = Path.Combine(Root, Path.GetDirectoryName(path) ?? "");

@@ -1,7 +1,5 @@
 using UnityEngine;
 
-namespace Jellies.Renders
-{
     /// <summary>
     /// 己のシェーダーRepeatTimeを管理するクラスです。
     /// シェーダーから参照される
@@ -39,4 +37,3 @@ namespace Jellies.Renders
             Shader.SetGlobalFloat(_RepeatTimePI, Mathf.Repeat(Time.time, Mathf.PI*2));
         }
     }
-}

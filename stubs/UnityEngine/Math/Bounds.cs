@@ -30,6 +30,27 @@ namespace UnityEngine
 			get { return center - extents; }
 		}
 
+		public Vector3 max
+		{
+			get { return center + extents; }
+		}
+
+		public void Encapsulate(Vector3 point)
+		{
+			Vector3 lo = min;
+			Vector3 hi = max;
+			lo = new Vector3(Math.Min(lo.x, point.x), Math.Min(lo.y, point.y), Math.Min(lo.z, point.z));
+			hi = new Vector3(Math.Max(hi.x, point.x), Math.Max(hi.y, point.y), Math.Max(hi.z, point.z));
+			center = (lo + hi) * 0.5f;
+			extents = (hi - lo) * 0.5f;
+		}
+
+		public void Encapsulate(Bounds bounds)
+		{
+			Encapsulate(bounds.min);
+			Encapsulate(bounds.max);
+		}
+
 		// Inclusive on every face.
 		public bool Contains(Vector3 point)
 		{

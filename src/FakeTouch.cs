@@ -1,0 +1,18 @@
+using UnityEngine;
+
+/// <summary>
+/// A scripted finger: down at From, moved to To over Duration seconds, then lifted.
+/// </summary>
+public class FakeTouch
+{
+	public Vector2 From;
+	public Vector2 To;
+	public float Duration;
+
+	public FakeTouch(Vector2 from, Vector2 to, float duration)
+	{
+		From = from;
+		To = to;
+		Duration = duration;
+	}
+}

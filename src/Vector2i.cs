@@ -1,0 +1,65 @@
+/// <summary>
+/// A pair of ints: a grid position, size or direction.
+/// </summary>
+[System.Serializable]
+public struct Vector2i
+{
+	public int X;
+	public int Y;
+
+	public Vector2i(int x, int y)
+	{
+		X = x;
+		Y = y;
+	}
+
+	public static Vector2i zero
+	{
+		get { return new Vector2i(0, 0); }
+	}
+
+	public static Vector2i right
+	{
+		get { return new Vector2i(1, 0); }
+	}
+
+	public static Vector2i up
+	{
+		get { return new Vector2i(0, 1); }
+	}
+
+	public static Vector2i operator +(Vector2i a, Vector2i b)
+	{
+		return new Vector2i(a.X + b.X, a.Y + b.Y);
+	}
+
+	public static Vector2i operator -(Vector2i a)
+	{
+		return new Vector2i(-a.X, -a.Y);
+	}
+
+	public static bool operator ==(Vector2i a, Vector2i b)
+	{
+		return a.X == b.X && a.Y == b.Y;
+	}
+
+	public static bool operator !=(Vector2i a, Vector2i b)
+	{
+		return !(a == b);
+	}
+
+	public override bool Equals(object other)
+	{
+		return other is Vector2i && this == (Vector2i)other;
+	}
+
+	public override int GetHashCode()
+	{
+		return X * 73856093 ^ Y * 19349663;
+	}
+
+	public override string ToString()
+	{
+		return "(" + X + ", " + Y + ")";
+	}
+}
