@@ -1,4 +1,3 @@
-using Jellies;
 using System.Collections.Generic;
 
 /// <summary>
@@ -24,7 +23,7 @@ public class BombVictimCollector : CollisionSystem.IColliderVisitor {
 			var jelly = collider.Owner as JellyController;
 
 			if (jelly != null) {
-				JellyManager.RemoveJellyAtPosition(jelly.Position, JellyAnimationFlag.NONE, true);
+				Jellies.JellyManager.RemoveJellyAtPosition(jelly.Position, JellyAnimationFlag.NONE, true);
 			}
 
 			var obj = collider.Owner as JObject;

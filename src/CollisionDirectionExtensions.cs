@@ -53,7 +53,7 @@ public static class CollisionDirectionExtensions {
     /// Passes when the incoming bounds lie beyond an open side by more than epsilon. With the
     /// default of -1, overlaps of up to 1 unit still count as beyond.
     /// </summary>
-    public static bool IsValidBetweenBounds(ICollider collider, Rect incomingBounds, float epsilon = -1f) {
+    public static bool IsValidBetweenBounds(this ICollider collider, Rect incomingBounds, float epsilon = -1f) {
 
         if (collider.CollisionDirection == CollisionDirection.All) {
             return true;

@@ -132,7 +132,7 @@ public struct CompoundType : IEnumerable<JellyType>
     public JellyRenderType GetRenderType()
     {
         // More than one filled slot always renders as Multi.
-        return FilledCount > 1 ? JellyRenderType.Multi : Jelly.GetFirstRenderType(this);
+        return FilledCount > 1 ? JellyRenderType.MULTI : Jelly.GetFirstRenderType(this);
     }
 
     public static explicit operator int(CompoundType ct)

@@ -97,6 +97,43 @@ public static class DataManager
 		return worldId;
 	}
 
+	/// <summary>
+	/// Reads the saved world (WorldIO), or null when it cannot be read.
+	/// </summary>
+	public static World LoadWorld(long worldId)
+	{
+		throw new System.NotImplementedException();
+	}
+
+	/// <summary>
+	/// Writes the world record (WorldIO) into the world's folder.
+	/// </summary>
+	public static void SaveWorld(World world)
+	{
+		throw new System.NotImplementedException();
+	}
+
+	/// <summary>
+	/// Writes a screenshot of the game camera into the world's folder.
+	/// </summary>
+	public static void SaveWorldScreenshot(World world)
+	{
+		throw new System.NotImplementedException();
+	}
+
+	/// <summary>
+	/// Reads the saved inventory (InventoryManagerIO), or null when there is none.
+	/// </summary>
+	public static InventoryManager LoadInventory()
+	{
+		throw new System.NotImplementedException();
+	}
+
+	public static void SaveInventory(InventoryManager inventoryManager)
+	{
+		throw new System.NotImplementedException();
+	}
+
 	public static ApplicationData LoadApplicationData()
 	{
 		return File.Exists(ApplicationDataPath) ? JsonUtility.FromJson<ApplicationData>(File.ReadAllText(ApplicationDataPath)) : new ApplicationData();

@@ -86,15 +86,15 @@ public class DeleteItem : GuiItem
 
             base.Selected = value;
 
-            this.Jellies.InputManager.Mode = value ? WorldInputMode.GuiInput : WorldInputMode.None;
+            Jellies.InputManager.Mode = value ? WorldInputMode.Delete : WorldInputMode.Normal;
 
             this.state = DeleteItemState.Normal;
 
             if (this.Selected)
             {
                 this.DeleteMonster.GuiActive();
-                this.Jellies.GuiManager.ToolFrame.SetDeleteMaterial(this.FrameColor);
-                this.Jellies.GuiManager.RequestGUIModeSwitch<JellyGUI.ToolFrameMode>();
+                Jellies.GuiManager.ToolFrame.SetDeleteMaterial(this.FrameColor);
+                Jellies.GuiManager.RequestGUIModeSwitch<JellyGUI.ToolFrameMode>();
             }
             else
             {
@@ -106,7 +106,7 @@ public class DeleteItem : GuiItem
                     this.postWarpState = DeleteItemState.Normal;
                 }
 
-                this.Jellies.GuiManager.RequestGUIModeSwitch<JellyGUI.NormalMode>();
+                Jellies.GuiManager.RequestGUIModeSwitch<JellyGUI.NormalMode>();
                 this.DeleteMonster.GuiIdle();
             }
         }
@@ -196,7 +196,7 @@ public class DeleteItem : GuiItem
         this.warpOutDuration = warpOutDuration;
 
         // The destination's scale is set first because the next block saves it as warpStartScale.
-        UpdateTargetScaleOnInGui(this.Jellies.GuiManager.IsPositionInGui(position));
+        UpdateTargetScaleOnInGui(Jellies.GuiManager.IsPositionInGui(position));
 
         // if we are not currently warping, we save the current progress
         if (!IsWarpingOut())
@@ -315,7 +315,7 @@ public class DeleteItem : GuiItem
 
 
         // keep track of if we have left GUI
-        bool wasInGui = !this.hasLeftGui && this.Jellies.GuiManager.IsPositionInGui(diff);
+        bool wasInGui = !this.hasLeftGui && Jellies.GuiManager.IsPositionInGui(diff);
         // Once hasLeftGui is set, wasInGui stays false until StopMoving clears it. Coming back
         // over the GUI keeps the world scale.
         this.hasLeftGui = !wasInGui;
@@ -410,7 +410,7 @@ public class DeleteItem : GuiItem
 
     private void TouchUpdate()
     {
-        PanGesture panGesture = this.Jellies.InputManager.GetPan();
+        PanGesture panGesture = Jellies.InputManager.GetPan();
 
         // The button's own pan wins when it is active and its TouchTime is below the world pan's.
         if (this.pan.IsActive() && (!panGesture.IsActive() || this.pan.TouchTime() < panGesture.TouchTime()))
@@ -427,7 +427,7 @@ public class DeleteItem : GuiItem
     {
         if (pan.PullReleased())
         {
-            this.Jellies.Audio.PlayEffect(SingleMasterBehaviour<JelliesAudioHubGame>.Instance.ReleaseEraseTool);
+            Jellies.Audio.PlayEffect(SingleMasterBehaviour<JelliesAudioHubGame>.Instance.ReleaseEraseTool);
         }
 
         if (pan.PullIsPanning())
@@ -456,7 +456,7 @@ public class DeleteItem : GuiItem
             if (this.pan.PullTapPressed())
             {
                 this.selectedTouchTime = pan.TouchTime();
-                this.Jellies.Audio.PlayEffect(SingleMasterBehaviour<JelliesAudioHubGame>.Instance.EraseToolButton, 1f);
+                Jellies.Audio.PlayEffect(SingleMasterBehaviour<JelliesAudioHubGame>.Instance.EraseToolButton, 1f);
                 Toolbar.SelectItem(this);
             }
         }
@@ -466,7 +466,7 @@ public class DeleteItem : GuiItem
             // select and then deselect.
             if (this.selectedTouchTime != this.pan.TouchTime() && this.pan.PullTapReleased())
             {
-                this.Jellies.Audio.PlayEffect(SingleMasterBehaviour<JelliesAudioHubGame>.Instance.EraseToolButton, 1f);
+                Jellies.Audio.PlayEffect(SingleMasterBehaviour<JelliesAudioHubGame>.Instance.EraseToolButton, 1f);
                 Toolbar.DeselectItem(this);
             }
 
@@ -476,7 +476,7 @@ public class DeleteItem : GuiItem
                 {
                     ProcessPan(pan);
                 }
-                else if (!this.Jellies.GuiManager.IsPositionInGui(SingleMasterBehaviour<GameCamera>.Instance.PositionToGuiCamera(this.pan.PullPanPositions())))
+                else if (!Jellies.GuiManager.IsPositionInGui(SingleMasterBehaviour<GameCamera>.Instance.PositionToGuiCamera(this.pan.PullPanPositions())))
                 {
                     hasEnteredWorld = true;
                     ProcessPress(pan);

@@ -135,7 +135,7 @@ public class DrawItem : GuiItem
         set
         {
 			base.Selected = value;
-            Jellies.InputManager.Mode = value ? WorldInputMode.Draw : WorldInputMode.Tap;
+            Jellies.InputManager.Mode = value ? WorldInputMode.Draw : WorldInputMode.Normal;
 
 			if (value)
 			{

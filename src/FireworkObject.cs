@@ -1,5 +1,4 @@
 using System.Collections;
-using Jellies;
 using UnityEngine;
 
 /// <summary>
@@ -97,7 +96,7 @@ public class FireworkObject : JObjectView
 
             // Stops rising early when the rocket touches a character; the explosion then happens
             // where it stopped.
-            if (CollisionSystem.HitTest((Vector2)(FireworkTransform.position + fireworkOrgLocalPos), CollisionLayerMask.CharacterLayerMask))
+            if (Jellies.CollisionSystem.HitTest((Vector2)(FireworkTransform.position + fireworkOrgLocalPos), CollisionLayerMask.CharacterLayerMask))
             {
                 collided = true;
                 break;

@@ -1,7 +1,5 @@
 using System;
 using UnityEngine;
-using UnityEngine.Rendering;
-using UnityEngine.UI;
 
 /// <summary>
 /// Base toolbar item. Init must run before Setup, since Setup builds the touch receiver that Active

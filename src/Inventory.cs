@@ -86,7 +86,7 @@ public class Inventory : MasterBehaviour
 		return active;
 	}
 
-	public void SetSelectedInventoryItem(InventoryItem inventoryItem, bool selectByDragging)
+	public void SetSelectedInventoryItem(InventoryItem inventoryItem, bool selectByDragging = false)
 	{
 		// Sound only plays for a tap on a new item; reselecting the same item or dragging stays
 		// silent.
@@ -125,7 +125,7 @@ public class Inventory : MasterBehaviour
 	{
 		InventoryTab tab = InventoryTabs.GetTabForCategory(InventoryCategory.Blocks);
 		// A single jelly becomes a compound with its other three slots set to Empty.
-		tab.List.AddInventoryItem(new CompoundType(type, JellyType.Empty, JellyType.Empty, JellyType.Empty), relayout);
+		tab.List.AddInventoryItem(new CompoundType(type, JellyType.None, JellyType.None, JellyType.None), relayout);
 		if (relayout)
 			InventoryTabs.Layout();
 	}

@@ -1445,7 +1445,7 @@ public class JCharacterController : MasterBehaviour, IColliderOwner
     {
 		// Only default-ability characters fly, and only after rising for more than 0.35 s on a
 		// full jump out of water, without a ceiling.
-		return !skipFlight && Blueprint.Ability == CharacterAbility.Default && !collisionState.IsHittingHead() && !isInWater && !isMiniJump && jumpingUp && Time.time - jumpingUpStarted > FLYING_JUMP_UP_DURATION;
+		return !skipFlight && Blueprint.Ability == CharacterAbility.Fly && !collisionState.IsHittingHead() && !isInWater && !isMiniJump && jumpingUp && Time.time - jumpingUpStarted > FLYING_JUMP_UP_DURATION;
     }
 
     bool IsStillFlying()

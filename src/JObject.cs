@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using Jellies;
 
 public class JObject : IColliderOwner {
 
@@ -200,7 +199,7 @@ public class JObject : IColliderOwner {
 				MonoBehaviour.DestroyImmediate(boxCollider);
 			}
 			CurrentView.SetRootObject(this);
-			RootBehaviour<Jellies.Jellies>.Instance.inputManager.AddObject(CurrentView.Input);
+			RootBehaviour<Jellies>.Instance.inputManager.AddObject(CurrentView.Input);
 			// Objects still being dragged from the GUI get no load or create callback until they
 			// are placed.
 			if (!DraggedFromGui) {
@@ -230,7 +229,7 @@ public class JObject : IColliderOwner {
 	public void UnloadView() {
 		if(CurrentView != null) {
 			CurrentView.OnDeleteObject();
-			RootBehaviour<Jellies.Jellies>.Instance.inputManager.RemoveObject(CurrentView.Input);
+			RootBehaviour<Jellies>.Instance.inputManager.RemoveObject(CurrentView.Input);
 			UnityEngine.Object.DestroyObject(CurrentView.gameObject);
 			CurrentView = null;
 		}
@@ -241,15 +240,15 @@ public class JObject : IColliderOwner {
 		Vector3 position = this.Center;
 		// z of -2 puts the effect in front of the object.
 		position.z = -2f;
-		RootBehaviour<Jellies.Jellies>.Instance.particles.FireEffect(
-		                                   ref RootBehaviour<Jellies.Jellies>.Instance.particles.CreateObject, position);
+		RootBehaviour<Jellies>.Instance.particles.FireEffect(
+		                                   ref RootBehaviour<Jellies>.Instance.particles.CreateObject, position);
 	}
 
 	public virtual void Explode() {
 		// Without a view there is nothing to animate, so the object is deleted from the current
 		// realm right away.
 		if(CurrentView == null) {
-			Jellies.Jellies.CurrentWorld.CurrentRealm.DeleteObject(this, false, false, true, true);
+			Jellies.CurrentWorld.CurrentRealm.DeleteObject(this, false, false, true, true);
 			return;
 		}
 
@@ -305,7 +304,7 @@ public class JObject : IColliderOwner {
 	}
 	
 	public void AnimateTapCreate() {
-		Jellies.Jellies.Audio.PlayEffect(SingleMasterBehaviour<JelliesAudioHubGame>.Instance.PlaceObject, 1.0f, -1f);
+		Jellies.Audio.PlayEffect(SingleMasterBehaviour<JelliesAudioHubGame>.Instance.PlaceObject, 1.0f, -1f);
 		if(CurrentView != null) {
 			CurrentView.AnimateTapCreate();
 		}

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.IO;
-using Jellies;
 
 public static class JObjectIO {
 
@@ -67,7 +66,7 @@ public static class JObjectIO {
 
 		// Blueprint is set after the position so the collider is built at the loaded place; an
 		// unknown version leaves the position unread.
-		jObject.Blueprint = JObjects.BlueprintForType(jObjectType);
+		jObject.Blueprint = Jellies.JObjects.BlueprintForType(jObjectType);
 
 		jObject.LoadedFromDisk = true;
 		

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using Jellies;
 
 public class JObjectInput : SubComponent {
 
@@ -42,7 +41,7 @@ public class JObjectInput : SubComponent {
 		objView.StartMoveing();
 		// The offset keeps the grab point under the finger instead of snapping the object's origin
 		// to it.
-		this.PanOffset = (Vector2)(Jellies.Jellies.GuiManager.Camera.ScreenToWorldPoint(Pan.PullRawPanStartPositions())
+		this.PanOffset = (Vector2)(Jellies.GuiManager.Camera.ScreenToWorldPoint(Pan.PullRawPanStartPositions())
 		 									- objView.transform.position);
 	}
 	

@@ -1,6 +1,4 @@
 using UnityEngine;
-using Jellies.Particles;
-using Jellies.Meshes;
 using System;
 
 /// <summary>
@@ -43,7 +41,7 @@ public class JellyBlendMesh : IReusable
     /// </summary>
     public JellyBlendMesh()
     {
-        BlendMeshInstance b0 = JellyMeshLib.GetBlendMeshByConnectionIndex(0);
+        BlendMeshInstance b0 = Jellies.Meshes.JellyMeshLib.GetBlendMeshByConnectionIndex(0);
 
         vertexCount = b0.Vertices.Length;
 

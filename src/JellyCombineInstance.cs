@@ -1,4 +1,3 @@
-using Jellies;
 using UnityEngine;
 
 public class JellyCombineInstance<T> : IReusable where T: class

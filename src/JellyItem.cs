@@ -18,7 +18,7 @@ public class JellyItem : GuiItem {
 			if (jellyGroupController == null) {
 
 				var jellyController = Jellies.ObjectPool.AcquireJellyController(
-					Jelly.DataFromConnectionAndType(JellyNeighbor.NONE, new CompoundType(Type)), Vector2.zero
+					Jelly.DataFromConnectionAndType(JellyConnection.Unconnected, new CompoundType(Type)), Vector2.zero
 				);
 
 				float z = transform.position.z + 0.4f;

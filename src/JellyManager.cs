@@ -1,11 +1,8 @@
-using Source.Jellies;
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using Source.Jellies.Jelly;
-using Source.Jellies.Jelly.Behaviours;
 
 public class JellyManager
 {
@@ -396,7 +393,7 @@ public class JellyManager
 			// UpdateConnections with remove = true clears this jelly's own links, so they are
 			// saved here to restore for the temporary case.
 			int connections = jellyController.Jelly.Connections;
-			JellyAnimationFlag animationFlag2 = (!temporary) ? JellyAnimationFlag.NONE : (JellyAnimationFlag.CONNECTION_ANIMATE_TO | JellyAnimationFlag.CONNECTION_ANIMATE_FROM);
+			JellyAnimationFlag animationFlag2 = (!temporary) ? JellyAnimationFlag.NONE : JellyAnimationFlag.PREPARE_REMOVE_CONNECTION;
 			Jelly[] array = this.SurroundingJellies(position);
 			Jelly[] list = this.DeepCopy(array);
 			JellyManager.UpdateConnections(jellyController.Jelly, list, true);

@@ -1,6 +1,4 @@
 using UnityEngine;
-using Jellies;
-using Jellies.Gameplay;
 
 /// <summary>
 /// Platform that moves back and forth between two extreme points mirrored about its start point,

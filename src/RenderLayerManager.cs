@@ -1,4 +1,3 @@
-using Jellies.Gui;
 using UnityEngine;
  
 /// <summary>

@@ -16,7 +16,7 @@ public class ScreenAlign
   }
 
   public static float YPositionWithAlignmentOffset(Camera camera, 
-      VerticalAlignment alignment, float offset, Bounds bounds)
+      VerticalAlignment alignment, float offset = 0, Bounds bounds = default(Bounds))
   {
     Vector2 bottomLeft = FrustumBottomLeft(camera);
     Vector2 topRight = FrustumTopRight(camera);

@@ -7,9 +7,9 @@ public class Section : IReusable
     public static int MaxObjectsThreshold = 100;
 	
 	#region BASE_JELLYS
-	public static CompoundType OutdoorBaseJellyCompundType = new CompoundType(JellyType.GRASS, JellyType.NONE, JellyType.NONE, JellyType.NONE);
+	public static CompoundType OutdoorBaseJellyCompundType = new CompoundType(JellyType.Grass, JellyType.None, JellyType.None, JellyType.None);
 	
-	public static CompoundType InsideBaseJellyCompundType = new CompoundType(JellyType.SAND, JellyType.STONE, JellyType.DIRT, JellyType.NONE);
+	public static CompoundType InsideBaseJellyCompundType = new CompoundType(JellyType.Brick, JellyType.None, JellyType.None, JellyType.None);
 	#endregion
 
 	// jelly grid data
@@ -163,17 +163,17 @@ public class Section : IReusable
             {
                 // center, top
                 // remove NORTH, NORTHWEST, and NORTHEAST
-                connections &= ~JellyConnection.NorthEdgeBitMask;
-                connections &= ~JellyConnection.NorthWestBitMask;
-                connections &= ~JellyConnection.NorthEastBitMask;
+                connections &= ~JellyConnection.Up;
+                connections &= ~JellyConnection.UpLeft;
+                connections &= ~JellyConnection.UpRight;
             }
             else if (roomPositionY == roomSize.Y)
             {
                 // center, bottom
                 // remove SOUTH, SOUTHEAST, and SOUTHWEST
-                connections &= ~JellyConnection.SouthEdgeBitMask;
-                connections &= ~JellyConnection.SouthEastBitMask;
-                connections &= ~JellyConnection.SouthWestBitMask;
+                connections &= ~JellyConnection.Down;
+                connections &= ~JellyConnection.DownRight;
+                connections &= ~JellyConnection.DownLeft;
             }
 		}
 
@@ -184,34 +184,34 @@ public class Section : IReusable
             {
                 // middle, left
                 // remove WEST, NORTHWEST, SOUTHWEST
-                connections &= ~JellyConnection.WestEdgeBitMask;
-                connections &= ~JellyConnection.NorthWestBitMask;
-                connections &= ~JellyConnection.SouthWestBitMask;
+                connections &= ~JellyConnection.Left;
+                connections &= ~JellyConnection.UpLeft;
+                connections &= ~JellyConnection.DownLeft;
             }
             else if (roomPositionX == roomSize.X)
             {
                 // middle, right
-                connections &= ~JellyConnection.EastEdgeBitMask;
-                connections &= ~JellyConnection.NorthEastBitMask;
-                connections &= ~JellyConnection.NorthWestBitMask;
+                connections &= ~JellyConnection.Right;
+                connections &= ~JellyConnection.UpRight;
+                connections &= ~JellyConnection.UpLeft;
             }
 		}
         // corners and edge cases
         else if (roomPositionX == -1 && roomPositionY == -1)
         {
-            connections &= ~JellyConnection.NorthWestBitMask;
+            connections &= ~JellyConnection.UpLeft;
         }
         else if (roomPositionX == -1 && roomPositionY == roomSize.Y)
         {
-            connections &= ~JellyConnection.SouthWestBitMask;
+            connections &= ~JellyConnection.DownLeft;
         }
         else if (roomPositionX == roomSize.X && roomPositionY == -1)
         {
-            connections &= ~JellyConnection.NorthEastBitMask;
+            connections &= ~JellyConnection.UpRight;
         }
         else if (roomPositionX == roomSize.X && roomPositionY == roomSize.Y)
         {
-            connections &= ~JellyConnection.NorthWestBitMask;
+            connections &= ~JellyConnection.UpLeft;
         }
 		
 		return (int)connections;
@@ -223,7 +223,7 @@ public class Section : IReusable
         // The top row of the section loses its northern connections.
         if (y == sectionSize.Y - 1)
         {
-            return (int)(JellyConnection.AllConnections & ~JellyConnection.NorthEdgeBitMask & ~JellyConnection.NorthWestBitMask & ~JellyConnection.NorthEastBitMask);
+            return (int)(JellyConnection.AllConnections & ~JellyConnection.Up & ~JellyConnection.UpLeft & ~JellyConnection.UpRight);
         }
         
         return (int)JellyConnection.AllConnections;

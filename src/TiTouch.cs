@@ -55,6 +55,14 @@ public class TiTouch
 	}
 
 	/// <summary>
+	/// Whether the touch, seen through the camera, falls within the bounds (InventoryList).
+	/// </summary>
+	public bool HitTest(Bounds bounds, Camera camera)
+	{
+		throw new System.NotImplementedException();
+	}
+
+	/// <summary>
 	/// The touch in the world of the main camera, at the depth of the world's plane.
 	/// </summary>
 	public Vector2 PositionsAtDepth()

@@ -2,15 +2,15 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Where a gesture takes a touch to be, such as its point in the world.
-/// </summary>
-public delegate Vector2 PositionFunc(TiTouch touch);
-
-/// <summary>
 /// Reads the touches its receiver is given. Events it reports stay set until its Tick.
 /// </summary>
 public abstract class TouchGesture
 {
+	/// <summary>
+	/// Where a gesture takes a touch to be, such as its point in the world.
+	/// </summary>
+	public delegate Vector2 PositionFunc(TiTouch touch);
+
 	protected readonly TouchReceiver receiver;
 
 	protected TouchGesture(TouchReceiver receiver)

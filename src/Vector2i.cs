@@ -13,6 +13,27 @@ public struct Vector2i
 		Y = y;
 	}
 
+	/// <summary>
+	/// The grid cell of a position (JCharacterTransporter).
+	/// </summary>
+	public Vector2i(UnityEngine.Vector2 position)
+	{
+		throw new System.NotImplementedException();
+	}
+
+	/// <summary>
+	/// X times Y: the cell count of a size.
+	/// </summary>
+	public int Area
+	{
+		get { return X * Y; }
+	}
+
+	public UnityEngine.Vector2 ToVector2()
+	{
+		return new UnityEngine.Vector2(X, Y);
+	}
+
 	public static Vector2i zero
 	{
 		get { return new Vector2i(0, 0); }
@@ -31,6 +52,11 @@ public struct Vector2i
 	public static Vector2i operator +(Vector2i a, Vector2i b)
 	{
 		return new Vector2i(a.X + b.X, a.Y + b.Y);
+	}
+
+	public static Vector2i operator /(Vector2i a, int divisor)
+	{
+		return new Vector2i(a.X / divisor, a.Y / divisor);
 	}
 
 	public static Vector2i operator -(Vector2i a)

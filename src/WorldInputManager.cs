@@ -319,7 +319,7 @@ public class WorldInputManager : SubComponent
 			}
 
             JObjectType drawObjectType = this.guiManager.Toolbar.GetSelectedObjectType();
-            if (drawObjectType != JObjectType.NONE)
+            if (drawObjectType != JObjectType.None)
             {
                 Vector2 pos = gameCamera.ScreenToWorld(cameraPan.PullRawPanPositions());
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using NaruseR.PSDParser;
 using System;
 using StateMachine;
 

@@ -1,7 +1,5 @@
 using UnityEngine;
-using NaruseR.PSDParser;
 using StateMachine;
-using Jellies;
 
 namespace PhotoPlacement
 {

@@ -175,6 +175,12 @@ namespace UnityEngine
 			Player.ScheduleDestroy(obj, t);
 		}
 
+		/// <summary>The old name of Destroy.</summary>
+		public static void DestroyObject(Object obj, float t = 0f)
+		{
+			Destroy(obj, t);
+		}
+
 		public static void DestroyImmediate(Object obj)
 		{
 			if (IsNull(obj))

@@ -68,6 +68,14 @@ namespace UnityEngine
 			return asset;
 		}
 
+		/// <summary>Nothing is unloaded: assets stay cached. The operation is done at once.</summary>
+		public static AsyncOperation UnloadUnusedAssets()
+		{
+			AsyncOperation operation = new AsyncOperation(null);
+			operation.Complete();
+			return operation;
+		}
+
 		/// <summary>The assets of the type in the folder, named by their files.</summary>
 		public static T[] LoadAll<T>(string path) where T : Object
 		{

@@ -10,6 +10,11 @@ namespace UnityEngine
 		{
 			get { return Step * timeScale; }
 		}
+		/// <summary>The frame step is fixed, so the smoothed delta is the delta itself.</summary>
+		public static float smoothDeltaTime
+		{
+			get { return deltaTime; }
+		}
 		public static float unscaledDeltaTime
 		{
 			get { return Step; }

@@ -70,6 +70,15 @@ namespace UnityEngine
 			return b == 0f ? a : a / b;
 		}
 
+		/// <summary>Unparents every child; each keeps its place in the world.</summary>
+		public void DetachChildren()
+		{
+			foreach (Transform child in new List<Transform>(children))
+			{
+				child.parent = null;
+			}
+		}
+
 		internal void SetParentLocal(Transform newParent)
 		{
 			if (parentTransform != null)
@@ -202,6 +211,12 @@ namespace UnityEngine
 		public void Rotate(Vector3 eulers)
 		{
 			localRotation = localRotation * Quaternion.Euler(eulers);
+		}
+
+		/// <summary>Turns by angle degrees about the axis, in local space.</summary>
+		public void Rotate(Vector3 axis, float angle)
+		{
+			localRotation = localRotation * Quaternion.AngleAxis(angle, axis);
 		}
 	}
 }

@@ -1,10 +1,6 @@
 using System;
 using UnityEngine;
-using UnityEngine.Rendering;
-using Jellies.Util;
 
-namespace Jellies.Renders
-{
     /// <summary>
     /// Picks the material for each jelly type. Opaque types draw immediately. See-through types are
     /// queued in a sort tree and drawn by RenderAlphaTree.
@@ -298,4 +294,3 @@ namespace Jellies.Renders
             _jellyDrawCallPerFrame = 0;
         }
     }
-}

@@ -1,0 +1,12 @@
+using UnityEngine;
+
+/// <summary>
+/// Grid helpers: the grid cell (its lower-left corner) that holds a world position.
+/// </summary>
+public static class GridUtils
+{
+	public static Vector2 PositionToGridPosition(Vector2 position)
+	{
+		throw new System.NotImplementedException();
+	}
+}

@@ -1,0 +1,12 @@
+using System.Collections.Generic;
+
+/// <summary>
+/// HashSet helpers: any one element of a set (JellyGroup reads its type from one member).
+/// </summary>
+public static class HashSetExtensions
+{
+	public static T AnyObject<T>(this HashSet<T> set)
+	{
+		throw new System.NotImplementedException();
+	}
+}

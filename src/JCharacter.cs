@@ -1,0 +1,27 @@
+using UnityEngine;
+
+/// <summary>
+/// The saved state of one character (JCharacterManager holds three, JCharacterIO reads and writes
+/// them): its id, position, facing, realm and the moving platform it stands on.
+/// </summary>
+[System.Serializable]
+public class JCharacter
+{
+	public int CharacterID;
+	public Vector2 Position;
+
+	/// <summary>
+	/// A HorizontalDirection value (-1, 0 or 1) kept as a float, as saved.
+	/// </summary>
+	public float HorizontalDirection;
+
+	/// <summary>
+	/// The id of the realm the character is in; JCharacterIO gives old saves the outdoor realm.
+	/// </summary>
+	public int CurrentRealm;
+
+	/// <summary>
+	/// A field, as callers set its members in place.
+	/// </summary>
+	public MovingPlatformState MovingPlatformState;
+}

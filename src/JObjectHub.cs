@@ -1,0 +1,26 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// The object blueprints of the game scene (Jellies.JObjects): the blueprint of each object type,
+/// the objects every inventory starts with, and the shared tap-create and prepare-delete
+/// animations.
+/// </summary>
+[System.Serializable]
+public class JObjectHub : SubComponent
+{
+	/// <summary>
+	/// The objects put into every inventory (Jellies.Setup).
+	/// </summary>
+	public JObjectBlueprint[] PrepopulatedObjects;
+
+	public AnimationCurve PrepareDeleteCurve;
+	public float PrepareDeleteLenght;
+	public AnimationCurve TapCreateCurve;
+	public float TapCreateLength;
+
+	public JObjectBlueprint BlueprintForType(JObjectType type)
+	{
+		throw new System.NotImplementedException();
+	}
+}
