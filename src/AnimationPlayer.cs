@@ -16,7 +16,6 @@ public class AnimationPlayer : SubComponent
 	/// <summary>
 	/// The sets this player plays; their clips are added to the Animation component at Setup.
 	/// </summary>
-	[HideInInspector]
 	public IAnimationSet AnimationSet;
 
 	/// <summary>
