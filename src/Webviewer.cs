@@ -20,7 +20,7 @@ public class Webviewer : RootBehaviour<Webviewer>
 	
 	public override void Setup()
 	{
-		Facade.OpenWebView(WebviewState.UrlToLoad);
+		Facade.OpenNativeWebView(WebviewState.UrlToLoad);
 		Facade.OnWebNavigation += UrlInterceptHandler.HandleUrlIntercept;
 		Facade.OnWebViewDidDisappear += WebviewClosed;
 	}

@@ -18,6 +18,7 @@ public sealed class Game : IDisposable
 		Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "jellies-tests", Guid.NewGuid().ToString("N"));
 		Player.Reset();
 		Scenes.Register();
+		WorldSelect.FromWorld = false;
 		Application.logMessageReceived += Keep;
 	}
 

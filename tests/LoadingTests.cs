@@ -1,0 +1,57 @@
+using MelreDor;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+public class LoadingTests
+{
+	[Fact]
+	public void LoadingWaitsForTheHiddenSpinnerThenAsksForTheGame()
+	{
+		using (Game game = new Game())
+		{
+			Player.LoadFirstScene("Loading");
+			Player.Run(10);
+			Assert.False(Player.QuitRequested);
+			Assert.True(Player.RunUntil(() => Player.QuitRequested, 200));
+			Assert.Contains("Scene \"Game\" has no builder: the run ends here.", game.Log);
+		}
+	}
+
+	[Fact]
+	public void TheWebViewOpensItsPageAndGoesBackWhereItCameFrom()
+	{
+		using (Game game = new Game())
+		{
+			game.StartWorldSelect();
+			WebviewState.UrlToLoad = "https://example.test/help";
+			WebviewState.OpenedLocation = WebviewOpenedLocation.WorldSelect;
+			WebviewState.HasInterceptedUrl = false;
+			WorldSelect.FromWorld = false;
+			SceneManager.LoadScene(Scenes.Webview);
+			Assert.True(Player.RunUntil(() => Webviewer.Instance != null && game.Log.Exists(line => line.Contains("OpenWebView(https://example.test/help")), 10));
+
+			Controller.Instance.InvokeOnWebViewDidDisappear("");
+			Player.Run(2);
+			Assert.Equal("WorldSelect", Player.ActiveScene);
+			Assert.True(WorldSelect.FromWorld);
+		}
+	}
+
+	[Fact]
+	public void QaLanguagesCycleBackToTheSystemDefault()
+	{
+		using (new Game())
+		{
+			Assert.Equal("System Default", QALocalisation.CurrentDisplayLanguage());
+			QALocalisation qa = new GameObject("QA").AddComponent<QALocalisation>();
+			qa.NextLanguage();
+			Assert.Equal("en", QALocalisation.CurrentLanguage());
+			for (int i = 0; i < 21; i++)
+			{
+				qa.NextLanguage();
+			}
+			Assert.Equal("", QALocalisation.CurrentLanguage());
+		}
+	}
+}
