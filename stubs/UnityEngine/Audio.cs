@@ -55,6 +55,17 @@ namespace UnityEngine
 			time = 0f;
 		}
 
+		/// <summary>Stops where it is; UnPause goes on from there.</summary>
+		public void Pause()
+		{
+			isPlaying = false;
+		}
+
+		public void UnPause()
+		{
+			isPlaying = clip != null;
+		}
+
 		void IAdvancing.Advance(float deltaTime)
 		{
 			if (!isPlaying)

@@ -29,6 +29,11 @@ namespace UnityEngine
 			Application.Write(Convert.ToString(message), LogType.Error);
 		}
 
+		/// <summary>Nothing is drawn.</summary>
+		public static void DrawLine(Vector3 start, Vector3 end, Color color)
+		{
+		}
+
 		public static void LogException(Exception exception)
 		{
 			Application.Write(exception.ToString(), LogType.Exception);

@@ -63,6 +63,12 @@ namespace UnityEngine
 			get { return "stand-in"; }
 		}
 
+		/// <summary>Megabytes of memory.</summary>
+		public static int systemMemorySize
+		{
+			get { return 2048; }
+		}
+
 		public static bool supportsAccelerometer
 		{
 			get { return false; }

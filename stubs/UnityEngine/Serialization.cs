@@ -11,6 +11,7 @@ namespace UnityEngine
 	internal static class Serialization
 	{
 		const int MaxDepth = 7;
+		static readonly MethodInfo MemberwiseCloneMethod = typeof(object).GetMethod("MemberwiseClone", BindingFlags.NonPublic | BindingFlags.Instance);
 		static readonly Dictionary<Type, FieldInfo[]> fieldCache = new Dictionary<Type, FieldInfo[]>();
 
 		internal static FieldInfo[] SerializedFields(Type type)
@@ -176,6 +177,11 @@ namespace UnityEngine
 			if (depth >= MaxDepth)
 			{
 				return null;
+			}
+			if (type.Assembly == typeof(Object).Assembly)
+			{
+				// An engine class such as AnimationCurve keeps its data in fields of its own.
+				return MemberwiseCloneMethod.Invoke(value, null);
 			}
 			object copy = NewPlain(type);
 			CopySerialized(value, copy, map, depth + 1);

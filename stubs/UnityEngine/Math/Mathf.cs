@@ -27,6 +27,7 @@ namespace UnityEngine
 		public static float Floor(float f) { return (float)Math.Floor(f); }
 		public static float Ceil(float f) { return (float)Math.Ceiling(f); }
 		public static int CeilToInt(float f) { return (int)Math.Ceiling(f); }
+		public static int FloorToInt(float f) { return (int)Math.Floor(f); }
 
 		// Halves round to the even neighbour, as Unity's does.
 		public static float Round(float f) { return (float)Math.Round(f); }
