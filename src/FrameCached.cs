@@ -1,4 +1,5 @@
 using System;
+using UnityEngine;
 
 /// <summary>
 /// A value computed at most once per frame (World.PlayTime, MovingPlatform's per-frame velocity):
@@ -8,6 +9,8 @@ using System;
 public class FrameCached<T>
 {
 	readonly Func<T> compute;
+	T value;
+	int frame = -1;
 
 	public FrameCached(Func<T> compute)
 	{
@@ -16,7 +19,21 @@ public class FrameCached<T>
 
 	public T Value
 	{
-		get { throw new System.NotImplementedException(); }
-		set { throw new System.NotImplementedException(); }
+		get
+		{
+			if (frame != Time.frameCount)
+			{
+				// The frame is marked before computing, so a compute function that reads Value
+				// gets the previous value.
+				frame = Time.frameCount;
+				value = compute();
+			}
+			return value;
+		}
+		set
+		{
+			this.value = value;
+			frame = Time.frameCount;
+		}
 	}
 }

@@ -7,6 +7,7 @@ public static class GridUtils
 {
 	public static Vector2 PositionToGridPosition(Vector2 position)
 	{
-		throw new System.NotImplementedException();
+		float gridSize = Jellies.Settings.GridSize;
+		return new Vector2(Mathf.Floor(position.x / gridSize) * gridSize, Mathf.Floor(position.y / gridSize) * gridSize);
 	}
 }

@@ -7,6 +7,10 @@ public static class HashSetExtensions
 {
 	public static T AnyObject<T>(this HashSet<T> set)
 	{
-		throw new System.NotImplementedException();
+		using (HashSet<T>.Enumerator enumerator = set.GetEnumerator())
+		{
+			enumerator.MoveNext();
+			return enumerator.Current;
+		}
 	}
 }

@@ -6,9 +6,6 @@ using UnityEngine;
 /// </summary>
 public class InvertedPrimitiveCollider : ICollider
 {
-	/// <summary>
-	/// The position given at construction; Position reads and writes it.
-	/// </summary>
 	Vector2 position;
 
 	public InvertedPrimitiveCollider(IColliderOwner owner, Vector2 position, Rect localBounds, CollisionLayer layer)
@@ -17,14 +14,20 @@ public class InvertedPrimitiveCollider : ICollider
 		this.position = position;
 		LocalBounds = localBounds;
 		Layer = layer;
+		CollisionDirection = CollisionDirection.All;
+		Active = true;
 	}
 
 	public IColliderOwner Owner { get; set; }
 
 	public Vector2 Position
 	{
-		get { throw new System.NotImplementedException(); }
-		set { throw new System.NotImplementedException(); }
+		get { return position; }
+		set
+		{
+			position = value;
+			Owner.ColliderMovedToPosition(position);
+		}
 	}
 
 	public Vector2 Velocity { get; set; }
@@ -35,11 +38,10 @@ public class InvertedPrimitiveCollider : ICollider
 
 	public Vector2 TmpPosition { get; set; }
 
-	public ICollider Parent
-	{
-		get { throw new System.NotImplementedException(); }
-		set { throw new System.NotImplementedException(); }
-	}
+	/// <summary>
+	/// The world boundary is never part of a compound collider.
+	/// </summary>
+	public ICollider Parent { get; set; }
 
 	public Vector2 LocalPosition { get; set; }
 
@@ -47,7 +49,7 @@ public class InvertedPrimitiveCollider : ICollider
 
 	public Rect Bounds
 	{
-		get { throw new System.NotImplementedException(); }
+		get { return LocalBounds.Translate(position); }
 	}
 
 	public CollisionLayer Layer { get; set; }
@@ -58,33 +60,51 @@ public class InvertedPrimitiveCollider : ICollider
 
 	public CollisionDirection CollisionDirection { get; set; }
 
+	/// <summary>
+	/// True unless the bounds lie wholly inside.
+	/// </summary>
 	public bool Collides(Rect bounds)
 	{
-		throw new System.NotImplementedException();
+		Rect own = Bounds;
+		return bounds.xMin < own.xMin || bounds.yMin < own.yMin || bounds.xMax > own.xMax || bounds.yMax > own.yMax;
 	}
 
 	public bool Collides(Vector2 point)
 	{
-		throw new System.NotImplementedException();
+		return !Bounds.Contains(point);
 	}
 
+	/// <summary>
+	/// How far the bounds, moving along the direction, must go back to be inside again.
+	/// </summary>
 	public float CollisionDisplacement(Rect bounds, Vector2 direction)
 	{
-		throw new System.NotImplementedException();
+		Rect own = Bounds;
+		if (direction.x > 0f)
+		{
+			return bounds.xMax - own.xMax;
+		}
+		if (direction.x < 0f)
+		{
+			return own.xMin - bounds.xMin;
+		}
+		if (direction.y > 0f)
+		{
+			return bounds.yMax - own.yMax;
+		}
+		return own.yMin - bounds.yMin;
 	}
 
 	public void IgnoreCollider(ICollider collider)
 	{
-		throw new System.NotImplementedException();
 	}
 
 	public void StopIgnoreCollider(ICollider collider)
 	{
-		throw new System.NotImplementedException();
 	}
 
 	public bool IsColliderIgnored(ICollider collider)
 	{
-		throw new System.NotImplementedException();
+		return false;
 	}
 }

@@ -16,12 +16,12 @@ public static class RectExtensions
 	/// </summary>
 	public static Rect Expand(this Rect rect, float distance)
 	{
-		throw new System.NotImplementedException();
+		return rect.Expand(new Vector2(distance, distance));
 	}
 
 	public static Rect Expand(this Rect rect, Vector2 distance)
 	{
-		throw new System.NotImplementedException();
+		return new Rect(rect.position - distance, rect.size + distance * 2f);
 	}
 
 	/// <summary>
@@ -29,7 +29,8 @@ public static class RectExtensions
 	/// </summary>
 	public static Rect Scale(this Rect rect, float scale)
 	{
-		throw new System.NotImplementedException();
+		Vector2 size = rect.size * scale;
+		return new Rect(rect.center - size / 2f, size);
 	}
 
 	/// <summary>
@@ -42,14 +43,20 @@ public static class RectExtensions
 		return new Rect(xMin, yMin, Mathf.Max(rect.xMax, other.xMax) - xMin, Mathf.Max(rect.yMax, other.yMax) - yMin);
 	}
 
+	/// <summary>
+	/// Whether the rectangles overlap; rectangles that only touch do not.
+	/// </summary>
 	public static bool HitTest(this Rect rect, Rect other)
 	{
-		throw new System.NotImplementedException();
+		return rect.xMin < other.xMax && other.xMin < rect.xMax && rect.yMin < other.yMax && other.yMin < rect.yMax;
 	}
 
+	/// <summary>
+	/// Whether the point lies in the rectangle, its lower and left edges included.
+	/// </summary>
 	public static bool HitTest(this Rect rect, Vector2 point)
 	{
-		throw new System.NotImplementedException();
+		return rect.Contains(point);
 	}
 
 	/// <summary>
@@ -65,6 +72,7 @@ public static class RectExtensions
 	/// </summary>
 	public static Rect BoundsFromCollider(Collider2D collider)
 	{
-		throw new System.NotImplementedException();
+		BoxCollider2D box = (BoxCollider2D)collider;
+		return new Rect(box.offset - box.size / 2f, box.size);
 	}
 }
