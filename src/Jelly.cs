@@ -8,12 +8,29 @@ using UnityEngine;
 public class Jelly
 {
 	/// <summary>
+	/// The compound type takes the low 32 bits of the packed long and the links the 8 bits above
+	/// them, so an empty cell (no type, no links) packs to 0.
+	/// </summary>
+	const int ConnectionShift = 32;
+
+	static readonly JellyConnection[] allConnections =
+	{
+		JellyConnection.Left, JellyConnection.UpLeft, JellyConnection.Up, JellyConnection.UpRight,
+		JellyConnection.Right, JellyConnection.DownRight, JellyConnection.Down, JellyConnection.DownLeft
+	};
+
+	static readonly JellyConnection[] allAxisConnections =
+	{
+		JellyConnection.Left, JellyConnection.Up, JellyConnection.Right, JellyConnection.Down
+	};
+
+	/// <summary>
 	/// The eight neighbour directions, going round: Left, UpLeft, Up, UpRight, Right, DownRight,
 	/// Down, DownLeft (JellyManager.UpdateConnections indexes neighbours on that order).
 	/// </summary>
 	public static JellyConnection[] AllConnections
 	{
-		get { throw new System.NotImplementedException(); }
+		get { return allConnections; }
 	}
 
 	/// <summary>
@@ -21,7 +38,7 @@ public class Jelly
 	/// </summary>
 	public static JellyConnection[] AllAxisConnections
 	{
-		get { throw new System.NotImplementedException(); }
+		get { return allAxisConnections; }
 	}
 
 	/// <summary>
@@ -31,39 +48,47 @@ public class Jelly
 
 	public Jelly(long data)
 	{
-		throw new System.NotImplementedException();
+		CompoundType = CompoundTypeFromInt64(data);
+		Connections = ConnectionFromInt64(data);
 	}
 
 	public Jelly(CompoundType compoundType, int connections = 0)
 	{
-		throw new System.NotImplementedException();
+		CompoundType = compoundType;
+		Connections = connections;
 	}
 
 	/// <summary>
 	/// The JellyConnection bits (0 to 255) of the links to the neighbours.
 	/// </summary>
-	public int Connections
-	{
-		get { throw new System.NotImplementedException(); }
-		set { throw new System.NotImplementedException(); }
-	}
+	public int Connections { get; set; }
 
 	public long DataAsInt64()
 	{
-		throw new System.NotImplementedException();
+		return DataFromConnectionAndType((JellyConnection)Connections, CompoundType);
 	}
 
 	/// <summary>
-	/// The type this jelly would have after merging the other into it.
+	/// The type this jelly would have after merging the other into it: its own types, then those
+	/// of the other that it lacks, while there are free slots.
 	/// </summary>
 	public CompoundType TypeAfterMergeWithJelly(Jelly other)
 	{
-		throw new System.NotImplementedException();
+		CompoundType merged = CompoundType;
+		int filled = merged.FilledCount;
+		foreach (JellyType type in other.CompoundType)
+		{
+			if (type != JellyType.None && filled < merged.Count && merged.IndexOf(type) < 0)
+			{
+				merged[filled++] = type;
+			}
+		}
+		return merged;
 	}
 
 	public void MergeWithJelly(Jelly other)
 	{
-		throw new System.NotImplementedException();
+		CompoundType = TypeAfterMergeWithJelly(other);
 	}
 
 	/// <summary>
@@ -71,7 +96,7 @@ public class Jelly
 	/// </summary>
 	public void SetBaseType(ref CompoundType compoundType, JellyType type)
 	{
-		throw new System.NotImplementedException();
+		compoundType = new CompoundType(type);
 	}
 
 	/// <summary>
@@ -79,12 +104,12 @@ public class Jelly
 	/// </summary>
 	public bool SameAsJelly(Jelly other)
 	{
-		throw new System.NotImplementedException();
+		return other != null && other.CompoundType == CompoundType;
 	}
 
 	public bool IsTransport()
 	{
-		throw new System.NotImplementedException();
+		return GetFirstBehaviour(CompoundType) == JellyBehaviour.Transport;
 	}
 
 	/// <summary>
@@ -92,12 +117,17 @@ public class Jelly
 	/// </summary>
 	public bool IsPassthrough()
 	{
-		throw new System.NotImplementedException();
+		return GetFirstBehaviour(CompoundType) == JellyBehaviour.Water;
 	}
 
 	public Color DebugColor()
 	{
-		throw new System.NotImplementedException();
+		return CompoundType[0].DebugColor();
+	}
+
+	public override string ToString()
+	{
+		return Connections + ":" + (int)CompoundType;
 	}
 
 	/// <summary>
@@ -105,39 +135,46 @@ public class Jelly
 	/// </summary>
 	public static Rect BoundsAtPosition(Vector2 gridPosition)
 	{
-		throw new System.NotImplementedException();
+		float gridSize = Jellies.Settings.GridSize;
+		return new Rect(gridPosition, new Vector2(gridSize, gridSize));
 	}
 
 	public static JellyBehaviour GetFirstBehaviour(CompoundType compoundType)
 	{
-		throw new System.NotImplementedException();
+		return Jellies.JellyHub.BlueprintForType(compoundType[0]).Behaviour;
 	}
 
 	public static JellyRenderType GetFirstRenderType(CompoundType compoundType)
 	{
-		throw new System.NotImplementedException();
+		return Jellies.JellyHub.BlueprintForType(compoundType[0]).RenderType;
 	}
 
 	/// <summary>
-	/// The decoration growing on top of a cell with these links and type, or null for none.
+	/// The decoration growing on top of a cell with these links and type, or null for none: only a
+	/// single-type jelly whose top is open grows one, if its blueprint has one.
 	/// </summary>
 	public static TopgrowthBlueprint GetValidTopGrowth(int connectionIndex, CompoundType compoundType)
 	{
-		throw new System.NotImplementedException();
+		if (compoundType.FilledCount != 1 || (connectionIndex & (int)JellyConnection.Up) != 0)
+		{
+			return null;
+		}
+		TopgrowthBlueprint[] topgrowths = Jellies.JellyHub.BlueprintForType(compoundType[0]).Topgrowths;
+		return topgrowths.Length > 0 ? topgrowths[0] : null;
 	}
 
 	public static int ConnectionFromInt64(long data)
 	{
-		throw new System.NotImplementedException();
+		return (int)((data >> ConnectionShift) & 0xFF);
 	}
 
 	public static CompoundType CompoundTypeFromInt64(long data)
 	{
-		throw new System.NotImplementedException();
+		return new CompoundType((int)data);
 	}
 
 	public static long DataFromConnectionAndType(JellyConnection connections, CompoundType compoundType)
 	{
-		throw new System.NotImplementedException();
+		return ((long)((int)connections & 0xFF) << ConnectionShift) | (uint)(int)compoundType;
 	}
 }

@@ -2,7 +2,8 @@ using UnityEngine;
 
 /// <summary>
 /// The vertex colours that carry a compound type's jelly types into the jelly shaders (JellyMatrixMesh
-/// cells, the DrawItem pen).
+/// cells, the DrawItem pen): every vertex holds the four slots' types as its red, green, blue and
+/// alpha bytes.
 /// </summary>
 public class JellyColorBuffer
 {
@@ -10,7 +11,7 @@ public class JellyColorBuffer
 
 	public JellyColorBuffer(CompoundType compoundType, int vertexCount)
 	{
-		throw new System.NotImplementedException();
+		Setup(compoundType, vertexCount);
 	}
 
 	/// <summary>
@@ -18,6 +19,14 @@ public class JellyColorBuffer
 	/// </summary>
 	public void Setup(CompoundType compoundType, int vertexCount)
 	{
-		throw new System.NotImplementedException();
+		if (buffer == null || buffer.Length != vertexCount)
+		{
+			buffer = new Color32[vertexCount];
+		}
+		Color32 color = new Color32((byte)compoundType[0], (byte)compoundType[1], (byte)compoundType[2], (byte)compoundType[3]);
+		for (int i = 0; i < vertexCount; i++)
+		{
+			buffer[i] = color;
+		}
 	}
 }

@@ -6,47 +6,63 @@ using UnityEngine;
 /// </summary>
 public class JellyController : IColliderOwner, IReusable
 {
+	Jelly jelly;
+	readonly PrimitiveCollider collider;
+
+	public JellyController()
+	{
+		float gridSize = Jellies.Settings.GridSize;
+		collider = new PrimitiveCollider(this, Vector2.zero, new Rect(0f, 0f, gridSize, gridSize), CollisionLayer.Jellies, default(CollisionLayer), CollisionDirection.All);
+	}
+
 	/// <summary>
 	/// A copy of the cell's jelly, which the caller may change.
 	/// </summary>
 	public Jelly Jelly
 	{
-		get { throw new System.NotImplementedException(); }
+		get { return jelly; }
 	}
 
 	/// <summary>
-	/// The grid position of the cell.
+	/// The grid position of the cell; the collider's, so it moves with a dragged group.
 	/// </summary>
 	public Vector2 Position
 	{
-		get { throw new System.NotImplementedException(); }
+		get { return collider.Position; }
 	}
 
 	public ICollider Collider
 	{
-		get { throw new System.NotImplementedException(); }
+		get { return collider; }
 	}
 
 	/// <summary>
-	/// Fills the controller from a cell; every acquire overwrites what a reused one held.
+	/// Fills the controller from a cell; every acquire overwrites what a reused one held. Jellies
+	/// that characters pass through go on their own layer.
 	/// </summary>
 	public void SetData(long jellyData, Vector2 position)
 	{
-		throw new System.NotImplementedException();
+		jelly = new Jelly(jellyData);
+		collider.Layer = jelly.IsPassthrough() ? CollisionLayer.JellyPassthrough : CollisionLayer.Jellies;
+		collider.Position = position;
 	}
 
+	/// <summary>
+	/// A jelly has no view to move.
+	/// </summary>
 	public void ColliderMovedToPosition(Vector2 position)
 	{
-		throw new System.NotImplementedException();
 	}
 
 	public void OnCollide(IColliderOwner owner, Vector2 direction)
 	{
-		throw new System.NotImplementedException();
 	}
 
+	/// <summary>
+	/// Leaves any group collider it was part of.
+	/// </summary>
 	public void PrepareForReuse()
 	{
-		throw new System.NotImplementedException();
+		collider.Parent = null;
 	}
 }

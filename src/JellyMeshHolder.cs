@@ -10,11 +10,19 @@ public class JellyMeshHolder
 	public Mesh Mesh;
 	public JellyRenderType CurrentRenderType;
 
+	readonly JellyMeshHolderPool pool;
+
+	public JellyMeshHolder(JellyMeshHolderPool pool, Mesh mesh)
+	{
+		this.pool = pool;
+		Mesh = mesh;
+	}
+
 	/// <summary>
 	/// Gives the holder back to the pool it came from.
 	/// </summary>
 	public void Return()
 	{
-		throw new System.NotImplementedException();
+		pool.Push(this);
 	}
 }
