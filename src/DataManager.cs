@@ -4,7 +4,8 @@ using UnityEngine;
 
 /// <summary>
 /// The saved data, in the persistent data folder: each world in a folder named by its id, with
-/// its record, its screenshot and its sections; the inventory; and the application data.
+/// its record, its screenshot and its sections, each a file of its own; the inventory; and the
+/// application data.
 /// </summary>
 public static class DataManager
 {
@@ -14,6 +15,11 @@ public static class DataManager
 	static string WorldsPath
 	{
 		get { return Path.Combine(Application.persistentDataPath, "Worlds"); }
+	}
+
+	static string InventoryPath
+	{
+		get { return Path.Combine(Application.persistentDataPath, "inventory.bytes"); }
 	}
 
 	static string ApplicationDataPath
@@ -98,11 +104,38 @@ public static class DataManager
 	}
 
 	/// <summary>
-	/// Reads the saved world (WorldIO), or null when it cannot be read.
+	/// The file of a section of a realm, beside the world's record: "r1_s_3_-2.bytes" for section
+	/// s_3_-2 of realm 1.
+	/// </summary>
+	public static string SectionPath(long worldId, int realmId, string sectionFileName)
+	{
+		return Path.Combine(WorldPath(worldId), "r" + realmId + "_" + sectionFileName + ".bytes");
+	}
+
+	/// <summary>
+	/// Reads the saved world (WorldIO), or null when it cannot be read: no record, a cut-off
+	/// record, or a version that WorldIO does not know, which leaves the world without realms.
 	/// </summary>
 	public static World LoadWorld(long worldId)
 	{
-		throw new System.NotImplementedException();
+		string file = Path.Combine(WorldPath(worldId), WorldFile);
+		if (!File.Exists(file))
+		{
+			return null;
+		}
+		World world = new World();
+		try
+		{
+			using (BinaryReader reader = new BinaryReader(File.OpenRead(file)))
+			{
+				world.Read(reader);
+			}
+		}
+		catch (EndOfStreamException)
+		{
+			return null;
+		}
+		return world.CurrentRealm != null ? world : null;
 	}
 
 	/// <summary>
@@ -110,15 +143,21 @@ public static class DataManager
 	/// </summary>
 	public static void SaveWorld(World world)
 	{
-		throw new System.NotImplementedException();
+		Directory.CreateDirectory(WorldPath(world.Id));
+		using (BinaryWriter writer = new BinaryWriter(File.Create(Path.Combine(WorldPath(world.Id), WorldFile))))
+		{
+			world.Write(writer);
+		}
 	}
 
 	/// <summary>
-	/// Writes a screenshot of the game camera into the world's folder.
+	/// Writes a screenshot of the game camera into the world's folder, a quarter of the screen's
+	/// size. Nothing is drawn here, so it is a blank image.
 	/// </summary>
 	public static void SaveWorldScreenshot(World world)
 	{
-		throw new System.NotImplementedException();
+		Texture2D screenshot = new Texture2D(Screen.width / 4, Screen.height / 4);
+		File.WriteAllBytes(Path.Combine(WorldPath(world.Id), ScreenshotFile), screenshot.EncodeToPNG());
 	}
 
 	/// <summary>
@@ -126,12 +165,25 @@ public static class DataManager
 	/// </summary>
 	public static InventoryManager LoadInventory()
 	{
-		throw new System.NotImplementedException();
+		if (!File.Exists(InventoryPath))
+		{
+			return null;
+		}
+		InventoryManager inventoryManager = new InventoryManager();
+		using (BinaryReader reader = new BinaryReader(File.OpenRead(InventoryPath)))
+		{
+			inventoryManager.Read(reader);
+		}
+		return inventoryManager;
 	}
 
 	public static void SaveInventory(InventoryManager inventoryManager)
 	{
-		throw new System.NotImplementedException();
+		Directory.CreateDirectory(Application.persistentDataPath);
+		using (BinaryWriter writer = new BinaryWriter(File.Create(InventoryPath)))
+		{
+			inventoryManager.Write(writer);
+		}
 	}
 
 	public static ApplicationData LoadApplicationData()

@@ -1,7 +1,24 @@
+using System.IO;
+
 /// <summary>
 /// A queued piece of world work, as handed out by an IReusableOrder and run by the world's
-/// OrderManager; no caller uses a member of it yet.
+/// OrderManager, which saves the orders still pending with the world.
 /// </summary>
 public class Order
 {
+	/// <summary>
+	/// Runs the order for this frame; true when it is done.
+	/// </summary>
+	public virtual bool Process()
+	{
+		return true;
+	}
+
+	public virtual void Write(BinaryWriter writer)
+	{
+	}
+
+	public virtual void Read(BinaryReader reader)
+	{
+	}
 }

@@ -1,14 +1,13 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
 /// One area of a world, outdoor or inside (World holds both): its sections of jelly and objects,
 /// its collision system, jelly manager, crumbling and moving platforms; objects are added,
-/// deleted and toggled through it.
+/// deleted and toggled through it, so that their section is saved again.
 /// </summary>
 public class Realm
 {
-	readonly World world;
-
 	/// <summary>
 	/// Whether this is the outdoor realm; Section fills outdoor ground with grass.
 	/// </summary>
@@ -16,67 +15,70 @@ public class Realm
 
 	public Realm(World world, int id, bool outdoors = false)
 	{
-		this.world = world;
 		Id = id;
 		this.outdoors = outdoors;
 	}
 
 	public int Id { get; private set; }
 
-	public CollisionSystem CollisionSystem
-	{
-		get { throw new System.NotImplementedException(); }
-	}
+	public CollisionSystem CollisionSystem { get; private set; }
 
-	public JellyManager JellyManager
-	{
-		get { throw new System.NotImplementedException(); }
-	}
+	public JellyManager JellyManager { get; private set; }
 
-	public SectionManager SectionManager
-	{
-		get { throw new System.NotImplementedException(); }
-	}
+	public SectionManager SectionManager { get; private set; }
 
-	public CrumbleManager CrumbleManager
-	{
-		get { throw new System.NotImplementedException(); }
-	}
+	public CrumbleManager CrumbleManager { get; private set; }
 
-	public MovingPlatformManager MovingPlatformManager
-	{
-		get { throw new System.NotImplementedException(); }
-	}
+	public MovingPlatformManager MovingPlatformManager { get; private set; }
 
 	/// <summary>
-	/// Readies the realm for play once the world is set up (World.Setup).
+	/// Readies the realm for play once the world is set up (World.Setup): a realm read from a file
+	/// has no managers before this.
 	/// </summary>
 	public void RealmSetup(World world)
 	{
-		throw new System.NotImplementedException();
+		CollisionSystem = new CollisionSystem(this);
+		JellyManager = new JellyManager(this);
+		SectionManager = new SectionManager(world, this);
+		CrumbleManager = new CrumbleManager();
+		MovingPlatformManager = new MovingPlatformManager();
 	}
 
+	/// <summary>
+	/// Stops showing the realm's sections; their objects' views go.
+	/// </summary>
 	public void OnLeaveRealm()
 	{
-		throw new System.NotImplementedException();
+		foreach (Section section in SectionManager.Sections)
+		{
+			if (section.Visible)
+			{
+				section.Visible = false;
+				section.OnStopRender();
+			}
+		}
 	}
 
 	public void Update()
 	{
-		throw new System.NotImplementedException();
-	}
-
-	public void LateUpdate()
-	{
-		throw new System.NotImplementedException();
+		JellyManager.Update();
 	}
 
 	/// <summary>
-	/// Puts the object into the section at its grid position (Section.AddObject).
+	/// Nothing of the realm runs after the frame's updates; the world calls it for the current
+	/// realm.
+	/// </summary>
+	public void LateUpdate()
+	{
+	}
+
+	/// <summary>
+	/// Puts the object into the section at its grid position (Section.AddObject). A new or
+	/// tap-created object counts as made by the player.
 	/// </summary>
 	public void AddObject(JObject jObject, bool removeJellies, bool asNew, bool asTapCreated, bool playJellyRemoveSound = true)
 	{
-		throw new System.NotImplementedException();
+		SectionOf(jObject).AddObject(jObject, removeJellies, asNew, asTapCreated, playJellyRemoveSound, asNew || asTapCreated);
 	}
 
 	/// <summary>
@@ -84,17 +86,30 @@ public class Realm
 	/// </summary>
 	public void AddNewObjectAt(Vector2 position, JObjectBlueprint blueprint)
 	{
-		throw new System.NotImplementedException();
+		JObject jObject = new JObject(blueprint, false);
+		Vector2 gridPosition = GridUtils.PositionToGridPosition(position);
+		jObject.Collider.Position = JObject.GridPositionToViewPosition(jObject, new Vector2i((int)gridPosition.x, (int)gridPosition.y));
+		AddObject(jObject, false, true, false);
 	}
 
 	/// <summary>
 	/// Takes the object out of its section. A pick-up passes all false and keeps the view, a
-	/// user delete all true, an explosion hides the view only; the fourth flag is set by
-	/// JObject.Explode for an object without a view.
+	/// user delete all true, an explosion hides the view only; JObject.Explode passes immediately
+	/// for an object without a view, which is taken out at once like any other.
 	/// </summary>
 	public void DeleteObject(JObject jObject, bool playSound, bool fireEffect, bool hideView, bool immediately = false)
 	{
-		throw new System.NotImplementedException();
+		if (playSound)
+		{
+			Jellies.Audio.PlayEffect(SingleMasterBehaviour<JelliesAudioHubGame>.Instance.JellyDelete);
+		}
+		if (fireEffect)
+		{
+			Vector3 position = jObject.Center;
+			position.z = -2f;
+			Jellies.Particles.FireEffect(ref Jellies.Particles.DestroyJelly, position);
+		}
+		SectionOf(jObject).RemoveObject(jObject, hideView);
 	}
 
 	/// <summary>
@@ -102,7 +117,13 @@ public class Realm
 	/// </summary>
 	public bool DeleteObjectsAtPosition(Vector2 position, bool playSound = true, bool fireEffect = true, bool hideView = true)
 	{
-		throw new System.NotImplementedException();
+		ObjectCollector collector = new ObjectCollector();
+		CollisionSystem.GridObjectsAtPosition(position, CollisionLayerMask.AllObjectsMask, collector);
+		foreach (JObject jObject in collector.Objects)
+		{
+			DeleteObject(jObject, playSound, fireEffect, hideView);
+		}
+		return collector.Objects.Count > 0;
 	}
 
 	/// <summary>
@@ -110,16 +131,37 @@ public class Realm
 	/// </summary>
 	public void ToggleObject(JObject jObject)
 	{
-		throw new System.NotImplementedException();
+		jObject.State.ToggleOn = !jObject.State.ToggleOn;
+		SectionOf(jObject).DiskDirty = true;
 	}
 
 	public void SetObjectTimeslot(JObject jObject, byte timeslot)
 	{
-		throw new System.NotImplementedException();
+		jObject.MovingObjectState.Timeslot = timeslot;
+		SectionOf(jObject).DiskDirty = true;
 	}
 
 	public void SetObjectMovementGridPosition(JObject jObject, byte movementGridPosition)
 	{
-		throw new System.NotImplementedException();
+		jObject.MovingObjectState.MovementGridPosition = movementGridPosition;
+		SectionOf(jObject).DiskDirty = true;
+	}
+
+	Section SectionOf(JObject jObject)
+	{
+		return SectionManager.SectionAtPosition(new Vector2(jObject.GridPosition.X, jObject.GridPosition.Y));
+	}
+
+	/// <summary>
+	/// Gathers the objects first, so that none is deleted while the collision system is visited.
+	/// </summary>
+	class ObjectCollector : CollisionSystem.IObjectVisitor
+	{
+		public readonly List<JObject> Objects = new List<JObject>();
+
+		public void Visit(JObject jobject)
+		{
+			Objects.Add(jobject);
+		}
 	}
 }
