@@ -6,9 +6,16 @@ using UnityEngine;
 /// </summary>
 public class GUICamera : SingleMasterBehaviour<GUICamera>
 {
+	Camera camera;
+
 	public Camera Camera
 	{
-		get { throw new System.NotImplementedException(); }
+		get { return camera; }
+	}
+
+	public override void Init()
+	{
+		InitComponent(ref camera);
 	}
 
 	/// <summary>
@@ -16,6 +23,7 @@ public class GUICamera : SingleMasterBehaviour<GUICamera>
 	/// </summary>
 	public Rect GetFrustum()
 	{
-		throw new System.NotImplementedException();
+		Vector2 bottomLeft = ScreenAlign.FrustumBottomLeft(camera);
+		return new Rect(bottomLeft, ScreenAlign.FrustumTopRight(camera) - bottomLeft);
 	}
 }

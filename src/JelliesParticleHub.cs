@@ -1,8 +1,10 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
 /// The particle effects of the game scene (Jellies.Particles): the effect prefabs, fired at a
-/// position by FireEffect, and stopped all at once when the realm changes.
+/// position by FireEffect, and stopped all at once when the realm changes. Each effect is
+/// instantiated when first fired and then played again where it is fired next.
 /// </summary>
 [System.Serializable]
 public class JelliesParticleHub : SubComponent
@@ -35,22 +37,36 @@ public class JelliesParticleHub : SubComponent
 	/// </summary>
 	public GameObject TeleportTrail;
 
+	readonly List<ParticleEffect> instances = new List<ParticleEffect>();
+
 	/// <summary>
 	/// Plays the effect at the position and gives back the effect that plays; the field is passed
-	/// by ref, as the hub may keep the instance in it.
+	/// by ref, as the hub keeps the instance in it.
 	/// </summary>
 	public ParticleEffect FireEffect(ref ParticleEffect effect, Vector3 position)
 	{
-		throw new System.NotImplementedException();
+		return FireEffect(ref effect, position, Quaternion.identity);
 	}
 
 	public ParticleEffect FireEffect(ref ParticleEffect effect, Vector3 position, Quaternion rotation)
 	{
-		throw new System.NotImplementedException();
+		if (!instances.Contains(effect))
+		{
+			effect = Object.Instantiate(effect, master.transform);
+			effect.Start();
+			instances.Add(effect);
+		}
+		effect.transform.rotation = rotation;
+		effect.SetPosition(position);
+		effect.Play();
+		return effect;
 	}
 
 	public void StopAllParticleEffects()
 	{
-		throw new System.NotImplementedException();
+		foreach (ParticleEffect effect in instances)
+		{
+			effect.Stop();
+		}
 	}
 }

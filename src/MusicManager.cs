@@ -1,18 +1,81 @@
+using UnityEngine;
+
 /// <summary>
-/// The music of the current realm (a prefab per realm, loaded by Jellies): fades out on leaving,
-/// pauses with the app, switches to the dance music while a character dances, and tells the time
-/// since the last beat.
+/// The music of the current realm (a prefab per realm, loaded by Jellies): the realm's music and
+/// the dance music play together, the dance music heard while a character dances; it fades out
+/// on leaving, pauses with the app, and tells the time since the last beat of the dance music.
 /// </summary>
 public class MusicManager : MasterBehaviour
 {
+	public AudioClip Music;
+	public AudioClip DanceMusic;
+	public float Volume = 0.3f;
+
+	/// <summary>
+	/// How fast the dance music takes over and gives back, per second.
+	/// </summary>
+	public float DanceFadeSpeed = 2f;
+
+	AudioSource musicSource;
+	AudioSource danceSource;
+	float lastBeatTime;
+	bool danceRequested;
+	float danceWeight;
+	float fadeOutStart = -1f;
+	float fadeOutDuration;
+
+	public override void Init()
+	{
+		musicSource = PlayLooped(Music);
+		danceSource = PlayLooped(DanceMusic);
+		MusicBeats beats = gameObject.AddComponent<MusicBeats>();
+		beats.SetAudioSource(danceSource);
+		beats.OnBeat += beat => lastBeatTime = (float)AudioSettings.dspTime;
+	}
+
+	AudioSource PlayLooped(AudioClip clip)
+	{
+		AudioSource source = gameObject.AddComponent<AudioSource>();
+		source.clip = clip;
+		source.loop = true;
+		source.Play();
+		return source;
+	}
+
+	/// <summary>
+	/// After every character has said whether it dances this frame.
+	/// </summary>
+	public override void LateTick()
+	{
+		danceWeight = Mathf.Lerp(danceWeight, danceRequested ? 1f : 0f, Time.deltaTime * DanceFadeSpeed);
+		danceRequested = false;
+		float fade = 1f;
+		if (fadeOutStart >= 0f)
+		{
+			fade = fadeOutDuration > 0f ? 1f - Mathf.Clamp01((Time.time - fadeOutStart) / fadeOutDuration) : 0f;
+		}
+		musicSource.volume = Volume * (1f - danceWeight) * fade;
+		danceSource.volume = Volume * danceWeight * fade;
+	}
+
 	public void StartFadeOut(float duration)
 	{
-		throw new System.NotImplementedException();
+		fadeOutStart = Time.time;
+		fadeOutDuration = duration;
 	}
 
 	public void OnPause(bool paused)
 	{
-		throw new System.NotImplementedException();
+		if (paused)
+		{
+			musicSource.Pause();
+			danceSource.Pause();
+		}
+		else
+		{
+			musicSource.UnPause();
+			danceSource.UnPause();
+		}
 	}
 
 	/// <summary>
@@ -21,11 +84,11 @@ public class MusicManager : MasterBehaviour
 	/// </summary>
 	public void ShouldPlayDanceMusic()
 	{
-		throw new System.NotImplementedException();
+		danceRequested = true;
 	}
 
 	public float TimeSinceLastBeat()
 	{
-		throw new System.NotImplementedException();
+		return (float)AudioSettings.dspTime - lastBeatTime;
 	}
 }
