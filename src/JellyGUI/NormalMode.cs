@@ -12,67 +12,57 @@ namespace JellyGUI
 
 		public bool IsTransitioning()
 		{
-			throw new System.NotImplementedException();
+			return false;
 		}
 
 		public bool ShouldTransitionImmediately()
 		{
-			throw new System.NotImplementedException();
+			return true;
 		}
 
 		public bool IsBlocking()
 		{
-			throw new System.NotImplementedException();
+			return false;
 		}
 
 		public void ProcessTransition()
 		{
-			throw new System.NotImplementedException();
 		}
 
 		public void Activate(StateMachine.IStateContext context)
 		{
-			throw new System.NotImplementedException();
 		}
 
 		public void Process(StateMachine.IStateContext context)
 		{
-			throw new System.NotImplementedException();
 		}
 
 		public void Deactivate(StateMachine.IStateContext context)
 		{
-			throw new System.NotImplementedException();
 		}
 
 		public void OnCameraPanStopped()
 		{
-			throw new System.NotImplementedException();
 		}
 
 		public void OnCharacterSelected(JCharacterController character)
 		{
-			throw new System.NotImplementedException();
 		}
 
 		public void OnRealmChanged(int newRealmId)
 		{
-			throw new System.NotImplementedException();
 		}
 
 		public void OnCloseButton()
 		{
-			throw new System.NotImplementedException();
 		}
 
 		public void OnOpenAlbumButton()
 		{
-			throw new System.NotImplementedException();
 		}
 
 		public void OnPostRender()
 		{
-			throw new System.NotImplementedException();
 		}
 	}
 }

@@ -4,18 +4,34 @@ namespace StateMachine
 {
 	/// <summary>
 	/// Runs one state of a fixed list at a time: processes the current state every update and
-	/// switches to another listed state on request (the GUI modes, the photo-placement steps).
+	/// switches to another listed state on request (the GUI modes, the photo-placement steps). A
+	/// blocking state refuses switches; one that does not switch immediately runs its transition
+	/// first, and the switch happens once it is no longer transitioning.
 	/// </summary>
 	public class Processor
 	{
+		readonly List<IState> states;
+		IState current;
+		IState pending;
+
 		public Processor(List<IState> states, IState initialState, IStateContext context)
 		{
-			throw new System.NotImplementedException();
+			this.states = states;
+			current = initialState;
+			current.Activate(context);
 		}
 
 		public void Update(IStateContext context)
 		{
-			throw new System.NotImplementedException();
+			if (pending != null)
+			{
+				current.ProcessTransition();
+				if (!current.IsTransitioning())
+				{
+					Switch(pending, context);
+				}
+			}
+			current.Process(context);
 		}
 
 		/// <summary>
@@ -23,7 +39,28 @@ namespace StateMachine
 		/// </summary>
 		public bool RequestStateSwitch<T>(IStateContext context) where T : IState
 		{
-			throw new System.NotImplementedException();
+			IState next = states.Find(state => state is T);
+			if (next == null || current.IsBlocking())
+			{
+				return false;
+			}
+			if (current.ShouldTransitionImmediately())
+			{
+				Switch(next, context);
+			}
+			else
+			{
+				pending = next;
+			}
+			return true;
+		}
+
+		void Switch(IState next, IStateContext context)
+		{
+			pending = null;
+			current.Deactivate(context);
+			current = next;
+			current.Activate(context);
 		}
 
 		/// <summary>
@@ -31,7 +68,7 @@ namespace StateMachine
 		/// </summary>
 		public T GetCurrentState<T>() where T : class
 		{
-			throw new System.NotImplementedException();
+			return current as T;
 		}
 	}
 }
