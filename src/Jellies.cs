@@ -134,9 +134,9 @@ public class Jellies : RootBehaviour<Jellies>
 			}
 		}
 
+		this.objectPool.InitObjectPool();
         this.currentWorld.Setup();
 
-		this.objectPool.InitObjectPool();
 		// A photo waiting to be placed takes priority over entering camera mode; only one of the
 		// two starts.
 		if (GameState.HasPhotoToPlace())

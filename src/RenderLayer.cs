@@ -19,6 +19,7 @@ public class RenderLayer
 	int GetNumberInQueue(){
 		// The first call in each new frame restarts numbering at 0.
 		if (lastFrame != Time.frameCount) {
+			Counter = nextNumbersThisFrame;
 			nextNumbersThisFrame = 0;
 			lastFrame = Time.frameCount;
 		}

@@ -290,6 +290,7 @@ using UnityEngine;
         /// </summary>
         public override void LateTick()
         {
+            RenderAlphaTree();
             JellyDrawCallPerFrame = _jellyDrawCallPerFrame;
             _jellyDrawCallPerFrame = 0;
         }
