@@ -1,6 +1,7 @@
 // The host's scene builders: each creates the behaviours that its scene's code reaches, on plain
 // GameObjects, and binds the references between them that the code dereferences. Art is a blank
 // placeholder: an object that the code sizes or shows gets a renderer, nothing more.
+using System.Reflection;
 using UnityEngine;
 
 public static class Scenes
@@ -13,6 +14,7 @@ public static class Scenes
 		Player.RegisterScene(First, BuildIntro);
 		Player.RegisterScene("WorldSelect", BuildWorldSelect);
 		Player.RegisterScene("Loading", BuildLoading);
+		Player.RegisterScene("Game", BuildGame);
 		Player.RegisterScene(Webview, BuildWebview);
 	}
 
@@ -96,6 +98,86 @@ public static class Scenes
 		Add<Loader>("Loader", null);
 		Add<FadeQuad>("FadeQuad", null).gameObject.AddComponent<MeshRenderer>();
 		Add<LoadingController>("LoadingController", null).loadingAnimation = Spinner();
+	}
+
+	/// <summary>
+	/// The game: the root with its data from Resources, the world and GUI cameras, the pools'
+	/// templates, and the GUI that the root reaches. Every effect is the one blank particle effect,
+	/// every sound the one blank sound.
+	/// </summary>
+	public static void BuildGame()
+	{
+		Jellies root = Object.Instantiate(Resources.Load<GameObject>("Game/Jellies").GetComponent<Jellies>());
+		root.meshes.JellyMeshLib = Resources.Load<JellyMeshLibrary>("Jellies/MeshLibrary");
+		root.jellyHub.Blueprints = Resources.LoadAll<JellyBlueprint>("Jellies/Blueprints");
+		Bind(root.particles, Resources.Load<GameObject>("Particles/Effect").GetComponent<ParticleEffect>());
+		Bind(Add<JelliesAudioHubGame>("Audio", null), Resources.Load<SAEffect>("Sounds/Effect"), Resources.Load<SALoop>("Sounds/Loop"));
+		Add<FadeQuad>("FadeQuad", null).gameObject.AddComponent<MeshRenderer>();
+
+		Transform templates = new GameObject("Templates").transform;
+		templates.gameObject.SetActive(false);
+		root.objectPool.JellyEye = Eye(templates);
+		root.objectPool.DoorPopup = Add<DoorPopup>("DoorPopup", templates);
+		root.objectPool.JellyEyesTransform = new GameObject("JellyEyes").transform;
+
+		GameCamera camera = MainCamera().gameObject.AddComponent<GameCamera>();
+		camera.SkyQuad = Art("SkyQuad", camera.transform).GetComponent<Renderer>();
+		Camera guiCamera = Add<Camera>("GUICamera", null);
+		guiCamera.orthographic = true;
+
+		GUIManager gui = root.guiManager;
+		gui.GuiCamera = guiCamera.gameObject.AddComponent<GUICamera>();
+		gui.HomeButton = Add<GameHomeButton>("HomeButton", null);
+		gui.HomeButton.Icon = Art("Icon", gui.HomeButton.transform).GetComponent<Renderer>();
+		gui.Toolbar = Add<GuiToolbar>("Toolbar", null);
+		gui.Toolbar.ActiveMarker = Art("ActiveMarker", gui.Toolbar.transform);
+		gui.Toolbar.ActiveMarker.AddComponent<MeshFilter>();
+		gui.Toolbar.DefualtItem = Add<GuiItem>("DefaultItem", gui.Toolbar.transform);
+		Art("Icon", gui.Toolbar.DefualtItem.transform);
+		gui.DrawItem = Add<DrawItem>("DrawItem", gui.Toolbar.transform);
+		gui.DrawItem.PenTransform = Art("Pen", gui.DrawItem.transform).transform;
+		gui.DrawItem.PenTipTransform = new GameObject("PenTip").transform;
+		gui.DrawItem.PenTipTransform.parent = gui.DrawItem.PenTransform;
+		gui.DrawItem.PenBody = Art("PenBody", gui.DrawItem.PenTransform).transform;
+		gui.DrawItem.PenBody.gameObject.AddComponent<MeshFilter>().sharedMesh = new Mesh();
+		gui.Toolbar.LeftItems = new GuiItem[] { gui.Toolbar.DefualtItem, gui.DrawItem };
+		gui.Toolbar.ScrollBall = Add<GuiScrollBall>("ScrollBall", gui.Toolbar.transform);
+		gui.Toolbar.ScrollBall.ballTransform = Art("Ball", gui.Toolbar.ScrollBall.transform).transform;
+		gui.Toolbar.ScrollBall.inactiveOutline = Art("InactiveOutline", gui.Toolbar.ScrollBall.transform);
+		gui.Toolbar.ScrollBall.activeOutline = Art("ActiveOutline", gui.Toolbar.ScrollBall.transform);
+		gui.Toolbar.BackgroundPlate = Add<ToolbarBackgroundPlate>("BackgroundPlate", gui.Toolbar.transform);
+		Art("Plate", gui.Toolbar.BackgroundPlate.transform);
+	}
+
+	/// <summary>The template of the pooled jelly eyes, with its parts and its clips.</summary>
+	static JellyEye Eye(Transform parent)
+	{
+		JellyEye eye = Add<JellyEye>("JellyEye", parent);
+		eye.EyeRootTrans = Art("EyeRoot", eye.transform).transform;
+		eye.EyeLidUpperTrans = Art("EyeLidUpper", eye.EyeRootTrans).transform;
+		eye.EyeLidLowerTrans = Art("EyeLidLower", eye.EyeRootTrans).transform;
+		eye.PupilTrans = Art("Pupil", eye.EyeRootTrans).transform;
+		Animation animation = eye.gameObject.AddComponent<Animation>();
+		foreach (string clip in new[] { "anim_eyeLookAround", "anim_eyeSuspiciousStart", "anim_eyeSuspiciousEnd", "anim_eyeSleepyStart", "anim_eyeSleepyEnd", "anim_eyeDisappear", "anim_eyeAppear", "anim_eyeBlink" })
+		{
+			animation.AddClip(new AnimationClip { length = 0.25f }, clip);
+		}
+		return eye;
+	}
+
+	/// <summary>Sets every field of the target that holds a value of the given types.</summary>
+	static void Bind(object target, params object[] values)
+	{
+		foreach (FieldInfo field in target.GetType().GetFields())
+		{
+			foreach (object value in values)
+			{
+				if (field.FieldType == value.GetType())
+				{
+					field.SetValue(target, value);
+				}
+			}
+		}
 	}
 
 	public static void BuildWebview()

@@ -12,9 +12,8 @@ public class LoadingTests
 		{
 			Player.LoadFirstScene("Loading");
 			Player.Run(10);
-			Assert.False(Player.QuitRequested);
-			Assert.True(Player.RunUntil(() => Player.QuitRequested, 200));
-			Assert.Contains("Scene \"Game\" has no builder: the run ends here.", game.Log);
+			Assert.NotEqual("Game", Player.ActiveScene);
+			Assert.True(Player.RunUntil(() => Player.ActiveScene == "Game", 200));
 		}
 	}
 

@@ -12,11 +12,12 @@ public class WorldSelectTests
 		{
 			game.StartWorldSelect();
 			Game.Tap(PlayButton.Instance.transform.position);
-			Assert.True(Player.RunUntil(() => Player.QuitRequested, 400));
+			Assert.True(Player.RunUntil(() => Player.ActiveScene == "Game" && Jellies.CurrentWorld != null, 400));
 			Assert.Equal(1, DataManager.LoadApplicationData().CreatedWorldsCount);
 			Assert.Contains("Android: com.draletra.plugin.Mixpanel.trackEvent([In App]-Created World)", game.Log);
 			Assert.Contains("Loading scene \"Loading\"", game.Log);
-			Assert.Contains("Scene \"Game\" has no builder: the run ends here.", game.Log);
+			Assert.Equal(DataManager.ListWorlds().Single().Id, Jellies.CurrentWorld.Id);
+			Assert.Equal(new CompoundType(JellyType.Red), Jellies.JellyManager.JellyAtPosition(new Vector2(0f, 2f)).CompoundType);
 		}
 	}
 
