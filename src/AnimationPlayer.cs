@@ -1,9 +1,10 @@
 using UnityEngine;
 
 /// <summary>
-/// Plays animation sets on the master's Animation component, one after the other, blending over
-/// lerpDuration and going back to returnSet when a non-looping set ends (base of
-/// DeleteMonsterAnimationPlayer and CharacterAnimationPlayer).
+/// Plays animation sets on the Animation component under the master, one after the other, blending
+/// over lerpDuration and going back to returnSet when a non-looping set ends (base of
+/// DeleteMonsterAnimationPlayer and CharacterAnimationPlayer). A set ends when its last clip has
+/// played; a set without clips ends at once.
 /// </summary>
 [System.Serializable]
 public class AnimationPlayer : SubComponent
@@ -26,17 +27,46 @@ public class AnimationPlayer : SubComponent
 	protected AnimationSet returnSet;
 	protected AnimationSet currentSet;
 
+	bool loop;
+	int clipIndex;
+
 	public override void Setup()
 	{
-		throw new System.NotImplementedException();
+		animation = master.GetComponentInChildren<Animation>(true);
+	}
+
+	public override void Tick()
+	{
+		if (currentSet == null || animation.isPlaying)
+		{
+			return;
+		}
+		if (clipIndex + 1 < currentSet.Clips.Length)
+		{
+			PlayClip(clipIndex + 1);
+		}
+		else if (loop)
+		{
+			PlayClip(0);
+		}
+		else if (returnSet != null)
+		{
+			QueNextSet(returnSet, true);
+		}
 	}
 
 	/// <summary>
-	/// Plays the set next, looping or once.
+	/// Plays the set next, looping or once; the set already playing goes on.
 	/// </summary>
 	protected void QueNextSet(AnimationSet set, bool loop)
 	{
-		throw new System.NotImplementedException();
+		this.loop = loop;
+		if (set == currentSet)
+		{
+			return;
+		}
+		currentSet = set;
+		PlayClip(0);
 	}
 
 	/// <summary>
@@ -44,6 +74,15 @@ public class AnimationPlayer : SubComponent
 	/// </summary>
 	public void ForceRestart()
 	{
-		throw new System.NotImplementedException();
+		PlayClip(0);
+	}
+
+	void PlayClip(int index)
+	{
+		clipIndex = index;
+		if (index < currentSet.Clips.Length)
+		{
+			animation.Play(currentSet.Clips[index].name);
+		}
 	}
 }

@@ -2,13 +2,19 @@ using UnityEngine;
 
 /// <summary>
 /// The clips of one animation state, filled in the inspector (DeleteMonsterAnimationSet holds
-/// four); they are added to an Animation component before the state is played.
+/// four); they are added to an Animation component under their names before the state is played,
+/// and the state plays them one after the other.
 /// </summary>
 [System.Serializable]
 public class AnimationSet
 {
+	public AnimationClip[] Clips;
+
 	public void AddClips(ref Animation animation)
 	{
-		throw new System.NotImplementedException();
+		foreach (AnimationClip clip in Clips)
+		{
+			animation.AddClip(clip, clip.name);
+		}
 	}
 }

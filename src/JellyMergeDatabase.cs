@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 
 /// <summary>
@@ -9,10 +10,19 @@ public class JellyMergeDatabase : ScriptableObject
 	public MergeCase[] MergeCases;
 
 	/// <summary>
-	/// The blueprint the compound type turns into, or null when no recipe matches.
+	/// The blueprint the compound type turns into, or null when no recipe matches. A recipe matches
+	/// when the compound's filled slots hold its types, whatever their order.
 	/// </summary>
 	public Blueprint MergeResultFromCompoundType(CompoundType compoundType)
 	{
-		throw new System.NotImplementedException();
+		JellyType[] types = compoundType.Take(compoundType.FilledCount).OrderBy(type => type).ToArray();
+		foreach (MergeCase mergeCase in MergeCases)
+		{
+			if (mergeCase.Types.OrderBy(type => type).SequenceEqual(types))
+			{
+				return mergeCase.Result;
+			}
+		}
+		return null;
 	}
 }

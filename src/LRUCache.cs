@@ -2,7 +2,9 @@ using System.Collections.Generic;
 
 /// <summary>
 /// A map that keeps at most capacity entries, dropping the least recently used one past that
-/// (InventoryManager keeps the last patterned jellies in one).
+/// (InventoryManager keeps the last patterned jellies in one). Adding or getting a key makes it
+/// the most recently used; the entries are listed from the least to the most recently used, so
+/// adding them again in that order gives the same cache.
 /// </summary>
 public class LRUCache<TKey, TValue>
 {
@@ -11,10 +13,13 @@ public class LRUCache<TKey, TValue>
 	/// </summary>
 	public class Entry
 	{
+		public TKey key;
 		public TValue value;
 	}
 
 	readonly int capacity;
+	readonly LinkedList<Entry> entries = new LinkedList<Entry>();
+	readonly Dictionary<TKey, LinkedListNode<Entry>> nodes = new Dictionary<TKey, LinkedListNode<Entry>>();
 
 	public LRUCache(int capacity)
 	{
@@ -23,7 +28,7 @@ public class LRUCache<TKey, TValue>
 
 	public bool HasKey(TKey key)
 	{
-		throw new System.NotImplementedException();
+		return nodes.ContainsKey(key);
 	}
 
 	/// <summary>
@@ -31,22 +36,46 @@ public class LRUCache<TKey, TValue>
 	/// </summary>
 	public TValue Get(TKey key)
 	{
-		throw new System.NotImplementedException();
+		LinkedListNode<Entry> node;
+		if (!nodes.TryGetValue(key, out node))
+		{
+			return default(TValue);
+		}
+		entries.Remove(node);
+		entries.AddLast(node);
+		return node.Value.value;
 	}
 
 	public void Add(TKey key, TValue value)
 	{
-		throw new System.NotImplementedException();
+		LinkedListNode<Entry> node;
+		if (nodes.TryGetValue(key, out node))
+		{
+			entries.Remove(node);
+		}
+		else
+		{
+			node = new LinkedListNode<Entry>(new Entry { key = key });
+			nodes.Add(key, node);
+		}
+		node.Value.value = value;
+		entries.AddLast(node);
+		if (entries.Count > capacity)
+		{
+			nodes.Remove(entries.First.Value.key);
+			entries.RemoveFirst();
+		}
 	}
 
 	public int Count()
 	{
-		throw new System.NotImplementedException();
+		return entries.Count;
 	}
 
 	public void Clear()
 	{
-		throw new System.NotImplementedException();
+		entries.Clear();
+		nodes.Clear();
 	}
 
 	/// <summary>
@@ -54,11 +83,16 @@ public class LRUCache<TKey, TValue>
 	/// </summary>
 	public List<TValue> AllValuesAsList()
 	{
-		throw new System.NotImplementedException();
+		List<TValue> values = new List<TValue>();
+		foreach (Entry entry in entries)
+		{
+			values.Add(entry.value);
+		}
+		return values;
 	}
 
 	public IEnumerable<Entry> AllVallues()
 	{
-		throw new System.NotImplementedException();
+		return entries;
 	}
 }

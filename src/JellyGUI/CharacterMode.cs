@@ -1,12 +1,16 @@
 namespace JellyGUI
 {
 	/// <summary>
-	/// Character control: the touched character is selected and steered through the character
-	/// controls (GUIManager asks it which character is selected).
+	/// Character control: the touched character is selected and the world input is in
+	/// CharacterControl (GUIManager asks it which character is selected). A touch on the world or
+	/// the close button goes back to the normal GUI, and so does a change of realm, which leaves the
+	/// selected character behind. Steering the selected character through the character controls
+	/// is the characters' part; it belongs in Activate, Process and Deactivate.
 	/// </summary>
 	public class CharacterMode : IModeController
 	{
 		readonly CharacterControl[] characterControls;
+		JCharacterController selectedCharacter;
 
 		public CharacterMode(CharacterControl[] characterControls)
 		{
@@ -15,77 +19,81 @@ namespace JellyGUI
 
 		public bool IsCharacterSelected(JCharacterController character)
 		{
-			throw new System.NotImplementedException();
+			return selectedCharacter == character;
 		}
 
 		public JCharacterController GetSelectedCharacter()
 		{
-			throw new System.NotImplementedException();
+			return selectedCharacter;
 		}
 
 		public bool IsTransitioning()
 		{
-			throw new System.NotImplementedException();
+			return false;
 		}
 
 		public bool ShouldTransitionImmediately()
 		{
-			throw new System.NotImplementedException();
+			return true;
 		}
 
 		public bool IsBlocking()
 		{
-			throw new System.NotImplementedException();
+			return false;
 		}
 
 		public void ProcessTransition()
 		{
-			throw new System.NotImplementedException();
 		}
 
 		public void Activate(StateMachine.IStateContext context)
 		{
-			throw new System.NotImplementedException();
+			selectedCharacter = ((Context)context).LastSelectedCharacter;
+			Jellies.InputManager.Mode = WorldInputMode.CharacterControl;
 		}
 
 		public void Process(StateMachine.IStateContext context)
 		{
-			throw new System.NotImplementedException();
 		}
 
+		/// <summary>
+		/// A tool selected meanwhile has already set its own input mode, which is kept.
+		/// </summary>
 		public void Deactivate(StateMachine.IStateContext context)
 		{
-			throw new System.NotImplementedException();
+			selectedCharacter = null;
+			if (Jellies.InputManager.Mode == WorldInputMode.CharacterControl)
+			{
+				Jellies.InputManager.Mode = WorldInputMode.Normal;
+			}
 		}
 
 		public void OnCameraPanStopped()
 		{
-			throw new System.NotImplementedException();
+			Jellies.GuiManager.RequestGUIModeSwitch<NormalMode>();
 		}
 
 		public void OnCharacterSelected(JCharacterController character)
 		{
-			throw new System.NotImplementedException();
+			selectedCharacter = character;
 		}
 
 		public void OnRealmChanged(int newRealmId)
 		{
-			throw new System.NotImplementedException();
+			Jellies.GuiManager.RequestGUIModeSwitch<NormalMode>();
 		}
 
 		public void OnCloseButton()
 		{
-			throw new System.NotImplementedException();
+			Jellies.GuiManager.RequestGUIModeSwitch<NormalMode>();
 		}
 
 		public void OnOpenAlbumButton()
 		{
-			throw new System.NotImplementedException();
 		}
 
 		public void OnPostRender()
 		{
-			throw new System.NotImplementedException();
 		}
 	}
 }

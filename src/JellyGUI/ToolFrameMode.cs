@@ -2,7 +2,7 @@ namespace JellyGUI
 {
 	/// <summary>
 	/// The GUI while the pen or the eraser is selected: the animated tool frame is shown (DrawItem
-	/// and DeleteItem switch to it).
+	/// and DeleteItem switch to it, after giving the frame the tool's material).
 	/// </summary>
 	public class ToolFrameMode : IModeController
 	{
@@ -12,67 +12,59 @@ namespace JellyGUI
 
 		public bool IsTransitioning()
 		{
-			throw new System.NotImplementedException();
+			return false;
 		}
 
 		public bool ShouldTransitionImmediately()
 		{
-			throw new System.NotImplementedException();
+			return true;
 		}
 
 		public bool IsBlocking()
 		{
-			throw new System.NotImplementedException();
+			return false;
 		}
 
 		public void ProcessTransition()
 		{
-			throw new System.NotImplementedException();
 		}
 
 		public void Activate(StateMachine.IStateContext context)
 		{
-			throw new System.NotImplementedException();
+			Jellies.GuiManager.ToolFrame.Show();
 		}
 
 		public void Process(StateMachine.IStateContext context)
 		{
-			throw new System.NotImplementedException();
 		}
 
 		public void Deactivate(StateMachine.IStateContext context)
 		{
-			throw new System.NotImplementedException();
+			Jellies.GuiManager.ToolFrame.Hide();
 		}
 
 		public void OnCameraPanStopped()
 		{
-			throw new System.NotImplementedException();
 		}
 
 		public void OnCharacterSelected(JCharacterController character)
 		{
-			throw new System.NotImplementedException();
 		}
 
 		public void OnRealmChanged(int newRealmId)
 		{
-			throw new System.NotImplementedException();
 		}
 
 		public void OnCloseButton()
 		{
-			throw new System.NotImplementedException();
 		}
 
 		public void OnOpenAlbumButton()
 		{
-			throw new System.NotImplementedException();
 		}
 
 		public void OnPostRender()
 		{
-			throw new System.NotImplementedException();
 		}
 	}
 }

@@ -5,17 +5,36 @@ namespace StateMachine
 	/// <summary>
 	/// Runs one state of a fixed list at a time: processes the current state every update and
 	/// switches to another listed state on request (the GUI modes, the photo-placement steps).
+	/// A state that IsBlocking refuses to be left. A switch away from a state that
+	/// ShouldTransitionImmediately happens inside the request; otherwise it waits for the next
+	/// Update. While the current state IsTransitioning, Update runs its ProcessTransition instead of
+	/// Process, and a pending switch waits until the transition is over.
 	/// </summary>
 	public class Processor
 	{
+		readonly List<IState> states;
+		IState currentState;
+		IState nextState;
+
 		public Processor(List<IState> states, IState initialState, IStateContext context)
 		{
-			throw new System.NotImplementedException();
+			this.states = states;
+			currentState = initialState;
+			currentState.Activate(context);
 		}
 
 		public void Update(IStateContext context)
 		{
-			throw new System.NotImplementedException();
+			if (currentState.IsTransitioning())
+			{
+				currentState.ProcessTransition();
+				return;
+			}
+			if (nextState != null)
+			{
+				Switch(context);
+			}
+			currentState.Process(context);
 		}
 
 		/// <summary>
@@ -23,7 +42,17 @@ namespace StateMachine
 		/// </summary>
 		public bool RequestStateSwitch<T>(IStateContext context) where T : IState
 		{
-			throw new System.NotImplementedException();
+			IState state = states.Find(s => s is T);
+			if (state == null || state == currentState || currentState.IsBlocking())
+			{
+				return false;
+			}
+			nextState = state;
+			if (currentState.ShouldTransitionImmediately())
+			{
+				Switch(context);
+			}
+			return true;
 		}
 
 		/// <summary>
@@ -31,7 +60,16 @@ namespace StateMachine
 		/// </summary>
 		public T GetCurrentState<T>() where T : class
 		{
-			throw new System.NotImplementedException();
+			return currentState as T;
+		}
+
+		void Switch(IStateContext context)
+		{
+			IState state = nextState;
+			nextState = null;
+			currentState.Deactivate(context);
+			currentState = state;
+			currentState.Activate(context);
 		}
 	}
 }

@@ -52,16 +52,23 @@ namespace UnityEngine
 			}
 		}
 
-		/// <summary>An asset is written as its path under Resources, as a scene names the asset it holds.</summary>
+		/// <summary>An asset is written as its path under Resources, as a scene names the asset it holds;
+		/// a data asset may also be written in place, as an object of its fields.</summary>
 		class AssetReferenceConverter : JsonConverter
 		{
 			public override bool CanConvert(Type objectType)
 			{
-				return typeof(Object).IsAssignableFrom(objectType) && objectType != typeof(GameObject) && !typeof(Component).IsAssignableFrom(objectType) && !typeof(ScriptableObject).IsAssignableFrom(objectType);
+				return typeof(Object).IsAssignableFrom(objectType) && objectType != typeof(GameObject) && !typeof(Component).IsAssignableFrom(objectType);
 			}
 
 			public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
 			{
+				if (reader.TokenType == JsonToken.StartObject && typeof(ScriptableObject).IsAssignableFrom(objectType))
+				{
+					ScriptableObject asset = ScriptableObject.CreateInstance(objectType);
+					serializer.Populate(reader, asset);
+					return asset;
+				}
 				return reader.TokenType == JsonToken.String ? Resources.Load((string)reader.Value, objectType) : null;
 			}
 
