@@ -65,7 +65,7 @@ public class InventoryJellyItem : InventoryItem
             // Reading the property here still yields the old group, because the field is cleared
             // only on the next line.
             Jellies.JellyGroupManager.RemoveJellyGroup(JellyGroupController);
-            JellyGroupController = null;
+            jellyGroupController = null;
         }
         JellyGroupController.SetPositionImmediate(JellyPositionRelativeToObject());
     }

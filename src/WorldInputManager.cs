@@ -58,6 +58,7 @@ public class WorldInputManager : SubComponent
 
             switch (value)
             {
+                case WorldInputMode.OnlyPan:
                 case WorldInputMode.Normal:
                     cameraReceiver.Enable();
                     break;
@@ -378,6 +379,7 @@ public class WorldInputManager : SubComponent
                 }
 
 				gameCamera.PanByAmount(cameraPan.PullTranslation());
+				Jellies.GuiManager.Toolbar.ScrollBall.UpdateRotationSpeedWithWorldDiff(cameraPan.PullTranslation());
 			}
 		}
 	}
