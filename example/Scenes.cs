@@ -104,6 +104,16 @@ public static class Scenes
 		Add<Webviewer>("Webviewer", null).loadingAnimation = Spinner();
 	}
 
+	/// <summary>
+	/// The objects' part of the game scene: the object blueprints, the shared object animations and
+	/// the door popup prefab.
+	/// </summary>
+	public static void BuildGameObjects(Jellies jellies)
+	{
+		JsonUtility.FromJsonOverwrite(Resources.Load<TextAsset>("Objects/Hub").text, jellies.JObjectHub);
+		jellies.objectPool.DoorPopup = Resources.Load<GameObject>("Objects/DoorPopup").GetComponent<DoorPopup>();
+	}
+
 	static Camera MainCamera()
 	{
 		Camera camera = Add<Camera>("Camera", null);

@@ -24,6 +24,7 @@ public class BombVictimCollector : CollisionSystem.IColliderVisitor {
 
 			if (jelly != null) {
 				Jellies.JellyManager.RemoveJellyAtPosition(jelly.Position, JellyAnimationFlag.NONE, true);
+				Jellies.ObjectPool.ReleaseJellyController(jelly);
 			}
 
 			var obj = collider.Owner as JObject;

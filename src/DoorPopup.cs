@@ -4,20 +4,29 @@ using UnityEngine;
 /// The pooled popup shown above a door while a character stands at it (DoorObject); pressing it
 /// takes the characters through the door.
 /// </summary>
-public class DoorPopup : MasterBehaviour, IReusable
+public class DoorPopup : BaseButton, IReusable
 {
+	DoorObject door;
+
 	public void Show(DoorObject door, Vector3 position)
 	{
-		throw new System.NotImplementedException();
+		this.door = door;
+		transform.position = position;
+		gameObject.SetActive(true);
 	}
 
 	public void Hide()
 	{
-		throw new System.NotImplementedException();
+		gameObject.SetActive(false);
 	}
 
 	public void PrepareForReuse()
 	{
-		throw new System.NotImplementedException();
+		door = null;
+	}
+
+	public override void PerformAction()
+	{
+		door.OnButtonPressed();
 	}
 }

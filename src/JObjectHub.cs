@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -14,6 +13,11 @@ public class JObjectHub : SubComponent
 	/// </summary>
 	public JObjectBlueprint[] PrepopulatedObjects;
 
+	/// <summary>
+	/// The blueprint of every object type.
+	/// </summary>
+	public JObjectBlueprint[] Blueprints;
+
 	public AnimationCurve PrepareDeleteCurve;
 	public float PrepareDeleteLenght;
 	public AnimationCurve TapCreateCurve;
@@ -21,6 +25,13 @@ public class JObjectHub : SubComponent
 
 	public JObjectBlueprint BlueprintForType(JObjectType type)
 	{
-		throw new System.NotImplementedException();
+		foreach (JObjectBlueprint blueprint in Blueprints)
+		{
+			if (blueprint.Type == type)
+			{
+				return blueprint;
+			}
+		}
+		return null;
 	}
 }

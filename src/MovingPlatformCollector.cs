@@ -1,4 +1,4 @@
-using UnityEngine;
+using System.Collections.Generic;
 
 /// <summary>
 /// Collects the moving platforms of the objects a grid query visits (JCharacterController finds
@@ -6,23 +6,28 @@ using UnityEngine;
 /// </summary>
 public class MovingPlatformCollector : CollisionSystem.IObjectVisitor
 {
+	readonly List<MovingPlatform> movingPlatforms = new List<MovingPlatform>();
+
 	public int Count
 	{
-		get { throw new System.NotImplementedException(); }
+		get { return movingPlatforms.Count; }
 	}
 
 	public MovingPlatform this[int index]
 	{
-		get { throw new System.NotImplementedException(); }
+		get { return movingPlatforms[index]; }
 	}
 
 	public void Reset()
 	{
-		throw new System.NotImplementedException();
+		movingPlatforms.Clear();
 	}
 
 	public void Visit(JObject jobject)
 	{
-		throw new System.NotImplementedException();
+		if (jobject.GetMovingPlatform() != null)
+		{
+			movingPlatforms.Add(jobject.GetMovingPlatform());
+		}
 	}
 }

@@ -112,7 +112,13 @@ namespace UnityEngine
 				}
 				if (extension == ".prefab" && type.IsAssignableFrom(typeof(GameObject)))
 				{
-					return Prefab(JObject.Parse(File.ReadAllText(file)));
+					List<KeyValuePair<Component, JObject>> fields = new List<KeyValuePair<Component, JObject>>();
+					GameObject prefab = Prefab(JObject.Parse(File.ReadAllText(file)), fields);
+					foreach (KeyValuePair<Component, JObject> pair in fields)
+					{
+						Populate(pair.Value, pair.Key, prefab);
+					}
+					return prefab;
 				}
 				if (extension == ".asset")
 				{
@@ -139,17 +145,22 @@ namespace UnityEngine
 			return null;
 		}
 
-		static void Populate(JObject data, object target)
+		/// <summary>Fills the fields; in a prefab, a reference names first an object of the prefab by its
+		/// path under the root ("" for the root), then an asset by its Resources path.</summary>
+		static void Populate(JObject data, object target, GameObject prefab = null)
 		{
 			JToken fields = data["fields"];
 			if (fields != null)
 			{
-				JsonConvert.PopulateObject(fields.ToString(), target, JsonUtility.Settings);
+				JsonSerializer serializer = JsonSerializer.Create(JsonUtility.Settings);
+				serializer.Context = new System.Runtime.Serialization.StreamingContext(System.Runtime.Serialization.StreamingContextStates.Other, prefab);
+				serializer.Populate(fields.CreateReader(), target);
 			}
 		}
 
-		/// <summary>A prefab asset: a template hierarchy that is outside the scene until it is instantiated.</summary>
-		static GameObject Prefab(JObject data)
+		/// <summary>A prefab asset: a template hierarchy that is outside the scene until it is instantiated.
+		/// The fields of its components are filled once the whole hierarchy is there.</summary>
+		static GameObject Prefab(JObject data, List<KeyValuePair<Component, JObject>> fields)
 		{
 			GameObject go = new GameObject((string)data["name"] ?? "", true);
 			if (data["active"] != null)
@@ -158,14 +169,14 @@ namespace UnityEngine
 			}
 			foreach (JObject child in (JArray)data["children"] ?? new JArray())
 			{
-				Prefab(child).transform.SetParentLocal(go.transform);
+				Prefab(child, fields).transform.SetParentLocal(go.transform);
 			}
 			foreach (JObject component in (JArray)data["components"] ?? new JArray())
 			{
 				Component c = (Component)Activator.CreateInstance(FindType((string)component["type"]), true);
 				go.AddClonedComponent(c);
 				Serialization.FillBlank(c);
-				Populate(component, c);
+				fields.Add(new KeyValuePair<Component, JObject>(c, component));
 			}
 			return go;
 		}
