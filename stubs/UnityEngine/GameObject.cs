@@ -214,7 +214,14 @@ namespace UnityEngine
 				Component original = pair.Key as Component;
 				if (original != null && !(original is Transform))
 				{
-					Serialization.CopySerialized(original, pair.Value, map);
+					if (original.GetType().Assembly == typeof(Object).Assembly)
+					{
+						Serialization.RemapReferences(pair.Value, map);
+					}
+					else
+					{
+						Serialization.CopySerialized(original, pair.Value, map);
+					}
 				}
 			}
 			copy.name = name + "(Clone)";

@@ -148,8 +148,31 @@ namespace UnityEngine
 			}
 		}
 
-		/// <summary>A prefab asset: a template hierarchy that is outside the scene until it is instantiated.</summary>
+		/// <summary>A prefab asset: a template hierarchy that is outside the scene until it is instantiated.
+		/// Its components' fields are filled once the whole hierarchy is built, so that a field may name
+		/// an object of the prefab by its path from the root ("" for the root itself).</summary>
 		static GameObject Prefab(JObject data)
+		{
+			List<KeyValuePair<JObject, Component>> fill = new List<KeyValuePair<JObject, Component>>();
+			GameObject go = Prefab(data, fill);
+			JsonSerializerSettings settings = new JsonSerializerSettings { ContractResolver = JsonUtility.Settings.ContractResolver };
+			settings.Converters.Add(new PrefabReferenceConverter(go.transform));
+			foreach (JsonConverter converter in JsonUtility.Settings.Converters)
+			{
+				settings.Converters.Add(converter);
+			}
+			foreach (KeyValuePair<JObject, Component> pair in fill)
+			{
+				JToken fields = pair.Key["fields"];
+				if (fields != null)
+				{
+					JsonConvert.PopulateObject(fields.ToString(), pair.Value, settings);
+				}
+			}
+			return go;
+		}
+
+		static GameObject Prefab(JObject data, List<KeyValuePair<JObject, Component>> fill)
 		{
 			GameObject go = new GameObject((string)data["name"] ?? "", true);
 			if (data["active"] != null)
@@ -158,16 +181,57 @@ namespace UnityEngine
 			}
 			foreach (JObject child in (JArray)data["children"] ?? new JArray())
 			{
-				Prefab(child).transform.SetParentLocal(go.transform);
+				Prefab(child, fill).transform.SetParentLocal(go.transform);
 			}
 			foreach (JObject component in (JArray)data["components"] ?? new JArray())
 			{
 				Component c = (Component)Activator.CreateInstance(FindType((string)component["type"]), true);
 				go.AddClonedComponent(c);
 				Serialization.FillBlank(c);
-				Populate(component, c);
+				fill.Add(new KeyValuePair<JObject, Component>(component, c));
 			}
 			return go;
+		}
+
+		/// <summary>A GameObject or component of the prefab, written as the path of its object from the root.</summary>
+		class PrefabReferenceConverter : JsonConverter
+		{
+			readonly Transform root;
+
+			public PrefabReferenceConverter(Transform root)
+			{
+				this.root = root;
+			}
+
+			public override bool CanConvert(Type objectType)
+			{
+				return objectType == typeof(GameObject) || typeof(Component).IsAssignableFrom(objectType);
+			}
+
+			public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
+			{
+				if (reader.TokenType != JsonToken.String)
+				{
+					return null;
+				}
+				string path = (string)reader.Value;
+				Transform found = path.Length == 0 ? root : root.Find(path);
+				if (found == null)
+				{
+					throw new ArgumentException("No object " + path + " in prefab " + root.name);
+				}
+				return objectType == typeof(GameObject) ? (object)found.gameObject : found.GetComponent(objectType);
+			}
+
+			public override bool CanWrite
+			{
+				get { return false; }
+			}
+
+			public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
+			{
+				throw new NotSupportedException();
+			}
 		}
 
 		internal static Type FindType(string name)

@@ -137,6 +137,24 @@ namespace UnityEngine
 			}
 		}
 
+		/// <summary>Points an engine component's copied references to objects of the copied hierarchy at
+		/// their copies (a skinned mesh's root bone).</summary>
+		internal static void RemapReferences(object copy, Dictionary<Object, Object> map)
+		{
+			for (Type t = copy.GetType(); t != typeof(Object); t = t.BaseType)
+			{
+				foreach (FieldInfo f in t.GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly))
+				{
+					Object value = f.GetValue(copy) as Object;
+					Object mapped;
+					if (!ReferenceEquals(value, null) && map.TryGetValue(value, out mapped))
+					{
+						f.SetValue(copy, mapped);
+					}
+				}
+			}
+		}
+
 		static object CloneValue(object value, Dictionary<Object, Object> map, int depth)
 		{
 			if (value == null)
