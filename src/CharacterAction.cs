@@ -1,7 +1,7 @@
 /// <summary>
-/// An action asked of a character (move, jump, swim, climb, drop) and when it was asked; the
-/// default value is no action. JCharacterController keeps the pending one unless the new one
-/// does not outrank it.
+/// An action asked of a character (move, jump, swim, climb, drop) and the time of the touch that
+/// asked it; the default value is no action. JCharacterController keeps the pending one only when
+/// it outranks the new one: the action of a later touch outranks that of an earlier one.
 /// </summary>
 public struct CharacterAction
 {
@@ -16,6 +16,6 @@ public struct CharacterAction
 
 	public bool IsHigherPriorityThan(CharacterAction other)
 	{
-		throw new System.NotImplementedException();
+		return time > other.time;
 	}
 }

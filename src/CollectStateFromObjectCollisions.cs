@@ -7,15 +7,30 @@ using UnityEngine;
 public class CollectStateFromObjectCollisions : CollisionSystem.IColliderVisitor
 {
 	public bool IsOverClimbable;
+
+	/// <summary>
+	/// The centre x of the first climbable object visited.
+	/// </summary>
 	public float XCenterClimbableObject;
 
 	public void Reset()
 	{
-		throw new System.NotImplementedException();
+		IsOverClimbable = false;
+		XCenterClimbableObject = 0;
 	}
 
 	public void Visit(ICollider collider)
 	{
-		throw new System.NotImplementedException();
+		var jellyController = collider.Owner as JellyController;
+		if (jellyController != null)
+		{
+			Jellies.ObjectPool.ReleaseJellyController(jellyController);
+			return;
+		}
+		if (!IsOverClimbable)
+		{
+			IsOverClimbable = true;
+			XCenterClimbableObject = collider.Bounds.center.x;
+		}
 	}
 }

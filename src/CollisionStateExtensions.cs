@@ -33,6 +33,6 @@ public static class CollisionStateExtensions
 	/// </summary>
 	public static bool IsHittingFullSide(this CollisionState state)
 	{
-		throw new System.NotImplementedException();
+		return state.IsHittingHeadSide() && state.IsHittingFootSide();
 	}
 }

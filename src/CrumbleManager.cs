@@ -1,13 +1,20 @@
 using UnityEngine;
 
 /// <summary>
-/// Makes crumbling jellies fall apart after a character has stepped on them (Realm.CrumbleManager,
-/// called by JCharacterController).
+/// Crumbles the crumbling jellies that a character stands on or climbs along (Realm.CrumbleManager,
+/// called by JCharacterController): the jelly falls apart at once, so the character drops.
 /// </summary>
 public class CrumbleManager
 {
+	readonly Realm realm;
+
+	public CrumbleManager(Realm realm)
+	{
+		this.realm = realm;
+	}
+
 	public void CrumbleAt(Vector2 position)
 	{
-		throw new System.NotImplementedException();
+		realm.JellyManager.RemoveJellyAtPosition(position);
 	}
 }

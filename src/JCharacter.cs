@@ -16,9 +16,10 @@ public class JCharacter
 	public float HorizontalDirection;
 
 	/// <summary>
-	/// The id of the realm the character is in; JCharacterIO gives old saves the outdoor realm.
+	/// The id of the realm the character is in: a new character stands outdoors, and JCharacterIO
+	/// gives old saves the outdoor realm too.
 	/// </summary>
-	public int CurrentRealm;
+	public int CurrentRealm = World.OutdoorRealmId;
 
 	/// <summary>
 	/// A field, as callers set its members in place.

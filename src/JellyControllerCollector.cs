@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -6,28 +7,38 @@ using UnityEngine;
 /// </summary>
 public class JellyControllerCollector : CollisionSystem.IColliderVisitor
 {
+	readonly List<JellyController> jellyControllers = new List<JellyController>();
+
 	public int Count
 	{
-		get { throw new System.NotImplementedException(); }
+		get { return jellyControllers.Count; }
 	}
 
 	public JellyController this[int index]
 	{
-		get { throw new System.NotImplementedException(); }
+		get { return jellyControllers[index]; }
 	}
 
 	public void Reset()
 	{
-		throw new System.NotImplementedException();
+		jellyControllers.Clear();
 	}
 
+	/// <summary>
+	/// Keeps jelly controllers only; other owners are passed over.
+	/// </summary>
 	public void Visit(ICollider collider)
 	{
-		throw new System.NotImplementedException();
+		var jellyController = collider.Owner as JellyController;
+		if (jellyController != null)
+		{
+			jellyControllers.Add(jellyController);
+		}
 	}
 
 	public void ReleaseJellyControllers()
 	{
-		throw new System.NotImplementedException();
+		Jellies.ObjectPool.ReleaseJellyControllers(jellyControllers);
+		jellyControllers.Clear();
 	}
 }
