@@ -11,9 +11,10 @@ public class JCharacter
 	public Vector2 Position;
 
 	/// <summary>
-	/// A HorizontalDirection value (-1, 0 or 1) kept as a float, as saved.
+	/// A HorizontalDirection value (-1, 0 or 1) kept as a float, as saved; a new character faces
+	/// right (Back, 0, is only for a character on a climbable object).
 	/// </summary>
-	public float HorizontalDirection;
+	public float HorizontalDirection = (int)global::HorizontalDirection.Right;
 
 	/// <summary>
 	/// The id of the realm the character is in: a new character stands outdoors, and JCharacterIO

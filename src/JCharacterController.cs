@@ -1443,7 +1443,7 @@ public class JCharacterController : MasterBehaviour, IColliderOwner
 
     bool ShouldStartFlying()
     {
-		// Only default-ability characters fly, and only after rising for more than 0.35 s on a
+		// Only Fly-ability characters fly, and only after rising for more than 0.35 s on a
 		// full jump out of water, without a ceiling.
 		return !skipFlight && Blueprint.Ability == CharacterAbility.Fly && !collisionState.IsHittingHead() && !isInWater && !isMiniJump && jumpingUp && Time.time - jumpingUpStarted > FLYING_JUMP_UP_DURATION;
     }
@@ -2482,9 +2482,9 @@ public class JCharacterController : MasterBehaviour, IColliderOwner
     {
         if (SingleMasterBehaviour<GameCamera>.Instance.GetFollowedObject() == this) return;
 
-        // Selection moves here only in character control mode, and only when the selected
-        // character is not being dragged.
-        if (Jellies.InputManager.Mode == WorldInputMode.CharacterControl && !Jellies.GuiManager.GetSelectedCharacter().IsBeingDragged())
+        // Selection moves here only in character control mode, and only when no selected
+        // character is being dragged.
+        if (Jellies.InputManager.Mode == WorldInputMode.CharacterControl && (Jellies.GuiManager.GetSelectedCharacter() == null || !Jellies.GuiManager.GetSelectedCharacter().IsBeingDragged()))
         {
             Jellies.GuiManager.OnCharacterSelected(this);
         }

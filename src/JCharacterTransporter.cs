@@ -23,6 +23,7 @@ public class JCharacterTransporter : SubComponent {
     public override void Setup() {
         characterController = master as JCharacterController;
         trail = GameObject.Instantiate(Jellies.Particles.TeleportTrail);
+        trail.transform.parent = transform;
         trail.SetActive(false);
         transporting = false;
     }
