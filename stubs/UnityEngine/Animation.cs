@@ -34,11 +34,19 @@ namespace UnityEngine
 		}
 	}
 
+	/// <summary>A clip as an Animation component plays it: its time and speed (negative plays it backwards).</summary>
+	public sealed class AnimationState
+	{
+		internal AnimationClip clip;
+
+		public float speed { get; set; } = 1f;
+		public float time { get; set; }
+	}
+
 	public sealed class Animation : Behaviour, IAdvancing
 	{
-		readonly Dictionary<string, AnimationClip> clips = new Dictionary<string, AnimationClip>();
-		AnimationClip playing;
-		float time;
+		Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState>();
+		AnimationState playing;
 
 		public AnimationClip clip { get; set; }
 		public bool playAutomatically { get; set; } = true;
@@ -48,52 +56,76 @@ namespace UnityEngine
 			get { return playing != null; }
 		}
 
+		/// <summary>The state of the named clip, or null when the object does not have it.</summary>
+		public AnimationState this[string name]
+		{
+			get
+			{
+				AnimationState state;
+				return states.TryGetValue(name, out state) ? state : null;
+			}
+		}
+
 		public void AddClip(AnimationClip clip, string newName)
 		{
-			clips[newName] = clip;
+			states[newName] = new AnimationState { clip = clip };
 		}
 
 		public bool Play()
 		{
-			return Start(clip);
+			return Start(clip != null ? new AnimationState { clip = clip } : null);
 		}
 
 		/// <summary>A clip that the object does not have does not play.</summary>
 		public bool Play(string animation)
 		{
-			AnimationClip named;
-			return clips.TryGetValue(animation, out named) && Start(named);
+			return Start(this[animation]);
 		}
 
-		bool Start(AnimationClip started)
+		bool Start(AnimationState started)
 		{
 			playing = started;
-			time = 0f;
+			if (started != null)
+			{
+				started.time = started.speed < 0f ? started.clip.length : 0f;
+			}
 			fresh = true;
 			return started != null;
 		}
 
-		/// <summary>Moves the clip on and sends the events that it passes; one at 0 is sent on the first step.</summary>
+		/// <summary>A copy plays its own states.</summary>
+		internal override void Copied()
+		{
+			states = new Dictionary<string, AnimationState>();
+			playing = null;
+		}
+
+		/// <summary>Moves the clip on, forwards or backwards by its speed, and sends the events that it
+		/// passes; one where it starts is sent on the first step.</summary>
 		void IAdvancing.Advance(float deltaTime)
 		{
 			if (!autoPlayed && playAutomatically && clip != null)
 			{
-				Start(clip);
+				Play();
 			}
 			autoPlayed = true;
 			if (playing == null || !enabled || !gameObject.activeInHierarchy)
 			{
 				return;
 			}
-			AnimationClip current = playing;
-			bool loop = current.wrapMode == WrapMode.Loop && current.length > 0f;
-			float from = time;
-			time += deltaTime;
-			foreach (AnimationEvent e in current.events)
+			AnimationState current = playing;
+			float length = current.clip.length;
+			bool loop = current.clip.wrapMode == WrapMode.Loop && length > 0f;
+			float from = current.time;
+			float to = from + deltaTime * current.speed;
+			float low = Mathf.Min(from, to);
+			float high = Mathf.Max(from, to);
+			foreach (AnimationEvent e in current.clip.events)
 			{
-				for (float at = e.time; at <= time; at += current.length)
+				float first = loop ? e.time + Mathf.Floor((low - e.time) / length) * length : e.time;
+				for (float at = first; at <= high; at += length)
 				{
-					if (at > from || fresh && at >= from)
+					if (at > low && at < high || at == to || fresh && at == from)
 					{
 						SendMessage(e.functionName);
 					}
@@ -104,11 +136,12 @@ namespace UnityEngine
 				}
 			}
 			fresh = false;
-			if (time >= current.length && playing == current)
+			current.time = to;
+			if ((to >= length || to <= 0f && current.speed < 0f) && playing == current)
 			{
 				if (loop)
 				{
-					time %= current.length;
+					current.time = Mathf.Repeat(to, length);
 				}
 				else
 				{

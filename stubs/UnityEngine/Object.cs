@@ -98,7 +98,13 @@ namespace UnityEngine
 			Object copy = (Object)MemberwiseClone();
 			copy.destroyed = false;
 			copy.instanceId = nextInstanceId++;
+			copy.Copied();
 			return copy;
+		}
+
+		/// <summary>Lets a copy stop sharing what it must hold alone.</summary>
+		internal virtual void Copied()
+		{
 		}
 
 		public static Object Instantiate(Object original)
