@@ -52,17 +52,32 @@ namespace UnityEngine
 			}
 		}
 
-		/// <summary>An asset is written as its path under Resources, as a scene names the asset it holds.</summary>
+		/// <summary>An asset is written as its path under Resources, as a scene names the asset it holds; a
+		/// prefab, or a component on it, by the prefab's path. Inside a prefab, a path under the prefab's
+		/// root names one of its own objects first.</summary>
 		class AssetReferenceConverter : JsonConverter
 		{
 			public override bool CanConvert(Type objectType)
 			{
-				return typeof(Object).IsAssignableFrom(objectType) && objectType != typeof(GameObject) && !typeof(Component).IsAssignableFrom(objectType) && !typeof(ScriptableObject).IsAssignableFrom(objectType);
+				return typeof(Object).IsAssignableFrom(objectType);
 			}
 
 			public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
 			{
-				return reader.TokenType == JsonToken.String ? Resources.Load((string)reader.Value, objectType) : null;
+				if (reader.TokenType != JsonToken.String)
+				{
+					reader.Skip();
+					return null;
+				}
+				string path = (string)reader.Value;
+				if (objectType != typeof(GameObject) && !typeof(Component).IsAssignableFrom(objectType))
+				{
+					return Resources.Load(path, objectType);
+				}
+				GameObject prefab = serializer.Context.Context as GameObject;
+				Transform own = prefab == null ? null : path == "" ? prefab.transform : prefab.transform.Find(path);
+				GameObject go = own != null ? own.gameObject : Resources.Load(path, typeof(GameObject)) as GameObject;
+				return go == null || objectType == typeof(GameObject) ? go : (object)go.GetComponent(objectType);
 			}
 
 			public override bool CanWrite

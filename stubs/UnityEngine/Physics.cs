@@ -20,7 +20,7 @@ namespace UnityEngine
 			Vector3 origin = transform.InverseTransformPoint(ray.origin);
 			Vector3 direction = transform.InverseTransformPoint(ray.origin + ray.direction) - origin;
 			float t = Enter(origin, direction);
-			if (!enabled || t < 0f)
+			if (!enabled || !gameObject.activeInHierarchy || t < 0f)
 			{
 				return false;
 			}

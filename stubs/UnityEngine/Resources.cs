@@ -112,7 +112,13 @@ namespace UnityEngine
 				}
 				if (extension == ".prefab" && type.IsAssignableFrom(typeof(GameObject)))
 				{
-					return Prefab(JObject.Parse(File.ReadAllText(file)));
+					List<KeyValuePair<Component, JObject>> fields = new List<KeyValuePair<Component, JObject>>();
+					GameObject prefab = Prefab(JObject.Parse(File.ReadAllText(file)), fields);
+					foreach (KeyValuePair<Component, JObject> pair in fields)
+					{
+						Populate(pair.Value, pair.Key, prefab);
+					}
+					return prefab;
 				}
 				if (extension == ".asset")
 				{
@@ -139,40 +145,22 @@ namespace UnityEngine
 			return null;
 		}
 
-		static void Populate(JObject data, object target)
+		/// <summary>Fills the fields; in a prefab, a reference names first an object of the prefab by its
+		/// path under the root ("" for the root), then an asset by its Resources path.</summary>
+		static void Populate(JObject data, object target, GameObject prefab = null)
 		{
 			JToken fields = data["fields"];
 			if (fields != null)
 			{
-				JsonConvert.PopulateObject(fields.ToString(), target, JsonUtility.Settings);
+				JsonSerializer serializer = JsonSerializer.Create(JsonUtility.Settings);
+				serializer.Context = new System.Runtime.Serialization.StreamingContext(System.Runtime.Serialization.StreamingContextStates.Other, prefab);
+				serializer.Populate(fields.CreateReader(), target);
 			}
 		}
 
 		/// <summary>A prefab asset: a template hierarchy that is outside the scene until it is instantiated.
-		/// Its components' fields are filled once the whole hierarchy is built, so that a field may name
-		/// an object of the prefab by its path from the root ("" for the root itself).</summary>
-		static GameObject Prefab(JObject data)
-		{
-			List<KeyValuePair<JObject, Component>> fill = new List<KeyValuePair<JObject, Component>>();
-			GameObject go = Prefab(data, fill);
-			JsonSerializerSettings settings = new JsonSerializerSettings { ContractResolver = JsonUtility.Settings.ContractResolver };
-			settings.Converters.Add(new PrefabReferenceConverter(go.transform));
-			foreach (JsonConverter converter in JsonUtility.Settings.Converters)
-			{
-				settings.Converters.Add(converter);
-			}
-			foreach (KeyValuePair<JObject, Component> pair in fill)
-			{
-				JToken fields = pair.Key["fields"];
-				if (fields != null)
-				{
-					JsonConvert.PopulateObject(fields.ToString(), pair.Value, settings);
-				}
-			}
-			return go;
-		}
-
-		static GameObject Prefab(JObject data, List<KeyValuePair<JObject, Component>> fill)
+		/// The fields of its components are filled once the whole hierarchy is there.</summary>
+		static GameObject Prefab(JObject data, List<KeyValuePair<Component, JObject>> fields)
 		{
 			GameObject go = new GameObject((string)data["name"] ?? "", true);
 			if (data["active"] != null)
@@ -181,57 +169,16 @@ namespace UnityEngine
 			}
 			foreach (JObject child in (JArray)data["children"] ?? new JArray())
 			{
-				Prefab(child, fill).transform.SetParentLocal(go.transform);
+				Prefab(child, fields).transform.SetParentLocal(go.transform);
 			}
 			foreach (JObject component in (JArray)data["components"] ?? new JArray())
 			{
 				Component c = (Component)Activator.CreateInstance(FindType((string)component["type"]), true);
 				go.AddClonedComponent(c);
 				Serialization.FillBlank(c);
-				fill.Add(new KeyValuePair<JObject, Component>(component, c));
+				fields.Add(new KeyValuePair<Component, JObject>(c, component));
 			}
 			return go;
-		}
-
-		/// <summary>A GameObject or component of the prefab, written as the path of its object from the root.</summary>
-		class PrefabReferenceConverter : JsonConverter
-		{
-			readonly Transform root;
-
-			public PrefabReferenceConverter(Transform root)
-			{
-				this.root = root;
-			}
-
-			public override bool CanConvert(Type objectType)
-			{
-				return objectType == typeof(GameObject) || typeof(Component).IsAssignableFrom(objectType);
-			}
-
-			public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
-			{
-				if (reader.TokenType != JsonToken.String)
-				{
-					return null;
-				}
-				string path = (string)reader.Value;
-				Transform found = path.Length == 0 ? root : root.Find(path);
-				if (found == null)
-				{
-					throw new ArgumentException("No object " + path + " in prefab " + root.name);
-				}
-				return objectType == typeof(GameObject) ? (object)found.gameObject : found.GetComponent(objectType);
-			}
-
-			public override bool CanWrite
-			{
-				get { return false; }
-			}
-
-			public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
-			{
-				throw new NotSupportedException();
-			}
 		}
 
 		internal static Type FindType(string name)
