@@ -1,12 +1,16 @@
+using UnityEngine;
+
 namespace JellyGUI
 {
 	/// <summary>
-	/// Character control: the touched character is selected and steered through the character
-	/// controls (GUIManager asks it which character is selected).
+	/// Character control: the selected character is followed by the camera and steered through the
+	/// character controls of the character bar; touching the world elsewhere, or the close button,
+	/// goes back to the normal mode (GUIManager asks it which character is selected).
 	/// </summary>
 	public class CharacterMode : IModeController
 	{
 		readonly CharacterControl[] characterControls;
+		JCharacterController selectedCharacter;
 
 		public CharacterMode(CharacterControl[] characterControls)
 		{
@@ -15,77 +19,120 @@ namespace JellyGUI
 
 		public bool IsCharacterSelected(JCharacterController character)
 		{
-			throw new System.NotImplementedException();
+			return character != null && character == selectedCharacter;
 		}
 
+		/// <summary>
+		/// Null when no character is selected, or when the selected one was unloaded with its realm.
+		/// </summary>
 		public JCharacterController GetSelectedCharacter()
 		{
-			throw new System.NotImplementedException();
+			return selectedCharacter;
 		}
 
 		public bool IsTransitioning()
 		{
-			throw new System.NotImplementedException();
+			return false;
 		}
 
 		public bool ShouldTransitionImmediately()
 		{
-			throw new System.NotImplementedException();
+			return true;
 		}
 
 		public bool IsBlocking()
 		{
-			throw new System.NotImplementedException();
+			return false;
 		}
 
 		public void ProcessTransition()
 		{
-			throw new System.NotImplementedException();
 		}
 
+		/// <summary>
+		/// Selects the character the context names (the one touched last).
+		/// </summary>
 		public void Activate(StateMachine.IStateContext context)
 		{
-			throw new System.NotImplementedException();
+			Jellies.InputManager.Mode = WorldInputMode.CharacterControl;
+			Jellies.GuiManager.SetCharacterBarActive(true);
+			OnCharacterSelected(((Context)context).LastSelectedCharacter);
 		}
 
 		public void Process(StateMachine.IStateContext context)
 		{
-			throw new System.NotImplementedException();
+			if (selectedCharacter == null)
+			{
+				Jellies.GuiManager.RequestGUIModeSwitch<NormalMode>();
+				return;
+			}
+			foreach (CharacterControl characterControl in characterControls)
+			{
+				characterControl.Steer(selectedCharacter);
+			}
 		}
 
 		public void Deactivate(StateMachine.IStateContext context)
 		{
-			throw new System.NotImplementedException();
+			if (selectedCharacter != null)
+			{
+				selectedCharacter.Selected = false;
+			}
+			selectedCharacter = null;
+			Jellies.GuiManager.SetCharacterBarActive(false);
+			Jellies.InputManager.Mode = WorldInputMode.Normal;
 		}
 
+		/// <summary>
+		/// A touch on the world that no character took ends character control.
+		/// </summary>
 		public void OnCameraPanStopped()
 		{
-			throw new System.NotImplementedException();
+			Jellies.GuiManager.RequestGUIModeSwitch<NormalMode>();
 		}
 
+		/// <summary>
+		/// The character becomes the selected one and the camera follows it; touching the selected
+		/// character again makes it greet again.
+		/// </summary>
 		public void OnCharacterSelected(JCharacterController character)
 		{
-			throw new System.NotImplementedException();
+			if (character == selectedCharacter)
+			{
+				character.Selected = true;
+				return;
+			}
+			if (selectedCharacter != null)
+			{
+				selectedCharacter.Selected = false;
+			}
+			selectedCharacter = character;
+			character.Selected = true;
+			character.MakeCameraFollowThis();
 		}
 
+		/// <summary>
+		/// The selected character stays selected only if it went along into the new realm.
+		/// </summary>
 		public void OnRealmChanged(int newRealmId)
 		{
-			throw new System.NotImplementedException();
+			if (selectedCharacter == null || selectedCharacter.Data.CurrentRealm != newRealmId)
+			{
+				Jellies.GuiManager.RequestGUIModeSwitch<NormalMode>();
+			}
 		}
 
 		public void OnCloseButton()
 		{
-			throw new System.NotImplementedException();
+			Jellies.GuiManager.RequestGUIModeSwitch<NormalMode>();
 		}
 
 		public void OnOpenAlbumButton()
 		{
-			throw new System.NotImplementedException();
 		}
 
 		public void OnPostRender()
 		{
-			throw new System.NotImplementedException();
 		}
 	}
 }
