@@ -14,11 +14,13 @@ public struct Vector2i
 	}
 
 	/// <summary>
-	/// The grid cell of a position (JCharacterTransporter).
+	/// The grid cell of a position (JCharacterTransporter): rounded down, as the world spans
+	/// negative coordinates too.
 	/// </summary>
 	public Vector2i(UnityEngine.Vector2 position)
 	{
-		throw new System.NotImplementedException();
+		X = (int)UnityEngine.Mathf.Floor(position.x);
+		Y = (int)UnityEngine.Mathf.Floor(position.y);
 	}
 
 	/// <summary>
