@@ -1,11 +1,11 @@
+using UnityEngine;
+
 namespace JellyGUI
 {
 	/// <summary>
-	/// Character control: the touched character is selected and the world input is in
-	/// CharacterControl (GUIManager asks it which character is selected). A touch on the world or
-	/// the close button goes back to the normal GUI, and so does a change of realm, which leaves the
-	/// selected character behind. Steering the selected character through the character controls
-	/// is the characters' part; it belongs in Activate, Process and Deactivate.
+	/// Character control: the selected character is followed by the camera and steered through the
+	/// character controls of the character bar; touching the world elsewhere, or the close button,
+	/// goes back to the normal mode (GUIManager asks it which character is selected).
 	/// </summary>
 	public class CharacterMode : IModeController
 	{
@@ -19,9 +19,12 @@ namespace JellyGUI
 
 		public bool IsCharacterSelected(JCharacterController character)
 		{
-			return selectedCharacter == character;
+			return character != null && character == selectedCharacter;
 		}
 
+		/// <summary>
+		/// Null when no character is selected, or when the selected one was unloaded with its realm.
+		/// </summary>
 		public JCharacterController GetSelectedCharacter()
 		{
 			return selectedCharacter;
@@ -46,14 +49,27 @@ namespace JellyGUI
 		{
 		}
 
+		/// <summary>
+		/// Selects the character the context names (the one touched last).
+		/// </summary>
 		public void Activate(StateMachine.IStateContext context)
 		{
-			selectedCharacter = ((Context)context).LastSelectedCharacter;
 			Jellies.InputManager.Mode = WorldInputMode.CharacterControl;
+			Jellies.GuiManager.SetCharacterBarActive(true);
+			OnCharacterSelected(((Context)context).LastSelectedCharacter);
 		}
 
 		public void Process(StateMachine.IStateContext context)
 		{
+			if (selectedCharacter == null)
+			{
+				Jellies.GuiManager.RequestGUIModeSwitch<NormalMode>();
+				return;
+			}
+			foreach (CharacterControl characterControl in characterControls)
+			{
+				characterControl.Steer(selectedCharacter);
+			}
 		}
 
 		/// <summary>
@@ -61,26 +77,55 @@ namespace JellyGUI
 		/// </summary>
 		public void Deactivate(StateMachine.IStateContext context)
 		{
+			if (selectedCharacter != null)
+			{
+				selectedCharacter.Selected = false;
+			}
 			selectedCharacter = null;
+			Jellies.GuiManager.SetCharacterBarActive(false);
 			if (Jellies.InputManager.Mode == WorldInputMode.CharacterControl)
 			{
 				Jellies.InputManager.Mode = WorldInputMode.Normal;
 			}
 		}
 
+		/// <summary>
+		/// A touch on the world that no character took ends character control.
+		/// </summary>
 		public void OnCameraPanStopped()
 		{
 			Jellies.GuiManager.RequestGUIModeSwitch<NormalMode>();
 		}
 
+		/// <summary>
+		/// The character becomes the selected one and the camera follows it; touching the selected
+		/// character again makes it greet again.
+		/// </summary>
 		public void OnCharacterSelected(JCharacterController character)
 		{
+			if (character == selectedCharacter)
+			{
+				character.Selected = true;
+				return;
+			}
+			if (selectedCharacter != null)
+			{
+				selectedCharacter.Selected = false;
+			}
 			selectedCharacter = character;
+			character.Selected = true;
+			character.MakeCameraFollowThis();
 		}
 
+		/// <summary>
+		/// The selected character stays selected only if it went along into the new realm.
+		/// </summary>
 		public void OnRealmChanged(int newRealmId)
 		{
-			Jellies.GuiManager.RequestGUIModeSwitch<NormalMode>();
+			if (selectedCharacter == null || selectedCharacter.Data.CurrentRealm != newRealmId)
+			{
+				Jellies.GuiManager.RequestGUIModeSwitch<NormalMode>();
+			}
 		}
 
 		public void OnCloseButton()
