@@ -1,7 +1,6 @@
 // The host's scene builders: each creates the behaviours that its scene's code reaches, on plain
 // GameObjects, and binds the references between them that the code dereferences. Art is a blank
 // placeholder: an object that the code sizes or shows gets a renderer, nothing more.
-using System.Reflection;
 using UnityEngine;
 
 public static class Scenes
@@ -101,23 +100,20 @@ public static class Scenes
 	}
 
 	/// <summary>
-	/// The game: the root with its data from Resources, the world and GUI cameras, the pools'
-	/// templates, and the GUI that the root reaches. Every effect is the one blank particle effect,
-	/// every sound the one blank sound.
+	/// The game: the root and its sounds with their data from Resources, the world and GUI cameras,
+	/// the eyes' template, and the GUI that the root reaches. Every effect is the one blank particle
+	/// effect, every sound the one blank sound.
 	/// </summary>
 	public static void BuildGame()
 	{
 		Jellies root = Object.Instantiate(Resources.Load<GameObject>("Game/Jellies").GetComponent<Jellies>());
-		root.meshes.JellyMeshLib = Resources.Load<JellyMeshLibrary>("Jellies/MeshLibrary");
-		root.jellyHub.Blueprints = Resources.LoadAll<JellyBlueprint>("Jellies/Blueprints");
-		Bind(root.particles, Resources.Load<GameObject>("Particles/Effect").GetComponent<ParticleEffect>());
-		Bind(Add<JelliesAudioHubGame>("Audio", null), Resources.Load<SAEffect>("Sounds/Effect"), Resources.Load<SALoop>("Sounds/Loop"));
+		Object.Instantiate(Resources.Load<GameObject>("Game/Audio"));
 		Add<FadeQuad>("FadeQuad", null).gameObject.AddComponent<MeshRenderer>();
+		BuildGameObjects(root);
 
 		Transform templates = new GameObject("Templates").transform;
 		templates.gameObject.SetActive(false);
 		root.objectPool.JellyEye = Eye(templates);
-		root.objectPool.DoorPopup = Add<DoorPopup>("DoorPopup", templates);
 		root.objectPool.JellyEyesTransform = new GameObject("JellyEyes").transform;
 
 		GameCamera camera = MainCamera().gameObject.AddComponent<GameCamera>();
@@ -165,25 +161,20 @@ public static class Scenes
 		return eye;
 	}
 
-	/// <summary>Sets every field of the target that holds a value of the given types.</summary>
-	static void Bind(object target, params object[] values)
-	{
-		foreach (FieldInfo field in target.GetType().GetFields())
-		{
-			foreach (object value in values)
-			{
-				if (field.FieldType == value.GetType())
-				{
-					field.SetValue(target, value);
-				}
-			}
-		}
-	}
-
 	public static void BuildWebview()
 	{
 		Add<FadeQuad>("FadeQuad", null).gameObject.AddComponent<MeshRenderer>();
 		Add<Webviewer>("Webviewer", null).loadingAnimation = Spinner();
+	}
+
+	/// <summary>
+	/// The objects' part of the game scene: the object blueprints, the shared object animations and
+	/// the door popup prefab.
+	/// </summary>
+	public static void BuildGameObjects(Jellies jellies)
+	{
+		JsonUtility.FromJsonOverwrite(Resources.Load<TextAsset>("Objects/Hub").text, jellies.JObjectHub);
+		jellies.objectPool.DoorPopup = Resources.Load<GameObject>("Objects/DoorPopup").GetComponent<DoorPopup>();
 	}
 
 	static Camera MainCamera()

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 /// <summary>
 /// The jelly groups being dragged or shown in the GUI (World.JellyGroupManager): they are added
-/// and removed by their owners and rendered after every frame.
+/// and removed by their owners and updated after every frame.
 /// </summary>
 public class JellyGroupManager
 {
@@ -19,13 +19,13 @@ public class JellyGroupManager
 	}
 
 	/// <summary>
-	/// Works on a copy, as a group let go while it renders removes itself.
+	/// A group may be removed by its own release while the groups are updated.
 	/// </summary>
 	public void LateUpdate()
 	{
 		foreach (JellyGroupController jellyGroupController in jellyGroups.ToArray())
 		{
-			jellyGroupController.Render();
+			jellyGroupController.Update();
 		}
 	}
 }

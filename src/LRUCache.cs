@@ -2,8 +2,9 @@ using System.Collections.Generic;
 
 /// <summary>
 /// A map that keeps at most capacity entries, dropping the least recently used one past that
-/// (InventoryManager keeps the last patterned jellies in one). Adding or getting an entry makes
-/// it the most recent.
+/// (InventoryManager keeps the last patterned jellies in one). Adding or getting a key makes it
+/// the most recently used; the entries are listed from the least to the most recently used, so
+/// adding them again in that order gives the same cache.
 /// </summary>
 public class LRUCache<TKey, TValue>
 {
@@ -17,10 +18,6 @@ public class LRUCache<TKey, TValue>
 	}
 
 	readonly int capacity;
-
-	/// <summary>
-	/// The least recently used entry first.
-	/// </summary>
 	readonly LinkedList<Entry> entries = new LinkedList<Entry>();
 	readonly Dictionary<TKey, LinkedListNode<Entry>> nodes = new Dictionary<TKey, LinkedListNode<Entry>>();
 
@@ -55,14 +52,19 @@ public class LRUCache<TKey, TValue>
 		if (nodes.TryGetValue(key, out node))
 		{
 			entries.Remove(node);
-			nodes.Remove(key);
 		}
-		else if (entries.Count >= capacity)
+		else
+		{
+			node = new LinkedListNode<Entry>(new Entry { key = key });
+			nodes.Add(key, node);
+		}
+		node.Value.value = value;
+		entries.AddLast(node);
+		if (entries.Count > capacity)
 		{
 			nodes.Remove(entries.First.Value.key);
 			entries.RemoveFirst();
 		}
-		nodes.Add(key, entries.AddLast(new Entry { key = key, value = value }));
 	}
 
 	public int Count()
@@ -77,7 +79,7 @@ public class LRUCache<TKey, TValue>
 	}
 
 	/// <summary>
-	/// A new list of the values, which the caller may change; the least recently used first.
+	/// A new list of the values, which the caller may change.
 	/// </summary>
 	public List<TValue> AllValuesAsList()
 	{
@@ -89,9 +91,6 @@ public class LRUCache<TKey, TValue>
 		return values;
 	}
 
-	/// <summary>
-	/// The least recently used first, so that adding them again in this order keeps their order.
-	/// </summary>
 	public IEnumerable<Entry> AllVallues()
 	{
 		return entries;

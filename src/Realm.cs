@@ -40,7 +40,7 @@ public class Realm
 		CollisionSystem = new CollisionSystem(this);
 		JellyManager = new JellyManager(this);
 		SectionManager = new SectionManager(world, this);
-		CrumbleManager = new CrumbleManager();
+		CrumbleManager = new CrumbleManager(this);
 		MovingPlatformManager = new MovingPlatformManager();
 	}
 
@@ -62,6 +62,7 @@ public class Realm
 	public void Update()
 	{
 		JellyManager.Update();
+		MovingPlatformManager.Update();
 	}
 
 	/// <summary>

@@ -2,7 +2,8 @@ namespace JellyGUI
 {
 	/// <summary>
 	/// The plain game GUI: toolbar, character bar and buttons shown, no tool frame (GUIManager's
-	/// starting mode; DrawItem and DeleteItem return to it).
+	/// starting mode; DrawItem and DeleteItem return to it). A character that is selected here
+	/// opens character control.
 	/// </summary>
 	public class NormalMode : IModeController
 	{
@@ -47,6 +48,7 @@ namespace JellyGUI
 
 		public void OnCharacterSelected(JCharacterController character)
 		{
+			Jellies.GuiManager.RequestGUIModeSwitch<CharacterMode>();
 		}
 
 		public void OnRealmChanged(int newRealmId)

@@ -4,34 +4,37 @@ namespace StateMachine
 {
 	/// <summary>
 	/// Runs one state of a fixed list at a time: processes the current state every update and
-	/// switches to another listed state on request (the GUI modes, the photo-placement steps). A
-	/// blocking state refuses switches; one that does not switch immediately runs its transition
-	/// first, and the switch happens once it is no longer transitioning.
+	/// switches to another listed state on request (the GUI modes, the photo-placement steps).
+	/// A state that IsBlocking refuses to be left. A switch away from a state that
+	/// ShouldTransitionImmediately happens inside the request; otherwise it waits for the next
+	/// Update. While the current state IsTransitioning, Update runs its ProcessTransition instead of
+	/// Process, and a pending switch waits until the transition is over.
 	/// </summary>
 	public class Processor
 	{
 		readonly List<IState> states;
-		IState current;
-		IState pending;
+		IState currentState;
+		IState nextState;
 
 		public Processor(List<IState> states, IState initialState, IStateContext context)
 		{
 			this.states = states;
-			current = initialState;
-			current.Activate(context);
+			currentState = initialState;
+			currentState.Activate(context);
 		}
 
 		public void Update(IStateContext context)
 		{
-			if (pending != null)
+			if (currentState.IsTransitioning())
 			{
-				current.ProcessTransition();
-				if (!current.IsTransitioning())
-				{
-					Switch(pending, context);
-				}
+				currentState.ProcessTransition();
+				return;
 			}
-			current.Process(context);
+			if (nextState != null)
+			{
+				Switch(context);
+			}
+			currentState.Process(context);
 		}
 
 		/// <summary>
@@ -39,28 +42,17 @@ namespace StateMachine
 		/// </summary>
 		public bool RequestStateSwitch<T>(IStateContext context) where T : IState
 		{
-			IState next = states.Find(state => state is T);
-			if (next == null || current.IsBlocking())
+			IState state = states.Find(s => s is T);
+			if (state == null || state == currentState || currentState.IsBlocking())
 			{
 				return false;
 			}
-			if (current.ShouldTransitionImmediately())
+			nextState = state;
+			if (currentState.ShouldTransitionImmediately())
 			{
-				Switch(next, context);
-			}
-			else
-			{
-				pending = next;
+				Switch(context);
 			}
 			return true;
-		}
-
-		void Switch(IState next, IStateContext context)
-		{
-			pending = null;
-			current.Deactivate(context);
-			current = next;
-			current.Activate(context);
 		}
 
 		/// <summary>
@@ -68,7 +60,16 @@ namespace StateMachine
 		/// </summary>
 		public T GetCurrentState<T>() where T : class
 		{
-			return current as T;
+			return currentState as T;
+		}
+
+		void Switch(IStateContext context)
+		{
+			IState state = nextState;
+			nextState = null;
+			currentState.Deactivate(context);
+			currentState = state;
+			currentState.Activate(context);
 		}
 	}
 }
