@@ -143,6 +143,7 @@ public class MasterBehaviour : MonoBehaviour
 
 	internal void RunLateTick()
 	{
+		RunLateSetup();
 		LateTick();
 		foreach (SubComponent sub in subComponents.ToArray())
 		{

@@ -6,7 +6,7 @@ using Xunit;
 public class GameTests
 {
 	/// <summary>Boots the game scene afresh, as the loading scene does, for the world GameState names.</summary>
-	static void StartGame()
+	internal static void StartGame()
 	{
 		Player.Reset();
 		Scenes.Register();
@@ -147,6 +147,50 @@ public class GameTests
 			Assert.False(music.isPlaying);
 			Player.Pause(false);
 			Assert.True(music.isPlaying);
+		}
+	}
+
+	[Fact]
+	public void SavingWaitsWhileTheRealmSwitches()
+	{
+		using (new Game())
+		{
+			GameState.PrepareNewWorld(0);
+			StartGame();
+			Jellies.JellyManager.DropJellyAtPosition(new Jelly(new CompoundType(JellyType.Red)), new Vector2(6f, 1f), JellyAnimationFlag.NONE, false);
+			string section = WorldFile("r1_s_0_0.bytes");
+			bool blocked = false;
+			bool savedWhileBlocked = true;
+			Jellies.Instance.SwitchRealm(null, Vector3.zero, () =>
+			{
+				blocked = Jellies.Instance.IsSaveBlocked;
+				Jellies.SaveData();
+				savedWhileBlocked = File.Exists(section);
+			}, null);
+			Assert.True(Player.RunUntil(() => Jellies.CurrentWorld.CurrentRealm.Id == World.InsideRealmId, 120));
+			Assert.True(blocked);
+			Assert.False(savedWhileBlocked);
+			Assert.False(Jellies.Instance.IsSaveBlocked);
+			Assert.True(File.Exists(section));
+			Assert.Equal(World.InsideRealmId, DataManager.LoadWorld(Jellies.CurrentWorld.Id).CurrentRealm.Id);
+			Assert.Equal("Inside", Jellies.MusicManager.GetComponents<AudioSource>()[0].clip.name);
+		}
+	}
+
+	[Fact]
+	public void PlayTimeGrowsOncePerFrameHoweverOftenItIsRead()
+	{
+		using (new Game())
+		{
+			World world = new World();
+			float first = world.PlayTime.Value;
+			Assert.Equal(first, world.PlayTime.Value);
+			Player.Run(1);
+			Assert.Equal(first + Time.deltaTime, world.PlayTime.Value, 5);
+			world.PlayTime.Value = 100f;
+			Assert.Equal(100f, world.PlayTime.Value);
+			Player.Run(1);
+			Assert.Equal(100f + Time.deltaTime, world.PlayTime.Value, 5);
 		}
 	}
 }

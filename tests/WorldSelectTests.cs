@@ -17,7 +17,7 @@ public class WorldSelectTests
 			Assert.Contains("Android: com.draletra.plugin.Mixpanel.trackEvent([In App]-Created World)", game.Log);
 			Assert.Contains("Loading scene \"Loading\"", game.Log);
 			Assert.Equal(DataManager.ListWorlds().Single().Id, Jellies.CurrentWorld.Id);
-			Assert.Equal(new CompoundType(JellyType.Red), Jellies.JellyManager.JellyAtPosition(new Vector2(0f, 2f)).CompoundType);
+			Assert.Equal(new CompoundType(JellyType.Red), Jellies.JellyManager.JellyAtPosition(new Vector2(7f, 2f)).CompoundType);
 		}
 	}
 
