@@ -1,5 +1,6 @@
 /// <summary>
-/// A MasterBehaviour reached through Instance: the one made last, when there are several.
+/// A MasterBehaviour reached through Instance: the one made last, when there are several. As in
+/// Unity, a destroyed one stays there, equal to null, until another is made.
 /// </summary>
 public class SingleMasterBehaviour<T> : MasterBehaviour where T : MasterBehaviour
 {
@@ -8,13 +9,5 @@ public class SingleMasterBehaviour<T> : MasterBehaviour where T : MasterBehaviou
 	protected override void Registered()
 	{
 		Instance = this as T;
-	}
-
-	protected override void Unregistered()
-	{
-		if (Instance == this)
-		{
-			Instance = null;
-		}
 	}
 }
