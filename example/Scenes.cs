@@ -128,8 +128,10 @@ public static class Scenes
 		gui.Toolbar = Add<GuiToolbar>("Toolbar", null);
 		gui.Toolbar.ActiveMarker = Art("ActiveMarker", gui.Toolbar.transform);
 		gui.Toolbar.ActiveMarker.AddComponent<MeshFilter>();
-		gui.Toolbar.DefualtItem = Add<GuiItem>("DefaultItem", gui.Toolbar.transform);
-		Art("Icon", gui.Toolbar.DefualtItem.transform);
+		JellyItem grass = Add<JellyItem>("GrassItem", gui.Toolbar.transform);
+		grass.Type = JellyType.Grass;
+		Art("Icon", grass.transform);
+		gui.Toolbar.DefualtItem = grass;
 		gui.DrawItem = Add<DrawItem>("DrawItem", gui.Toolbar.transform);
 		gui.DrawItem.PenTransform = Art("Pen", gui.DrawItem.transform).transform;
 		gui.DrawItem.PenTipTransform = new GameObject("PenTip").transform;

@@ -59,8 +59,9 @@ public class SectionManager
 	}
 
 	/// <summary>
-	/// A section never saved gets the defaults of its row: the ground's surface is the top of row
-	/// -1, with solid jelly under it and nothing above.
+	/// A section never saved gets its defaults: outdoors, the ground's surface is the top of row
+	/// -1, with solid jelly under it and nothing above; the inside realm is solid, and each door
+	/// clears a room in it (DoorObject).
 	/// </summary>
 	Section LoadSection(Vector2i columnRow)
 	{
@@ -75,7 +76,7 @@ public class SectionManager
 		}
 		else
 		{
-			section.PopulateWithDefaults(realm, columnRow, columnRow.Y == -1 ? SectionDefault.Ground : columnRow.Y < -1 ? SectionDefault.Full : SectionDefault.Empty);
+			section.PopulateWithDefaults(realm, columnRow, !realm.outdoors || columnRow.Y < -1 ? SectionDefault.Full : columnRow.Y == -1 ? SectionDefault.Ground : SectionDefault.Empty);
 		}
 		return section;
 	}
