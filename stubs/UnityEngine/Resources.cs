@@ -153,7 +153,9 @@ namespace UnityEngine
 			if (fields != null)
 			{
 				JsonSerializer serializer = JsonSerializer.Create(JsonUtility.Settings);
+#pragma warning disable SYSLIB0050 // Json.NET hands its converters the context it takes in this form
 				serializer.Context = new System.Runtime.Serialization.StreamingContext(System.Runtime.Serialization.StreamingContextStates.Other, prefab);
+#pragma warning restore SYSLIB0050
 				serializer.Populate(fields.CreateReader(), target);
 			}
 		}
