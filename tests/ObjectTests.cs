@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -19,6 +21,43 @@ public class ObjectTests
 		ICollider bouncyTop = ColliderOf(JObjectBlueprint.CollisionBehaviour.None, JellyBehaviour.Bouncy);
 		Assert.Equal(CollisionLayer.JellyBehaviourObjects, bouncyTop.Layer);
 		Assert.Equal(CollisionDirection.Down, bouncyTop.CollisionDirection);
+	}
+
+	/// <summary>
+	/// Versions 1 and 2 kept the cell as floats (cut toward zero), version 1 no toggle; version 4,
+	/// the one written, reads back what it wrote.
+	/// </summary>
+	[Fact]
+	public void ObjectRecordOfEachVersion()
+	{
+		using (Game game = new Game())
+		{
+			Scenes.BuildGameObjects(new GameObject("Jellies", typeof(Jellies)).GetComponent<Jellies>());
+			JObject v1 = Record(w => { w.Write(1); w.Write((int)JObjectType.Lamp); w.Write(3.7f); w.Write(-2.5f); });
+			JObject v2 = Record(w => { w.Write(2); w.Write((int)JObjectType.Lamp); w.Write(3.7f); w.Write(-2.5f); w.Write(true); });
+			JObject v3 = Record(w => { w.Write(3); w.Write((int)JObjectType.Lamp); w.Write(3); w.Write(-2); w.Write(true); });
+			Assert.Equal(new Vector2i(3, -2), v1.GridPosition);
+			Assert.False(v1.State.ToggleOn);
+			Assert.Equal(new Vector2i(3, -2), v2.GridPosition);
+			Assert.True(v2.State.ToggleOn);
+			Assert.Equal(new Vector2i(3, -2), v3.GridPosition);
+			Assert.True(v3.State.ToggleOn && v3.LoadedFromDisk);
+			Assert.Equal(JObjectType.Lamp, v3.Blueprint.Type);
+			JObject v4 = Record(v3.Write);
+			Assert.Equal(v3.GridPosition, v4.GridPosition);
+			Assert.True(v4.State.ToggleOn);
+		}
+	}
+
+	static JObject Record(Action<BinaryWriter> write)
+	{
+		MemoryStream stream = new MemoryStream();
+		write(new BinaryWriter(stream));
+		stream.Position = 0;
+		JObject jObject = new JObject();
+		Assert.True(jObject.Read(new BinaryReader(stream)));
+		Assert.Equal(stream.Length, stream.Position);
+		return jObject;
 	}
 
 	static ICollider ColliderOf(JObjectBlueprint.CollisionBehaviour behaviour, JellyBehaviour top)
