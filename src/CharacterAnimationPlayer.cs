@@ -65,7 +65,7 @@ public class CharacterAnimationPlayer : AnimationPlayer
 
 	public override void Setup()
 	{
-		animation = master.GetComponentInChildren<Animation>();
+		base.Setup();
 		foreach (AnimationClip clip in Clips)
 		{
 			animation.AddClip(clip, clip.name);
