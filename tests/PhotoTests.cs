@@ -32,7 +32,7 @@ public class PhotoTests
 
 	static IByteBufferSerializable Wrapped(Bytes payload)
 	{
-		return new BlockCodeDataContainer(new SaltWrapSerializable(payload, Resources.Load<Texture2D>("Textures/SaltImage")));
+		return new BlockCodeDataContainer(new SaltWrapSerializable(payload, Resources.Load<Texture2D>("Photo/SaltImage")));
 	}
 
 	[Fact]

@@ -1,8 +1,9 @@
 namespace JellyGUI
 {
 	/// <summary>
-	/// Photo capture: frames the world for a photo through the PhotoCaptureController (entered by
-	/// Jellies when the game opens in camera state).
+	/// Photo capture: the HUD slides away, the photo frame shows in the capture colour with the
+	/// album button, and the PhotoCaptureController frames the world until the photo button takes
+	/// the photo (entered from the photo button, or by Jellies when the game opens in camera state).
 	/// </summary>
 	public class PhotoCaptureMode : IModeController
 	{
@@ -15,67 +16,76 @@ namespace JellyGUI
 
 		public bool IsTransitioning()
 		{
-			throw new System.NotImplementedException();
+			return false;
 		}
 
 		public bool ShouldTransitionImmediately()
 		{
-			throw new System.NotImplementedException();
+			return true;
 		}
 
 		public bool IsBlocking()
 		{
-			throw new System.NotImplementedException();
+			return false;
 		}
 
 		public void ProcessTransition()
 		{
-			throw new System.NotImplementedException();
 		}
 
 		public void Activate(StateMachine.IStateContext context)
 		{
-			throw new System.NotImplementedException();
+			GUIManager gui = Jellies.GuiManager;
+			gui.HideToolbar(true, true);
+			gui.HideCharacterBar(true, true);
+			gui.HideHomeButton(true, true);
+			gui.HideZoomButton(true, true);
+			gui.AlbumButton.gameObject.SetActive(true);
+			gui.PhotoFrame.SetFrameColor(gui.PhotoCaptureModeFrameColor);
+			gui.PhotoFrame.Show();
+			photoCaptureController.StartFraming();
 		}
 
 		public void Process(StateMachine.IStateContext context)
 		{
-			throw new System.NotImplementedException();
 		}
 
 		public void Deactivate(StateMachine.IStateContext context)
 		{
-			throw new System.NotImplementedException();
+			GUIManager gui = Jellies.GuiManager;
+			photoCaptureController.StopFraming();
+			gui.PhotoFrame.Hide();
+			gui.AlbumButton.gameObject.SetActive(false);
+			gui.HideToolbar(false, true);
+			gui.HideCharacterBar(false, true);
+			gui.HideHomeButton(false, true);
+			gui.HideZoomButton(false, true);
 		}
 
 		public void OnCameraPanStopped()
 		{
-			throw new System.NotImplementedException();
 		}
 
 		public void OnCharacterSelected(JCharacterController character)
 		{
-			throw new System.NotImplementedException();
 		}
 
 		public void OnRealmChanged(int newRealmId)
 		{
-			throw new System.NotImplementedException();
 		}
 
 		public void OnCloseButton()
 		{
-			throw new System.NotImplementedException();
+			Jellies.GuiManager.RequestGUIModeSwitch<NormalMode>();
 		}
 
 		public void OnOpenAlbumButton()
 		{
-			throw new System.NotImplementedException();
+			photoCaptureController.OpenAlbum();
 		}
 
 		public void OnPostRender()
 		{
-			throw new System.NotImplementedException();
 		}
 	}
 }

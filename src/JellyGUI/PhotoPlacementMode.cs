@@ -1,8 +1,10 @@
 namespace JellyGUI
 {
 	/// <summary>
-	/// Photo placement: the photo in Context.PhotoToPlace is searched for a block code and its area
-	/// placed in the world through the PhotoPlacementController.
+	/// Photo placement: the HUD slides away, the photo frame shows in the placement colour, and the
+	/// photo in Context.PhotoToPlace goes to the PhotoPlacementController, whose states search it
+	/// for a block code and place the area it carries. When they are done, or the close button
+	/// cancels them, the GUI goes back to normal mode.
 	/// </summary>
 	public class PhotoPlacementMode : IModeController
 	{
@@ -15,67 +17,85 @@ namespace JellyGUI
 
 		public bool IsTransitioning()
 		{
-			throw new System.NotImplementedException();
+			return false;
 		}
 
 		public bool ShouldTransitionImmediately()
 		{
-			throw new System.NotImplementedException();
+			return true;
 		}
 
 		public bool IsBlocking()
 		{
-			throw new System.NotImplementedException();
+			return false;
 		}
 
 		public void ProcessTransition()
 		{
-			throw new System.NotImplementedException();
 		}
 
 		public void Activate(StateMachine.IStateContext context)
 		{
-			throw new System.NotImplementedException();
+			Context guiContext = (Context)context;
+			GUIManager gui = Jellies.GuiManager;
+			gui.HideToolbar(true, true);
+			gui.HideCharacterBar(true, true);
+			gui.HideHomeButton(true, true);
+			gui.HideZoomButton(true, true);
+			gui.HidePhotoButton(true, true);
+			gui.PhotoFrame.SetFrameColor(gui.PhotoPlacementModeFrameColor);
+			gui.PhotoFrame.Show();
+			photoPlacementController.PlacePhoto(guiContext.PhotoToPlace);
+			guiContext.PhotoToPlace = null;
 		}
 
 		public void Process(StateMachine.IStateContext context)
 		{
-			throw new System.NotImplementedException();
+			photoPlacementController.Process();
+			if (photoPlacementController.IsInactive())
+			{
+				Jellies.GuiManager.RequestGUIModeSwitch<NormalMode>();
+			}
 		}
 
 		public void Deactivate(StateMachine.IStateContext context)
 		{
-			throw new System.NotImplementedException();
+			GUIManager gui = Jellies.GuiManager;
+			if (!photoPlacementController.IsInactive())
+			{
+				photoPlacementController.Cancel();
+			}
+			gui.PhotoFrame.Hide();
+			gui.HideToolbar(false, true);
+			gui.HideCharacterBar(false, true);
+			gui.HideHomeButton(false, true);
+			gui.HideZoomButton(false, true);
+			gui.HidePhotoButton(false, true);
 		}
 
 		public void OnCameraPanStopped()
 		{
-			throw new System.NotImplementedException();
 		}
 
 		public void OnCharacterSelected(JCharacterController character)
 		{
-			throw new System.NotImplementedException();
 		}
 
 		public void OnRealmChanged(int newRealmId)
 		{
-			throw new System.NotImplementedException();
 		}
 
 		public void OnCloseButton()
 		{
-			throw new System.NotImplementedException();
+			photoPlacementController.Cancel();
 		}
 
 		public void OnOpenAlbumButton()
 		{
-			throw new System.NotImplementedException();
 		}
 
 		public void OnPostRender()
 		{
-			throw new System.NotImplementedException();
 		}
 	}
 }

@@ -1,5 +1,6 @@
 // Stand-in for Unity's animation types. Nothing is posed: a clip is a length and its events, and
-// the Animation component plays clips on the clock and sends their events by name, as Unity does.
+// the Animation component plays clips on the clock and sends their events by name, as Unity does;
+// the Animator follows the transitions of its controller.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -131,15 +132,43 @@ namespace UnityEngine
 		}
 	}
 
-	/// <summary>Keeps its parameters and the state it was last told to play.</summary>
-	public class Animator : Behaviour
+	/// <summary>
+	/// An animator controller as data: the state an animator starts in, and its transitions. A
+	/// transition leaves its "from" state ("" for any state) when its parameter, a trigger or a
+	/// bool, is set, or, with no parameter, once the state has played exitTime seconds.
+	/// </summary>
+	public class RuntimeAnimatorController : Object
+	{
+		public string defaultState = "";
+		public List<AnimatorTransition> transitions = new List<AnimatorTransition>();
+	}
+
+	[System.Serializable]
+	public class AnimatorTransition
+	{
+		public string from = "";
+		public string parameter = "";
+		public float exitTime;
+		public string to = "";
+	}
+
+	/// <summary>
+	/// Keeps its parameters and its state: the state it was last told to play, or where its
+	/// controller's transitions took it. A trigger is used up by the transition it takes.
+	/// </summary>
+	public class Animator : Behaviour, IAdvancing
 	{
 		readonly Dictionary<string, bool> parameters = new Dictionary<string, bool>();
-		string state = "";
+		readonly HashSet<string> triggers = new HashSet<string>();
+		string state;
+		float stateTime;
+
+		public RuntimeAnimatorController runtimeAnimatorController { get; set; }
 
 		public void SetTrigger(string name)
 		{
 			parameters[name] = true;
+			triggers.Add(name);
 		}
 
 		public void SetBool(string name, bool value)
@@ -150,11 +179,38 @@ namespace UnityEngine
 		public void Play(string stateName)
 		{
 			state = stateName;
+			stateTime = 0f;
 		}
 
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
 		{
-			return new AnimatorStateInfo { name = state };
+			return new AnimatorStateInfo { name = state ?? "" };
+		}
+
+		void IAdvancing.Advance(float deltaTime)
+		{
+			if (runtimeAnimatorController == null || !isActiveAndEnabled)
+			{
+				return;
+			}
+			if (state == null)
+			{
+				Play(runtimeAnimatorController.defaultState);
+			}
+			stateTime += deltaTime;
+			foreach (AnimatorTransition transition in runtimeAnimatorController.transitions)
+			{
+				bool on;
+				if ((transition.from == "" || transition.from == state) && (transition.parameter == "" ? stateTime >= transition.exitTime : parameters.TryGetValue(transition.parameter, out on) && on))
+				{
+					if (triggers.Remove(transition.parameter))
+					{
+						parameters[transition.parameter] = false;
+					}
+					Play(transition.to);
+					return;
+				}
+			}
 		}
 	}
 

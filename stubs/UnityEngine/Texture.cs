@@ -52,6 +52,11 @@ namespace UnityEngine
 		{
 		}
 
+		/// <summary>Rendering is not rebuilt, so there is no drawn screen to read: the pixels stay.</summary>
+		public void ReadPixels(Rect source, int destX, int destY)
+		{
+		}
+
 		/// <summary>Reads a PNG or JPEG file's bytes; the texture takes the image's size.</summary>
 		public bool LoadImage(byte[] data)
 		{
