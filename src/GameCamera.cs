@@ -3,7 +3,7 @@ using UnityEngine;
 /// <summary>
 /// The world camera of the game scene: pans, zooms and follows a character or a point; converts
 /// between screen, world and GUI-camera positions for the input, tool and object code. The view
-/// stays inside the world, and the toolbar's scroll ball rolls with every move.
+/// stays inside the world.
 /// </summary>
 public class GameCamera : SingleMasterBehaviour<GameCamera>
 {
@@ -115,7 +115,6 @@ public class GameCamera : SingleMasterBehaviour<GameCamera>
 
 		lastMovement = GetCurrentPosition() - lastPosition;
 		lastPosition = GetCurrentPosition();
-		Jellies.GuiManager.Toolbar.ScrollBall.UpdateRotationSpeedWithWorldDiff(lastMovement);
 	}
 
 	void ApplyZoom()
