@@ -379,7 +379,6 @@ public class WorldInputManager : SubComponent
                 }
 
 				gameCamera.PanByAmount(cameraPan.PullTranslation());
-				Jellies.GuiManager.Toolbar.ScrollBall.UpdateRotationSpeedWithWorldDiff(cameraPan.PullTranslation());
 			}
 		}
 	}
