@@ -31,7 +31,21 @@ namespace UnityEngine
 
 	public sealed class AudioSource : Behaviour, IAdvancing
 	{
-		public AudioClip clip { get; set; }
+		AudioClip playedClip;
+
+		/// <summary>Another clip stops the source, as in Unity.</summary>
+		public AudioClip clip
+		{
+			get { return playedClip; }
+			set
+			{
+				if (value != playedClip)
+				{
+					Stop();
+				}
+				playedClip = value;
+			}
+		}
 		public bool loop { get; set; }
 		public float volume { get; set; } = 1f;
 		public float pitch { get; set; } = 1f;
