@@ -1,6 +1,7 @@
 // The host's scene builders: each creates the behaviours that its scene's code reaches, on plain
 // GameObjects, and binds the references between them that the code dereferences. Art is a blank
 // placeholder: an object that the code sizes or shows gets a renderer, nothing more.
+using System.Reflection;
 using UnityEngine;
 
 public static class Scenes
@@ -145,6 +146,21 @@ public static class Scenes
 		gui.Toolbar.ScrollBall.activeOutline = Art("ActiveOutline", gui.Toolbar.ScrollBall.transform);
 		gui.Toolbar.BackgroundPlate = Add<ToolbarBackgroundPlate>("BackgroundPlate", gui.Toolbar.transform);
 		Art("Plate", gui.Toolbar.BackgroundPlate.transform);
+		BuildGameCharacters(gui);
+	}
+
+	/// <summary>
+	/// The character bar with its control, the selected character's action button; the bar is off
+	/// until a character is selected.
+	/// </summary>
+	public static void BuildGameCharacters(GUIManager gui)
+	{
+		gui.CharacterBar = Add<CharacterBar>("CharacterBar", null);
+		CharacterControl control = Add<CharacterControl>("CharacterControl", gui.CharacterBar.transform);
+		control.gameObject.AddComponent<BoxCollider>();
+		Art("Icon", control.transform);
+		typeof(GUIManager).GetField("CharacterControls", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(gui, new[] { control });
+		gui.CharacterBar.gameObject.SetActive(false);
 	}
 
 	/// <summary>The template of the pooled jelly eyes, with its parts and its clips.</summary>

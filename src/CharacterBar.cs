@@ -1,14 +1,16 @@
 using UnityEngine;
 
 /// <summary>
-/// The bar that holds the character controls in the game GUI (GUIManager.CharacterBar): it is
-/// switched on in character control, moved to the other side of the screen while the inventory
-/// is open, and slid below the screen when hidden.
+/// The bar that holds the character controls in the game GUI (GUIManager.CharacterBar): it sits in
+/// the bottom right corner of the GUI, is switched on in character control, moves to the bottom
+/// left corner while the inventory is open, and slides below the screen when hidden.
 /// </summary>
 public class CharacterBar : MasterBehaviour
 {
 	HideLerp hideLerp;
-	Vector3 originalLocalPosition;
+	Vector3 rightLocalPosition;
+	Vector3 leftLocalPosition;
+	Vector3 hiddenOffset;
 	bool shifted;
 	bool hidden;
 
@@ -19,12 +21,18 @@ public class CharacterBar : MasterBehaviour
 
 	public override void Setup()
 	{
-		originalLocalPosition = transform.localPosition;
+		Camera camera = Jellies.GuiManager.Camera;
+		Bounds bounds = gameObject.TotalBounds(true);
+		Vector3 corner = new Vector3(ScreenAlign.FrustumTopRight(camera).x - bounds.extents.x, ScreenAlign.FrustumBottomLeft(camera).y + bounds.extents.y, bounds.center.z);
+		transform.position += corner - bounds.center;
+		rightLocalPosition = transform.localPosition;
+		leftLocalPosition = rightLocalPosition - Vector3.right * (ScreenAlign.FrustumTopRight(camera).x - ScreenAlign.FrustumBottomLeft(camera).x - bounds.size.x);
+		hiddenOffset = Vector3.down * bounds.size.y;
 		Place(false);
 	}
 
 	/// <summary>
-	/// Moves the bar to the mirrored place on the left (left), or back.
+	/// Moves the bar to the left corner (left), or back to the right one.
 	/// </summary>
 	public void Shift(bool left)
 	{
@@ -53,8 +61,8 @@ public class CharacterBar : MasterBehaviour
 
 	void Place(bool animated)
 	{
-		hideLerp.OriginalLocalPosition = shifted ? new Vector3(-originalLocalPosition.x, originalLocalPosition.y, originalLocalPosition.z) : originalLocalPosition;
-		hideLerp.HiddenLocalPosition = hideLerp.OriginalLocalPosition + Vector3.down * GUICamera.Instance.GetFrustum().height;
+		hideLerp.OriginalLocalPosition = shifted ? leftLocalPosition : rightLocalPosition;
+		hideLerp.HiddenLocalPosition = hideLerp.OriginalLocalPosition + hiddenOffset;
 		hideLerp.SetHidden(hidden, animated);
 	}
 }
