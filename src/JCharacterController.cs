@@ -375,11 +375,11 @@ public class JCharacterController : MasterBehaviour, IColliderOwner
                 bool verticalPan = panPosition.y < -panYTreshold;
                 if (verticalPan)
                 {
-                    PerformAction(new CharacterAction(currentHorizontalDirection == HorizontalDirection.Left ? CharacterActionType.ClimbDown : CharacterActionType.ClimbUp, panTap.TouchTime()));
+                    PerformAction(new CharacterAction(currentHorizontalDirection == HorizontalDirection.Left ? CharacterActionType.MoveRight : CharacterActionType.MoveLeft, panTap.TouchTime()));
                 }
                 else if (horizontalPan)
                 {
-                    PerformAction(new CharacterAction(currentHorizontalDirection == HorizontalDirection.Left ? CharacterActionType.ClimbUp : CharacterActionType.ClimbDown, panTap.TouchTime()));
+                    PerformAction(new CharacterAction(currentHorizontalDirection == HorizontalDirection.Left ? CharacterActionType.MoveLeft : CharacterActionType.MoveRight, panTap.TouchTime()));
                 }
             }
             else if (panPosition.y > -panYTreshold)

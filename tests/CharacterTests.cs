@@ -1,7 +1,90 @@
 using System;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
+
+public class CharacterTests
+{
+	static JCharacterController Jonze { get { return Jellies.CharacterManager.CharacterControllers[0]; } }
+	static JCharacterController Lux { get { return Jellies.CharacterManager.CharacterControllers[1]; } }
+	static JCharacterController XBird { get { return Jellies.CharacterManager.CharacterControllers[2]; } }
+
+	/// <summary>A new world: flat grass below y = 0, the characters at x = -2 (punch), 0 (climb) and 2 (fly).</summary>
+	internal static void StartGame()
+	{
+		GameState.PrepareNewWorld(0);
+		GameTests.StartGame();
+	}
+
+	internal static void Put(JellyType type, int x, int y, int width = 1, int height = 1)
+	{
+		for (int i = x; i < x + width; i++)
+		{
+			for (int j = y; j < y + height; j++)
+			{
+				Jellies.JellyManager.RemoveJellyAtPosition(new Vector2(i + 0.5f, j + 0.5f));
+				Jellies.JellyManager.DropJellyAtPosition(new Jelly(new CompoundType(type)), new Vector2(i + 0.5f, j + 0.5f), JellyAnimationFlag.NONE, false);
+			}
+		}
+	}
+
+	/// <summary>Where the character stands, to a hundredth (a collider stops 0.0001 clear of what it meets).</summary>
+	internal static Vector2 At(JCharacterController character)
+	{
+		return new Vector2((float)Math.Round(character.Data.Position.x, 2), (float)Math.Round(character.Data.Position.y, 2));
+	}
+
+	internal static CharacterState State(JCharacterController character)
+	{
+		return (CharacterState)typeof(JCharacterController).GetField("state", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(character);
+	}
+
+	/// <summary>
+	/// A finger down on the character, moved a little (the first moment of a drag never jumps) and
+	/// then by the offset, in world units, and held for the frames or until the condition holds.
+	/// </summary>
+	internal static void Drag(JCharacterController character, Vector2 offset, int frames, Func<bool> until = null)
+	{
+		Vector2 at = Camera.main.WorldToScreenPoint(character.GetFullBounds().center);
+		Vector2 to = at + offset * (Screen.height / GameCamera.Instance.GetFrustum().height);
+		Input.TouchDown(0, at);
+		Player.Run(1);
+		Input.TouchMove(0, Vector2.Lerp(at, to, 0.1f));
+		Player.Run(10);
+		Input.TouchMove(0, to);
+		Player.RunUntil(until ?? (() => false), frames);
+		Input.TouchUp(0, to);
+		Player.Run(1);
+	}
+
+	[Fact]
+	public void TheCharactersStandWalkJumpOntoAStepFallAndFlyClimbOrPunch()
+	{
+		using (new Game())
+		{
+			StartGame();
+			Put(JellyType.Brick, 4, 0, 3);
+			Put(JellyType.Brick, 10, 0, 1, 3);
+			Put(JellyType.Brick, -5, 0, 1, 2);
+			Player.Run(30);
+			Assert.Equal(new[] { new Vector2(-2f, 0f), new Vector2(0f, 0f), new Vector2(2f, 0f) }, new[] { At(Jonze), At(Lux), At(XBird) });
+
+			Drag(XBird, Vector2.up * 2, 60, () => State(XBird) == CharacterState.Flying);
+			Assert.Equal(CharacterState.Flying, State(XBird));
+			Drag(Jonze, Vector2.left * 2, 60, () => State(Jonze) == CharacterState.Punching);
+			Assert.True(Player.RunUntil(() => Jellies.JellyManager.JellyAtPosition(new Vector2(-4.5f, 1.5f)) == null, 60));
+			Assert.Null(Jellies.JellyManager.JellyAtPosition(new Vector2(-4.5f, 0.5f)));
+
+			Drag(Lux, Vector2.right * 2, 200, () => At(Lux).y == 1f);
+			Drag(Lux, Vector2.right * 2, 200, () => At(Lux).x > 7f && At(Lux).y == 0f);
+			Drag(Lux, Vector2.right * 2, 300, () => State(Lux) == CharacterState.ClimbingWall);
+			Drag(Lux, Vector2.right * 2, 300, () => At(Lux).y == 3f && State(Lux) == CharacterState.Normal);
+			Assert.Equal(CharacterState.Normal, State(Lux));
+			Assert.InRange(Lux.Data.Position.x, 10f, 11f);
+		}
+	}
+}
 
 public class CharacterRecordTests
 {
