@@ -84,6 +84,52 @@ public class CharacterTests
 			Assert.InRange(Lux.Data.Position.x, 10f, 11f);
 		}
 	}
+
+	static void Hold(JCharacterController character, CharacterActionType action, int frames)
+	{
+		for (int i = 0; i < frames; i++)
+		{
+			character.PerformAction(new CharacterAction(action, Time.time));
+			Player.Run(1);
+		}
+	}
+
+	[Fact]
+	public void StickyBouncyWaterTransportConveyorDanceAndCrumblingJelliesActOnTheCharacters()
+	{
+		using (new Game())
+		{
+			StartGame();
+			Jonze.SetPosition(new Vector2(-19.5f, 1f));
+			Lux.SetPosition(new Vector2(-10.5f, 1f));
+			XBird.SetPosition(new Vector2(20.5f, 4f));
+			Put(JellyType.ConveyorDR, -20, 0, 3);
+			Put(JellyType.Sticky, -11, 0, 3);
+			Put(JellyType.Bouncy, 20, 0, 2);
+			Assert.True(Player.RunUntil(() => XBird.Collider.Velocity.y > 10f, 60));
+			Hold(Lux, CharacterActionType.MoveRight, 60);
+			Assert.Equal(new Vector2(-10.5f, 1f), At(Lux));
+			Assert.InRange(Jonze.Data.Position.x, -18.5f, -17f);
+
+			Jonze.SetPosition(new Vector2(-24.5f, 1f));
+			Lux.SetPosition(new Vector2(11.5f, 1f));
+			XBird.SetPosition(new Vector2(0.5f, 1f));
+			Put(JellyType.Crumbling, -25, 0);
+			Put(JellyType.Water, 10, -3, 3, 3);
+			Put(JellyType.Dance, 0, 0);
+			Assert.True(Player.RunUntil(() => At(Jonze).y == 0f, 60));
+			Assert.Null(Jellies.JellyManager.JellyAtPosition(new Vector2(-24.5f, 0.5f)));
+			Assert.True(Player.RunUntil(() => Lux.AvailableContextualActionType == CharacterActionType.Swim, 60));
+			Assert.True(Player.RunUntil(() => Jellies.MusicManager.GetComponents<AudioSource>()[1].volume > 0f, 60));
+
+			Lux.SetPosition(new Vector2(3.5f, 0f));
+			Put(JellyType.Transport, 5, 0, 4);
+			Hold(Lux, CharacterActionType.MoveRight, 60);
+			Assert.True(Lux.IsTeleporting);
+			Assert.True(Player.RunUntil(() => !Lux.IsTeleporting, 120));
+			Assert.InRange(Lux.Data.Position.x, 9f, 10f);
+		}
+	}
 }
 
 public class CharacterRecordTests
