@@ -130,6 +130,58 @@ public class CharacterTests
 			Assert.InRange(Lux.Data.Position.x, 9f, 10f);
 		}
 	}
+
+	[Fact]
+	public void ACharacterRidesAMovingPlatform()
+	{
+		using (new Game())
+		{
+			StartGame();
+			Jellies.CurrentWorld.CurrentRealm.AddNewObjectAt(new Vector2(6.5f, 3.5f), Jellies.JObjects.BlueprintForType(JObjectType.MovingObject));
+			MovingPlatform platform = Jellies.CurrentWorld.CurrentRealm.SectionManager.SectionAtPosition(new Vector2(6.5f, 3.5f)).Objects[0].GetMovingPlatform();
+			Player.Run(1);
+			Lux.SetPosition(platform.Collider.Bounds.center + Vector2.up);
+			Assert.True(Player.RunUntil(() => Lux.IsOnMovingPlatform(), 30));
+			for (int i = 0; i < 4; i++)
+			{
+				Vector2 offset = Lux.Data.Position - platform.Collider.Position;
+				Player.Run(30);
+				Assert.Equal(offset.x, (Lux.Data.Position - platform.Collider.Position).x, 3);
+				Assert.Equal(platform.Collider.Bounds.yMax, Lux.Data.Position.y, 2);
+			}
+		}
+	}
+
+	[Fact]
+	public void DraggingACharacterMovesItWithTheCameraAndATapSelectsIt()
+	{
+		using (new Game())
+		{
+			StartGame();
+			Player.Run(10);
+			// The camera follows the dragged character, so a finger held away from it keeps it walking.
+			Drag(XBird, Vector2.left * 4, 90);
+			Assert.InRange(XBird.Data.Position.x, -3f, 0f);
+			Assert.Equal(XBird, GameCamera.Instance.GetFollowedObject());
+			Assert.InRange(GameCamera.Instance.GetCurrentPosition().x - XBird.Data.Position.x, -0.5f, 1f);
+			Assert.Equal(WorldInputMode.Normal, Jellies.InputManager.Mode);
+
+			Game.Tap(Lux.GetFullBounds().center);
+			Assert.Equal(Lux, Jellies.GuiManager.GetSelectedCharacter());
+			Assert.Equal(WorldInputMode.CharacterControl, Jellies.InputManager.Mode);
+			Assert.True(Player.RunUntil(() => (GameCamera.Instance.GetCurrentPosition() - Lux.Data.Position - Vector2.up).magnitude < 0.1f, 60));
+
+			// The bar's control makes the selected character take the action its place offers.
+			Vector2 control = GUICamera.Instance.Camera.WorldToScreenPoint(Jellies.GuiManager.CharacterBar.transform.position);
+			Input.TouchDown(0, control);
+			Assert.True(Player.RunUntil(() => Lux.Data.Position.y > 1f, 30));
+			Input.TouchUp(0, control);
+
+			Game.Tap(new Vector3(Lux.Data.Position.x - 4f, 4f));
+			Assert.Null(Jellies.GuiManager.GetSelectedCharacter());
+			Assert.Equal(WorldInputMode.Normal, Jellies.InputManager.Mode);
+		}
+	}
 }
 
 public class CharacterRecordTests
