@@ -70,11 +70,11 @@ public class CharacterTests
 			Player.Run(30);
 			Assert.Equal(new[] { new Vector2(-2f, 0f), new Vector2(0f, 0f), new Vector2(2f, 0f) }, new[] { At(Jonze), At(Lux), At(XBird) });
 
-			Drag(XBird, Vector2.up * 2, 60, () => State(XBird) == CharacterState.Flying);
-			Assert.Equal(CharacterState.Flying, State(XBird));
 			Drag(Jonze, Vector2.left * 2, 60, () => State(Jonze) == CharacterState.Punching);
 			Assert.True(Player.RunUntil(() => Jellies.JellyManager.JellyAtPosition(new Vector2(-4.5f, 1.5f)) == null, 60));
 			Assert.Null(Jellies.JellyManager.JellyAtPosition(new Vector2(-4.5f, 0.5f)));
+			Drag(XBird, Vector2.up * 2, 60, () => State(XBird) == CharacterState.Flying);
+			Assert.Equal(CharacterState.Flying, State(XBird));
 
 			Drag(Lux, Vector2.right * 2, 200, () => At(Lux).y == 1f);
 			Drag(Lux, Vector2.right * 2, 200, () => At(Lux).x > 7f && At(Lux).y == 0f);
@@ -180,6 +180,64 @@ public class CharacterTests
 			Game.Tap(new Vector3(Lux.Data.Position.x - 4f, 4f));
 			Assert.Null(Jellies.GuiManager.GetSelectedCharacter());
 			Assert.Equal(WorldInputMode.Normal, Jellies.InputManager.Mode);
+		}
+	}
+
+	[Fact]
+	public void TheSweepStopsAtJellyOnEverySideAndAtAOneWayColliderOnlyFromAbove()
+	{
+		using (new Game())
+		{
+			StartGame();
+			Put(JellyType.Red, 5, 0, 1, 2);
+			Put(JellyType.Red, -3, 3, 2);
+			Jellies.CurrentWorld.CurrentRealm.CollisionSystem.AddMovingPlatformCollider(new PrimitiveCollider(Jellies.CurrentWorld, new Vector2(-1f, 2f), new Rect(0f, 0f, 4f, 0.2f), CollisionLayer.MovingPlatforms, 0, CollisionDirection.Down));
+			Player.Run(10);
+
+			Hold(XBird, CharacterActionType.MoveRight, 90);
+			Assert.Equal(new Vector2(4.7f, 0f), At(XBird));
+			Hold(Jonze, CharacterActionType.Jump, 1);
+			Assert.True(Player.RunUntil(() => Jonze.Collider.Velocity.y < 0f, 60));
+			Assert.InRange(Jonze.GetFullBounds().yMax, 2.95f, 3f);
+
+			// Lux rises through the one-way collider and lands on it.
+			Hold(Lux, CharacterActionType.Jump, 1);
+			Assert.True(Player.RunUntil(() => Lux.Data.Position.y > 2.2f, 60));
+			Assert.True(Player.RunUntil(() => Lux.Collider.Velocity.y == 0f, 60));
+			Assert.Equal(2.2f, At(Lux).y);
+		}
+	}
+
+	[Fact]
+	public void StatesFollowHeadFeetAndWater()
+	{
+		using (new Game())
+		{
+			StartGame();
+			Put(JellyType.Red, -6, 1, 2);
+			Put(JellyType.Red, -1, 3, 2);
+			Put(JellyType.Water, 4, -3, 3, 3);
+			Player.Run(10);
+
+			// A low ceiling makes Jonze crouch under it and stand again past it.
+			Hold(Jonze, CharacterActionType.MoveLeft, 60);
+			Assert.Equal(CharacterState.Crouching, State(Jonze));
+			Hold(Jonze, CharacterActionType.MoveLeft, 120);
+			Assert.Equal(CharacterState.Normal, State(Jonze));
+			Assert.True(Jonze.Data.Position.x < -6f);
+
+			// Lux, a climber, jumps up to the ceiling, hangs there, and drops.
+			Hold(Lux, CharacterActionType.Jump, 1);
+			Assert.True(Player.RunUntil(() => State(Lux) == CharacterState.ClimbingCeiling, 60));
+			Assert.Equal(CharacterActionType.Drop, Lux.AvailableContextualActionType);
+			Hold(Lux, CharacterActionType.Drop, 5);
+			Assert.True(Player.RunUntil(() => State(Lux) == CharacterState.Normal, 60));
+
+			// XBird sinks in water, where a swim stroke is a jump.
+			XBird.SetPosition(new Vector2(5.5f, 0f));
+			Assert.True(Player.RunUntil(() => XBird.AvailableContextualActionType == CharacterActionType.Swim, 60));
+			Hold(XBird, CharacterActionType.Swim, 1);
+			Assert.True(Player.RunUntil(() => State(XBird) == CharacterState.Jumping && XBird.Collider.Velocity.y > 0f, 10));
 		}
 	}
 }
