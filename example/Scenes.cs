@@ -143,6 +143,50 @@ public static class Scenes
 		gui.Toolbar.ScrollBall.activeOutline = Art("ActiveOutline", gui.Toolbar.ScrollBall.transform);
 		gui.Toolbar.BackgroundPlate = Add<ToolbarBackgroundPlate>("BackgroundPlate", gui.Toolbar.transform);
 		Art("Plate", gui.Toolbar.BackgroundPlate.transform);
+		BuildGamePhoto(gui);
+	}
+
+	/// <summary>
+	/// The photo part of the game scene: the photo frame, the photo and album buttons, photo
+	/// capture, and photo placement with its photo mesh (tapped to place), search background,
+	/// placement frame and search visual, whose animator follows Photo/PhotoSearch; the salt of the
+	/// block code. What placement shows starts put away.
+	/// </summary>
+	public static void BuildGamePhoto(GUIManager gui)
+	{
+		gui.SaltImage = Resources.Load<Texture2D>("Photo/SaltImage");
+		gui.PhotoFrame = Add<PhotoFrameController>("PhotoFrame", null);
+		gui.PhotoFrame.TopFrame = Art("Top", gui.PhotoFrame.transform).transform;
+		gui.PhotoFrame.BottomFrame = Art("Bottom", gui.PhotoFrame.transform).transform;
+		gui.PhotoFrame.LeftFrame = Art("Left", gui.PhotoFrame.transform).transform;
+		gui.PhotoFrame.RightFrame = Art("Right", gui.PhotoFrame.transform).transform;
+
+		PhotoCaptureController capture = Add<PhotoCaptureController>("PhotoCapture", null);
+		SetSerialized(gui, "PhotoCaptureController", capture);
+		gui.PhotoButton = Add<GamePhotoButton>("PhotoButton", null);
+		gui.PhotoButton.PhotoCaptureController = capture;
+		Art("Icon", gui.PhotoButton.transform);
+		gui.AlbumButton = Add<GameAlbumButton>("AlbumButton", null);
+		Art("Icon", gui.AlbumButton.transform);
+
+		PhotoPlacementController placement = Add<PhotoPlacementController>("PhotoPlacement", null);
+		SetSerialized(gui, "PhotoPlacementController", placement);
+		placement.PlacementMesh = Art("PlacementMesh", placement.transform).GetComponent<MeshRenderer>();
+		placement.PlacementMesh.enabled = false;
+		placement.PlacementSearchBg = Art("SearchBg", placement.transform).GetComponent<MeshRenderer>();
+		placement.PlacementSearchBg.enabled = false;
+		placement.PlacementFrame = Art("PlacementFrame", placement.transform);
+		placement.PlacementFrame.SetActive(false);
+		placement.LoadingVisualiser = Add<Animator>("LoadingVisualiser", placement.transform);
+		placement.LoadingVisualiser.runtimeAnimatorController = Resources.Load<RuntimeAnimatorController>("Photo/PhotoSearch");
+		Art("PhotoToStampEffect", placement.transform).SetActive(false);
+		placement.AppearAnimationCurve = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f));
+	}
+
+	/// <summary>A reference the scene holds in a field that the code keeps private ([SerializeField]).</summary>
+	static void SetSerialized(object target, string field, object value)
+	{
+		target.GetType().GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(target, value);
 	}
 
 	/// <summary>The template of the pooled jelly eyes, with its parts and its clips.</summary>

@@ -18,14 +18,18 @@ public class GamePhotoButton : MasterBehaviour
 	}
 
 	/// <summary>
-	/// Hidden, it sits its own height and half a unit higher.
+	/// It sits in the top right corner of the GUI camera's view, and hidden, above it.
 	/// </summary>
 	public override void Setup()
 	{
+		Camera camera = Jellies.GuiManager.Camera;
+		Bounds bounds = gameObject.TotalBounds();
+		Vector3 corner = new Vector3(ScreenAlign.FrustumTopRight(camera).x - bounds.extents.x, ScreenAlign.FrustumTopRight(camera).y - bounds.extents.y, bounds.center.z);
+		transform.position += corner - bounds.center;
 		hideLerp.OriginalLocalPosition = transform.localPosition;
-		hideLerp.HiddenLocalPosition = transform.localPosition + Vector3.up * (RecursiveAdditions.TotalBounds(gameObject, true).size.y + 0.5f);
+		hideLerp.HiddenLocalPosition = transform.localPosition + Vector3.up * bounds.size.y;
 		sphere = Sphere.BoundingSphereForGameObject(gameObject);
-		button = new ButtonGesture(new TouchReceiver(TouchPriority.GUI, touch => gameObject.activeInHierarchy && touch.HitTest(sphere.Translate(transform.position), Jellies.GuiManager.Camera)));
+		button = new ButtonGesture(new TouchReceiver(TouchPriority.GUI, touch => touch.HitTest(sphere.Translate(transform.position), camera)));
 	}
 
 	public override void Tick()

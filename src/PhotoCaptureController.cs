@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using BlockCode;
+using PhotoPlacement;
 using UnityEngine;
 
 /// <summary>
@@ -41,13 +42,15 @@ public class PhotoCaptureController : MasterBehaviour, NativeImagePicker.ImagePi
 	{
 		yield return new WaitForEndOfFrame();
 
-		int areaWidth = GameCamera.Instance.GetCurrentZoomLevelType() == ZoomLevelType.Close ? 7 : 14;
-		Vector2 center = GameCamera.Instance.GetCurrentPosition();
-		Vector2i origin = new Vector2i((int)Mathf.Round(center.x - areaWidth / 2f), (int)Mathf.Round(center.y - areaWidth / 2f));
+		CompactEncodedAreaData area = new CompactEncodedAreaData { AreaWidth = GameCamera.Instance.GetCurrentZoomLevelType() == ZoomLevelType.Close ? 7 : 14 };
+		// The area is framed around the camera as placement snaps it, so that a placed area lands
+		// where the camera then is.
+		Vector2 corner = WaitingForPlacement.GetGridClampedCameraPosition(new StateContext { CompactAreaData = area }) - Vector2.one * (area.AreaWidth / 2f);
+		Vector2i origin = new Vector2i((int)corner.x, (int)corner.y);
 
-		Color32[] code = CreateBlockCode(CaptureArea(origin, areaWidth));
+		Color32[] code = CreateBlockCode(CaptureArea(area, origin));
 		int size = Encoder.BlockCodeImageWidth;
-		Texture2D picture = TextureBlitter.PointResize(new Texture2D(size, size), ReadScreen(origin, areaWidth));
+		Texture2D picture = TextureBlitter.PointResize(new Texture2D(size, size), ReadScreen(origin, area.AreaWidth));
 
 		// The code fills the bottom rows, the picture the rows above it.
 		Texture2D photo = new Texture2D(size, size + Encoder.BlockCodeImageHeight);
@@ -69,10 +72,11 @@ public class PhotoCaptureController : MasterBehaviour, NativeImagePicker.ImagePi
 	/// <summary>
 	/// The jellies of the area's cells and the objects whose grid position lies in it.
 	/// </summary>
-	static CompactEncodedAreaData CaptureArea(Vector2i origin, int areaWidth)
+	static CompactEncodedAreaData CaptureArea(CompactEncodedAreaData area, Vector2i origin)
 	{
 		Realm realm = Jellies.CurrentWorld.CurrentRealm;
-		CompactEncodedAreaData area = new CompactEncodedAreaData { AreaWidth = areaWidth, Cells = new CompoundType[areaWidth * areaWidth] };
+		int areaWidth = area.AreaWidth;
+		area.Cells = new CompoundType[areaWidth * areaWidth];
 		HashSet<Section> sections = new HashSet<Section>();
 		for (int y = 0; y < areaWidth; y++)
 		{

@@ -43,8 +43,8 @@ public class PhotoPlacementController : MasterBehaviour
 				new DoPlacement()
 			}, inactive, context);
 
-		Collider placementCollider = PlacementMesh.GetComponent<Collider>();
-		placeTap = new TapGesture(new TouchReceiver(TouchPriority.GUI, touch => PlacementMesh.enabled && touch.HitTest(placementCollider, Jellies.GuiManager.Camera)));
+		// The mesh changes its size as it appears, so its bounds are taken at each touch.
+		placeTap = new TapGesture(new TouchReceiver(TouchPriority.GUI, touch => PlacementMesh.enabled && touch.HitTest(Sphere.BoundingSphereForGameObject(PlacementMesh.gameObject).Translate(PlacementMesh.transform.position), Jellies.GuiManager.Camera)));
 	}
 
 	/// <summary>

@@ -35,6 +35,79 @@ public class PhotoTests
 		return new BlockCodeDataContainer(new SaltWrapSerializable(payload, Resources.Load<Texture2D>("Photo/SaltImage")));
 	}
 
+	/// <summary>The game scene, with the SDK's controller that the intro leaves behind.</summary>
+	static void StartGame()
+	{
+		GameState.PrepareNewWorld(0);
+		GameTests.StartGame();
+		new GameObject("MelreDor", typeof(MelreDor.Controller));
+	}
+
+	/// <summary>A finger down and up on a GUI object, as the GUI camera shows it.</summary>
+	static void TapGui(Component target)
+	{
+		Vector2 screen = GUICamera.Instance.Camera.WorldToScreenPoint(target.transform.position);
+		Input.TouchDown(0, screen);
+		Player.Run(2);
+		Input.TouchUp(0, screen);
+		Player.Run(2);
+	}
+
+	/// <summary>
+	/// Enters photo capture with the photo button and takes the photo with it; gives back the PNG
+	/// that the game handed to the album, read from the device stand-in's Java array.
+	/// </summary>
+	static byte[] TakePhoto()
+	{
+		TapGui(Jellies.GuiManager.PhotoButton);
+		System.IntPtr mark = AndroidJNIHelper.ConvertToJNIArray(new byte[0]);
+		TapGui(Jellies.GuiManager.PhotoButton);
+		return AndroidJNI.FromByteArray(new System.IntPtr(mark.ToInt64() + 1));
+	}
+
+	/// <summary>Whether the GUI is in the mode: a switch to the current mode is refused.</summary>
+	static bool InMode<T>() where T : JellyGUI.IModeController
+	{
+		return !Jellies.GuiManager.RequestGUIModeSwitch<T>();
+	}
+
+	[Fact]
+	public void ThePhotoButtonFramesTheWorldAndTakesAPhotoForTheAlbum()
+	{
+		using (Game game = new Game())
+		{
+			StartGame();
+			byte[] png = TakePhoto();
+			Assert.Equal(new Vector2i(534, 534 + 168), ImageHeader.GetDimensions(png));
+			Assert.Contains("Android: com.draletra.blocks.nativebridge.NativeBridge.SavePngToAlbum([B)Z (no plugin: false)", game.Log);
+			Assert.Contains("Android: com.draletra.plugin.Mixpanel.trackEventWithProperties([In App]-Photo Taken, {\"Zoom Level\":\"1\"})", game.Log);
+			Assert.True(InMode<JellyGUI.NormalMode>());
+		}
+	}
+
+	[Fact]
+	public void APhotoWithABlockCodeIsSearchedAndItsAreaPlacedWhereTheCameraIs()
+	{
+		using (Game game = new Game())
+		{
+			StartGame();
+			Jellies.JellyManager.DrawJellyAtPosition(new Jelly(new CompoundType(JellyType.Red)), Vector2.zero);
+			Jellies.CurrentWorld.CurrentRealm.AddNewObjectAt(new Vector2(2f, 0f), Jellies.JObjects.BlueprintForType(JObjectType.Rock));
+			Texture2D photo = new Texture2D(2, 2);
+			photo.LoadImage(TakePhoto());
+
+			GameCamera.Instance.PanByAmount(new Vector2(20f, 0f));
+			Jellies.GuiManager.OpenPhotoPlacementWithPhoto(photo);
+			MeshRenderer placement = Object.FindObjectOfType<PhotoPlacementController>().PlacementMesh;
+			Assert.True(Player.RunUntil(() => placement.transform.localScale.x > 0.2f, 200));
+			TapGui(placement);
+			Assert.Equal(JellyType.Red, Jellies.JellyManager.JellyAtPosition(new Vector2(20f, 0f)).CompoundType[0]);
+			Assert.Contains(Jellies.CurrentWorld.CurrentRealm.SectionManager.SectionAtPosition(new Vector2(22f, 0f)).Objects, o => o.GridPosition == new Vector2i(22, 0) && o.Blueprint.Type == JObjectType.Rock);
+			Assert.Contains("Android: com.draletra.plugin.Mixpanel.trackEventWithProperties([In App]-Selected Photo, {\"Valid\":\"Yes\"})", game.Log);
+			Assert.True(InMode<JellyGUI.NormalMode>());
+		}
+	}
+
 	[Fact]
 	public void BytesGoThroughABlockCodePngAndBackAndAChangedByteFailsTheChecksum()
 	{
@@ -72,6 +145,38 @@ public class PhotoTests
 		MemoryStream jpeg = new MemoryStream();
 		new ImageWriter().WriteJpg(new byte[300 * 20 * 3], 300, 20, ColorComponents.RedGreenBlue, jpeg, 90);
 		Assert.Equal(new Vector2i(300, 20), ImageHeader.GetDimensions(jpeg.ToArray()));
+	}
+
+	[Fact]
+	public void TheAlbumButtonAsksTheDevicesPickerWhoseAnswerWithoutAPhotoKeepsPhotoCapture()
+	{
+		using (Game game = new Game())
+		{
+			StartGame();
+			TapGui(Jellies.GuiManager.PhotoButton);
+			TapGui(Jellies.GuiManager.AlbumButton);
+			Assert.Contains("Android: com.draletra.blocks.nativebridge.ImagePicker.LoadImageFromAlbum(com.unity3d.player.UnityPlayer.currentActivity, PhotoPicker, PickedPhoto)", game.Log);
+			Assert.Contains("Android: com.draletra.plugin.Mixpanel.trackEvent([In App]-Pressed Camera Roll)", game.Log);
+
+			GameObject.Find("PhotoPicker").GetComponent<NativeImagePicker>().PickedPhoto("{\"width\":2,\"height\":2,\"size\":16}");
+			Assert.Contains("Android: com.draletra.blocks.nativebridge.ImagePicker.CollectImageData([B)Z (no plugin: false)", game.Log);
+			Assert.True(InMode<JellyGUI.PhotoCaptureMode>());
+		}
+	}
+
+	[Fact]
+	public void APhotoWithoutABlockCodeIsRefusedAfterTheSearch()
+	{
+		using (Game game = new Game())
+		{
+			StartGame();
+			MeshRenderer shown = Object.FindObjectOfType<PhotoPlacementController>().PlacementMesh;
+			Jellies.GuiManager.OpenPhotoPlacementWithPhoto(new Texture2D(64, 64));
+			Assert.True(shown.enabled);
+			Assert.True(Player.RunUntil(() => !shown.enabled, 300));
+			Assert.Contains("Android: com.draletra.plugin.Mixpanel.trackEventWithProperties([In App]-Selected Photo, {\"Valid\":\"No\"})", game.Log);
+			Assert.True(InMode<JellyGUI.NormalMode>());
+		}
 	}
 
 	[Fact]

@@ -1,9 +1,10 @@
 namespace JellyGUI
 {
 	/// <summary>
-	/// Photo capture: the HUD slides away, the photo frame shows in the capture colour with the
-	/// album button, and the PhotoCaptureController frames the world until the photo button takes
-	/// the photo (entered from the photo button, or by Jellies when the game opens in camera state).
+	/// Photo capture: the toolbar and the home button slide away, the photo frame shows in the
+	/// capture colour with the album button, and the PhotoCaptureController frames the world until
+	/// the photo button takes the photo; the zoom button stays, as the zoom sets the area's size
+	/// (entered from the photo button, or by Jellies when the game opens in camera state).
 	/// </summary>
 	public class PhotoCaptureMode : IModeController
 	{
@@ -37,9 +38,7 @@ namespace JellyGUI
 		{
 			GUIManager gui = Jellies.GuiManager;
 			gui.HideToolbar(true, true);
-			gui.HideCharacterBar(true, true);
 			gui.HideHomeButton(true, true);
-			gui.HideZoomButton(true, true);
 			gui.AlbumButton.gameObject.SetActive(true);
 			gui.PhotoFrame.SetFrameColor(gui.PhotoCaptureModeFrameColor);
 			gui.PhotoFrame.Show();
@@ -57,9 +56,7 @@ namespace JellyGUI
 			gui.PhotoFrame.Hide();
 			gui.AlbumButton.gameObject.SetActive(false);
 			gui.HideToolbar(false, true);
-			gui.HideCharacterBar(false, true);
 			gui.HideHomeButton(false, true);
-			gui.HideZoomButton(false, true);
 		}
 
 		public void OnCameraPanStopped()

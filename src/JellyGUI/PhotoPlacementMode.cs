@@ -1,10 +1,11 @@
 namespace JellyGUI
 {
 	/// <summary>
-	/// Photo placement: the HUD slides away, the photo frame shows in the placement colour, and the
-	/// photo in Context.PhotoToPlace goes to the PhotoPlacementController, whose states search it
-	/// for a block code and place the area it carries. When they are done, or the close button
-	/// cancels them, the GUI goes back to normal mode.
+	/// Photo placement: the toolbar, the home and the photo button slide away, the photo frame
+	/// shows in the placement colour, and the photo in Context.PhotoToPlace goes to the
+	/// PhotoPlacementController, whose states search it for a block code and place the area it
+	/// carries. When they are done, or the close button cancels them, the GUI goes back to normal
+	/// mode.
 	/// </summary>
 	public class PhotoPlacementMode : IModeController
 	{
@@ -39,9 +40,7 @@ namespace JellyGUI
 			Context guiContext = (Context)context;
 			GUIManager gui = Jellies.GuiManager;
 			gui.HideToolbar(true, true);
-			gui.HideCharacterBar(true, true);
 			gui.HideHomeButton(true, true);
-			gui.HideZoomButton(true, true);
 			gui.HidePhotoButton(true, true);
 			gui.PhotoFrame.SetFrameColor(gui.PhotoPlacementModeFrameColor);
 			gui.PhotoFrame.Show();
@@ -67,9 +66,7 @@ namespace JellyGUI
 			}
 			gui.PhotoFrame.Hide();
 			gui.HideToolbar(false, true);
-			gui.HideCharacterBar(false, true);
 			gui.HideHomeButton(false, true);
-			gui.HideZoomButton(false, true);
 			gui.HidePhotoButton(false, true);
 		}
 
