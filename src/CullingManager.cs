@@ -4,7 +4,8 @@ using UnityEngine;
 /// <summary>
 /// A sub-component of the game root (Jellies.cullingManager) that renders the sections of the
 /// current realm that the game camera sees, after every frame: a section coming into view loads
-/// its objects' views, one going out of view unloads them.
+/// its objects' views, one going out of view unloads them. The characters in the sections shown
+/// are active, the others wait.
 /// </summary>
 [System.Serializable]
 public class CullingManager : SubComponent
@@ -45,5 +46,15 @@ public class CullingManager : SubComponent
 		List<Section> last = rendered;
 		rendered = inView;
 		inView = last;
+		// A character runs while its section is shown, and stops (its object put away) while not.
+		foreach (JCharacterController character in Jellies.CharacterManager.CharacterControllers)
+		{
+			if (character != null)
+			{
+				bool shown = rendered.Contains(sectionManager.SectionAtPosition(character.Data.Position));
+				character.gameObject.SetActive(shown);
+				character.Active = shown;
+			}
+		}
 	}
 }
