@@ -187,6 +187,7 @@ public class GuiScrollBall : MasterBehaviour
 				// update both the camera and ball
 				diff *= scrollMultiplier;
 				gameCamera.PanByAmount(diff, 0.2f);
+				UpdateRotationSpeedWithWorldDiff(diff);
 			}
 		}
 

@@ -379,6 +379,7 @@ public class WorldInputManager : SubComponent
                 }
 
 				gameCamera.PanByAmount(cameraPan.PullTranslation());
+				Jellies.GuiManager.Toolbar.ScrollBall.UpdateRotationSpeedWithWorldDiff(cameraPan.PullTranslation());
 			}
 		}
 	}
