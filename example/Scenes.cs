@@ -1,6 +1,7 @@
 // The host's scene builders: each creates the behaviours that its scene's code reaches, on plain
 // GameObjects, and binds the references between them that the code dereferences. Art is a blank
 // placeholder: an object that the code sizes or shows gets a renderer, nothing more.
+using System.Collections.Generic;
 using UnityEngine;
 
 public static class Scenes
@@ -125,27 +126,95 @@ public static class Scenes
 		gui.GuiCamera = guiCamera.gameObject.AddComponent<GUICamera>();
 		gui.HomeButton = Add<GameHomeButton>("HomeButton", null);
 		gui.HomeButton.Icon = Art("Icon", gui.HomeButton.transform).GetComponent<Renderer>();
-		gui.Toolbar = Add<GuiToolbar>("Toolbar", null);
-		gui.Toolbar.ActiveMarker = Art("ActiveMarker", gui.Toolbar.transform);
-		gui.Toolbar.ActiveMarker.AddComponent<MeshFilter>();
-		JellyItem grass = Add<JellyItem>("GrassItem", gui.Toolbar.transform);
-		grass.Type = JellyType.Grass;
-		Art("Icon", grass.transform);
-		gui.Toolbar.DefualtItem = grass;
-		gui.DrawItem = Add<DrawItem>("DrawItem", gui.Toolbar.transform);
+		BuildGameGui(gui);
+		BuildGamePhoto(gui);
+	}
+
+	/// <summary>
+	/// The GUI's part of the game scene: the toolbar with a button for each base jelly (grass, the
+	/// default), the pen, the eraser and the inventory button, its scroll ball and plate (a flat
+	/// placeholder, as the plate is stretched to fill the toolbar's width); the
+	/// inventory panel with a tab and a list for each category, whose slots are the Gui prefabs; the
+	/// tool frame and the zoom button. The panel rests beyond the right edge of the GUI camera's view
+	/// and opens inside it, clear of the buttons at that edge, with its tabs on the left of its lists.
+	/// </summary>
+	public static void BuildGameGui(GUIManager gui)
+	{
+		GuiToolbar toolbar = gui.Toolbar = Add<GuiToolbar>("Toolbar", null);
+		toolbar.ActiveMarker = Art("ActiveMarker", toolbar.transform);
+		toolbar.ActiveMarker.AddComponent<MeshFilter>();
+		List<GuiItem> left = new List<GuiItem>();
+		foreach (JellyType type in new[] { JellyType.Grass, JellyType.Red, JellyType.Yellow, JellyType.Magic })
+		{
+			JellyItem item = Add<JellyItem>(type + "Item", toolbar.transform);
+			item.Type = type;
+			Art("Icon", item.transform);
+			left.Add(item);
+		}
+		toolbar.DefualtItem = left[0];
+		gui.DrawItem = Add<DrawItem>("DrawItem", toolbar.transform);
 		gui.DrawItem.PenTransform = Art("Pen", gui.DrawItem.transform).transform;
 		gui.DrawItem.PenTipTransform = new GameObject("PenTip").transform;
 		gui.DrawItem.PenTipTransform.parent = gui.DrawItem.PenTransform;
 		gui.DrawItem.PenBody = Art("PenBody", gui.DrawItem.PenTransform).transform;
 		gui.DrawItem.PenBody.gameObject.AddComponent<MeshFilter>().sharedMesh = new Mesh();
-		gui.Toolbar.LeftItems = new GuiItem[] { gui.Toolbar.DefualtItem, gui.DrawItem };
-		gui.Toolbar.ScrollBall = Add<GuiScrollBall>("ScrollBall", gui.Toolbar.transform);
-		gui.Toolbar.ScrollBall.ballTransform = Art("Ball", gui.Toolbar.ScrollBall.transform).transform;
-		gui.Toolbar.ScrollBall.inactiveOutline = Art("InactiveOutline", gui.Toolbar.ScrollBall.transform);
-		gui.Toolbar.ScrollBall.activeOutline = Art("ActiveOutline", gui.Toolbar.ScrollBall.transform);
-		gui.Toolbar.BackgroundPlate = Add<ToolbarBackgroundPlate>("BackgroundPlate", gui.Toolbar.transform);
-		Art("Plate", gui.Toolbar.BackgroundPlate.transform);
-		BuildGamePhoto(gui);
+		left.Add(gui.DrawItem);
+		gui.DeleteItem = Add<DeleteItem>("DeleteItem", toolbar.transform);
+		gui.DeleteItem.Frame = Art("Frame", gui.DeleteItem.transform);
+		gui.DeleteItem.HeadTransform = Art("Head", gui.DeleteItem.transform).transform;
+		gui.DeleteItem.HeadTransform.gameObject.AddComponent<Animation>();
+		left.Add(gui.DeleteItem);
+		toolbar.LeftItems = left.ToArray();
+
+		InventoryToggleItem toggle = toolbar.InventoryToggle = Add<InventoryToggleItem>("InventoryToggle", toolbar.transform);
+		toggle.FlipButtonTransform = Art("FlipButton", toggle.transform).transform;
+		toggle.PlusTransform = Art("Plus", toggle.FlipButtonTransform).transform;
+		toggle.SelectionMissingIcon = Art("SelectionMissing", toggle.FlipButtonTransform);
+		toggle.BackgroundPlate_Object = Art("ObjectPlate", toggle.FlipButtonTransform);
+		toggle.BackgroundPlate_Block = Art("BlockPlate", toggle.FlipButtonTransform);
+		toggle.JellyItem = Object.Instantiate(Resources.Load<GameObject>("Gui/InventoryJellyItem").GetComponent<InventoryJellyItem>());
+		toggle.JellyItem.transform.parent = toggle.transform;
+		toggle.ObjectItem = Object.Instantiate(Resources.Load<GameObject>("Gui/InventoryObjectItem").GetComponent<InventoryObjectItem>());
+		toggle.ObjectItem.transform.parent = toggle.transform;
+		toolbar.RightItems = new GuiItem[] { toggle };
+
+		toolbar.ScrollBall = Add<GuiScrollBall>("ScrollBall", toolbar.transform);
+		toolbar.ScrollBall.ballTransform = Art("Ball", toolbar.ScrollBall.transform).transform;
+		toolbar.ScrollBall.inactiveOutline = Art("InactiveOutline", toolbar.ScrollBall.transform);
+		toolbar.ScrollBall.activeOutline = Art("ActiveOutline", toolbar.ScrollBall.transform);
+		toolbar.BackgroundPlate = Add<ToolbarBackgroundPlate>("BackgroundPlate", toolbar.transform);
+		Art("Plate", toolbar.BackgroundPlate.transform).AddComponent<MeshFilter>().sharedMesh = Resources.Load<Mesh>("Gui/Meshes/Plate");
+
+		Inventory inventory = toolbar.Inventory = Add<Inventory>("Inventory", null);
+		float viewEdge = gui.GuiCamera.GetComponent<Camera>().orthographicSize * gui.GuiCamera.GetComponent<Camera>().aspect;
+		inventory.ActiveX = viewEdge - 1.5f;
+		inventory.InactiveX = viewEdge + 2f;
+		inventory.ActiveMarker = Art("ActiveMarker", inventory.transform);
+		inventory.InventoryTabs = Add<InventoryTabs>("Tabs", inventory.transform);
+		inventory.InventoryTabs.transform.localPosition = new Vector3(-1f, 0f, 0f);
+		inventory.InventoryTabs.Tabs = new InventoryTab[6];
+		for (int i = 0; i < 6; i++)
+		{
+			InventoryCategory category = (InventoryCategory)i;
+			InventoryTab tab = inventory.InventoryTabs.Tabs[i] = Add<InventoryTab>(category + "Tab", inventory.InventoryTabs.transform);
+			tab.InventoryCategory = category;
+			tab.Shadow = Art("Shadow", tab.transform);
+			tab.StretchingBackground = Art("Background", tab.transform);
+			tab.Bottom = Art("Bottom", tab.transform);
+			tab.Icon = Art("Icon", tab.transform);
+			InventoryList list = tab.List = Add<InventoryList>(category + "List", inventory.transform);
+			list.Background = Art("Background", list.transform);
+			list.ListTransform = new GameObject("Items").transform;
+			list.ListTransform.parent = list.transform;
+			bool jellies = category == InventoryCategory.Blocks || category == InventoryCategory.PatternedBlocks;
+			list.ItemPrefab = Resources.Load<GameObject>(jellies ? "Gui/InventoryJellyItem" : "Gui/InventoryObjectItem").GetComponent<InventoryItem>();
+		}
+
+		gui.ToolFrame = Add<ToolFrameController>("ToolFrame", null);
+		gui.ToolFrame.InnerFrame = Art("InnerFrame", gui.ToolFrame.transform).transform;
+		gui.ToolFrame.OuterFrame = Art("OuterFrame", gui.ToolFrame.transform).transform;
+		gui.ZoomToggleButton = Add<ZoomToggleButton>("ZoomButton", null);
+		Art("Icon", gui.ZoomToggleButton.transform);
 	}
 
 	/// <summary>

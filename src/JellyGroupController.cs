@@ -98,8 +98,8 @@ public class JellyGroupController
 	}
 
 	/// <summary>
-	/// The finger that drags the group; null lets it go. The group is held where the finger is on
-	/// it.
+	/// The finger that drags the group; null lets it go. The group is held where the finger went
+	/// down on it.
 	/// </summary>
 	public PanGesture Pan
 	{
@@ -108,7 +108,8 @@ public class JellyGroupController
 			pan = value;
 			if (pan != null)
 			{
-				grabPoint = Divide(FingerPosition() - position, DrawnSize());
+				Vector2 start = inGui ? (Vector2)Jellies.GuiManager.Camera.ScreenToWorldPoint(pan.PullRawPanStartPositions()) : pan.PullPanStartPositions();
+				grabPoint = Divide(start - position, DrawnSize());
 			}
 		}
 	}

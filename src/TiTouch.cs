@@ -55,11 +55,13 @@ public class TiTouch
 	}
 
 	/// <summary>
-	/// Whether the touch, seen through the camera, falls within the bounds (InventoryList).
+	/// Whether the touch, taken to the depth of the bounds' centre, falls within the bounds
+	/// (InventoryList).
 	/// </summary>
 	public bool HitTest(Bounds bounds, Camera camera)
 	{
-		throw new System.NotImplementedException();
+		Vector3 point = camera.ScreenToWorldPoint(new Vector3(Position.x, Position.y, bounds.center.z - camera.transform.position.z));
+		return bounds.Contains(new Vector3(point.x, point.y, bounds.center.z));
 	}
 
 	/// <summary>

@@ -1,6 +1,227 @@
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
+
+/// <summary>
+/// The editing jobs, played by touches on the screen in the tutorial world: grass fills the
+/// cells below y 0, the sky above is empty, and the three characters stand at x -2, 0 and 2.
+/// </summary>
+public class EditTests
+{
+	internal static void StartGame()
+	{
+		GameState.PrepareNewWorld(0);
+		GameTests.StartGame();
+	}
+
+	internal static Vector2 World(float x, float y)
+	{
+		return Camera.main.WorldToScreenPoint(new Vector3(x, y, 0f));
+	}
+
+	internal static Vector2 Gui(Component component)
+	{
+		return GUICamera.Instance.Camera.WorldToScreenPoint(component.transform.position);
+	}
+
+	internal static void Tap(Vector2 screen)
+	{
+		Input.TouchDown(0, screen);
+		Player.Run(2);
+		Input.TouchUp(0, screen);
+		Player.Run(2);
+	}
+
+	/// <summary>A finger put down, moved in steps of a few frames each, held, and lifted.</summary>
+	internal static void Drag(Vector2 from, Vector2 to, int hold = 10)
+	{
+		Input.TouchDown(0, from);
+		Player.Run(2);
+		for (int step = 1; step <= 8; step++)
+		{
+			Input.TouchMove(0, Vector2.Lerp(from, to, step / 8f));
+			Player.Run(4);
+		}
+		Player.Run(hold);
+		Input.TouchUp(0, to);
+		Player.Run(40);
+	}
+
+	internal static CompoundType TypeAt(float x, float y)
+	{
+		Jelly jelly = Jellies.JellyManager.JellyAtPosition(new Vector2(x, y));
+		return jelly == null ? CompoundType.None : jelly.CompoundType;
+	}
+
+	static void Put(JellyType type, float x, float y)
+	{
+		Jellies.JellyManager.DropJellyAtPosition(new Jelly(new CompoundType(type)), new Vector2(x, y), JellyAnimationFlag.APPEAR_AS_POPUP, false);
+	}
+
+	static JellyItem Item(JellyType type)
+	{
+		return Jellies.GuiManager.Toolbar.LeftItems.OfType<JellyItem>().Single(item => item.Type == type);
+	}
+
+	static readonly CompoundType Red = new CompoundType(JellyType.Red);
+	static readonly CompoundType Grass = new CompoundType(JellyType.Grass);
+
+	[Fact]
+	public void ThePenDrawsALineCellByCellAndHoldingOnAJellyPicksItsColour()
+	{
+		using (new Game())
+		{
+			StartGame();
+			Tap(Gui(Item(JellyType.Red)));
+			Tap(Gui(Jellies.GuiManager.DrawItem));
+			Assert.Equal(WorldInputMode.Draw, Jellies.InputManager.Mode);
+
+			Input.TouchDown(0, World(3.5f, 2.5f));
+			Player.Run(2);
+			Input.TouchMove(0, World(6.5f, 3.5f));
+			Player.Run(30);
+			Input.TouchUp(0, World(6.5f, 3.5f));
+			Player.Run(2);
+			Assert.Equal(new[] { Red, Red, Red, Red, Red }, new[] { TypeAt(3, 2), TypeAt(4, 2), TypeAt(5, 2), TypeAt(5, 3), TypeAt(6, 3) });
+			Assert.Equal(CompoundType.None, TypeAt(4, 3));
+			Assert.Equal(CompoundType.None, TypeAt(6, 2));
+
+			Input.TouchDown(0, World(4.5f, -2.5f));
+			Player.Run(70);
+			Input.TouchUp(0, World(4.5f, -2.5f));
+			Player.Run(2);
+			Assert.Equal(Grass, Jellies.GuiManager.DrawItem.DrawCompoundType);
+			Assert.Equal(Grass, TypeAt(4, -3));
+		}
+	}
+
+	[Fact]
+	public void ATapOnEmptyWorldPlacesTheToolbarSelection()
+	{
+		using (new Game())
+		{
+			StartGame();
+			Tap(World(4.5f, 3.5f));
+			Tap(Gui(Item(JellyType.Yellow)));
+			Tap(World(6.5f, 3.5f));
+			Assert.Equal(Grass, TypeAt(4, 3));
+			Assert.Equal(new CompoundType(JellyType.Yellow), TypeAt(6, 3));
+		}
+	}
+
+	[Fact]
+	public void AJellyDraggedFromTheToolbarLandsInTheWorld()
+	{
+		using (new Game())
+		{
+			StartGame();
+			JellyItem item = Item(JellyType.Red);
+			Drag(Gui(item), World(4.5f, 3.5f));
+			Assert.Equal(Red, TypeAt(4, 3));
+			Assert.False(item.JellyGroupController.InGameCamera);
+		}
+	}
+
+	[Fact]
+	public void AJellyPickedUpInTheWorldLandsWhereItIsDropped()
+	{
+		using (new Game())
+		{
+			StartGame();
+			Drag(World(5.5f, -2.5f), World(5.5f, 3.5f));
+			Assert.Equal(CompoundType.None, TypeAt(5, -3));
+			Assert.Equal(Grass, TypeAt(5, 3));
+		}
+	}
+
+	[Fact]
+	public void AJellyDroppedOnAnotherMixesThemAndNewItemsReachTheInventoryAndItsSave()
+	{
+		using (new Game())
+		{
+			StartGame();
+			Put(JellyType.Red, 4f, 3f);
+			Drag(Gui(Item(JellyType.Yellow)), World(4.5f, 3.5f));
+			Assert.Equal(new CompoundType(JellyType.Bouncy), TypeAt(4, 3));
+
+			Put(JellyType.Red, 6f, 3f);
+			Drag(Gui(Item(JellyType.Magic)), World(6.5f, 3.5f));
+			CompoundType mix = new CompoundType(JellyType.Magic, JellyType.Red);
+			Assert.Equal(mix, TypeAt(6, 3));
+
+			Inventory inventory = Jellies.GuiManager.Toolbar.Inventory;
+			Assert.True(inventory.InventoryTabs.GetTabForCategory(InventoryCategory.Blocks).List.HasContent());
+			Assert.True(inventory.InventoryTabs.GetTabForCategory(InventoryCategory.PatternedBlocks).List.HasContent());
+			Jellies.SaveData();
+			InventoryManager saved = DataManager.LoadInventory();
+			Assert.Equal(new[] { JellyType.Bouncy }, saved.JellyTypes);
+			Assert.True(saved.HasItem(mix));
+		}
+	}
+
+	static bool IsWobbling(Vector2 cell)
+	{
+		JellyMatrixMesh mesh = Jellies.CurrentWorld.CurrentRealm.SectionManager.SectionAtPosition(cell).MatrixMesh;
+		JellyMatrixMesh.Node[] nodes = (JellyMatrixMesh.Node[])typeof(JellyMatrixMesh).GetField("nodes", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(mesh);
+		return nodes.Any(node => node.IsBlending && node.tiles.Any(tile => tile.PrevAnimationFlag == JellyAnimationFlag.PREPARE_REMOVE));
+	}
+
+	[Fact]
+	public void ATapMakesAJellyWobbleAndADoubleTapDeletesIt()
+	{
+		using (new Game())
+		{
+			StartGame();
+			Put(JellyType.Red, 4f, 3f);
+			Player.Run(60);
+			Tap(World(4.5f, 3.5f));
+			Assert.True(IsWobbling(new Vector2(4f, 3f)));
+			Assert.Equal(Red, Jellies.GuiManager.DrawItem.DrawCompoundType);
+			Player.Run(60);
+
+			Tap(World(4.5f, 3.5f));
+			Tap(World(4.5f, 3.5f));
+			Assert.Equal(CompoundType.None, TypeAt(4, 3));
+		}
+	}
+
+	[Fact]
+	public void TheEraserEatsWhatItIsDraggedOver()
+	{
+		using (new Game())
+		{
+			StartGame();
+			Jellies.CurrentWorld.CurrentRealm.AddNewObjectAt(new Vector2(6f, -3f), Jellies.JObjects.BlueprintForType(JObjectType.Bomb));
+			Tap(Gui(Jellies.GuiManager.DeleteItem));
+			Assert.Equal(WorldInputMode.Delete, Jellies.InputManager.Mode);
+			Drag(World(3.5f, -2.5f), World(6.5f, -2.5f), 30);
+			Assert.Equal(new[] { CompoundType.None, CompoundType.None, CompoundType.None }, new[] { TypeAt(3, -3), TypeAt(4, -3), TypeAt(5, -3) });
+			Assert.DoesNotContain(Jellies.CurrentWorld.CurrentRealm.SectionManager.SectionAtPosition(new Vector2(6f, -3f)).Objects, o => o.Blueprint.Type == JObjectType.Bomb);
+			Assert.Equal(Grass, TypeAt(3, -4));
+		}
+	}
+
+	[Fact]
+	public void TappingAMagicJellySpreadsMagicThroughTheMagicJelliesToTheObjectsTheyTouch()
+	{
+		using (new Game())
+		{
+			StartGame();
+			Put(JellyType.Magic, 3f, 2f);
+			Put(JellyType.Magic, 4f, 2f);
+			Put(JellyType.Magic, 5f, 2f);
+			Jellies.CurrentWorld.CurrentRealm.AddNewObjectAt(new Vector2(6f, 2f), Jellies.JObjects.BlueprintForType(JObjectType.Lamp));
+			Jellies.CurrentWorld.CurrentRealm.AddNewObjectAt(new Vector2(3f, 4f), Jellies.JObjects.BlueprintForType(JObjectType.Lamp));
+			JObject[] lamps = Jellies.CurrentWorld.CurrentRealm.SectionManager.SectionAtPosition(new Vector2(6f, 2f)).Objects.Where(o => o.Blueprint.Type == JObjectType.Lamp).OrderBy(o => o.GridPosition.Y).ToArray();
+
+			Tap(World(3.5f, 2.5f));
+			Player.Run(30);
+			Assert.True(lamps[0].State.ToggleOn);
+			Assert.False(lamps[1].State.ToggleOn);
+		}
+	}
+}
 
 public class EditRuleTests
 {

@@ -1,6 +1,72 @@
 using System.Collections.Generic;
+using System.Linq;
 using StateMachine;
+using UnityEngine;
 using Xunit;
+
+public class GuiTests
+{
+	[Fact]
+	public void OneToolIsSelectedAtATimeAndAToolShowsTheToolFrame()
+	{
+		using (new Game())
+		{
+			EditTests.StartGame();
+			GuiToolbar toolbar = Jellies.GuiManager.Toolbar;
+			DrawItem pen = Jellies.GuiManager.DrawItem;
+			DeleteItem eraser = Jellies.GuiManager.DeleteItem;
+			Transform frame = Jellies.GuiManager.ToolFrame.transform;
+			EditTests.Tap(EditTests.Gui(pen));
+			EditTests.Tap(EditTests.Gui(eraser));
+			Player.Run(20);
+			Assert.Equal(new[] { false, true }, new[] { pen.Selected, eraser.Selected });
+			Assert.Same(eraser.transform, toolbar.ActiveMarker.transform.parent);
+			Assert.Equal(WorldInputMode.Delete, Jellies.InputManager.Mode);
+			Assert.Equal(1f, frame.localScale.x, 2);
+
+			EditTests.Tap(EditTests.Gui(eraser));
+			Player.Run(20);
+			Assert.Same(toolbar.DefualtItem, toolbar.SelectedItem);
+			Assert.False(eraser.Selected);
+			Assert.Equal(WorldInputMode.Normal, Jellies.InputManager.Mode);
+			Assert.Equal(1.05f, frame.localScale.x, 2);
+		}
+	}
+
+	[Fact]
+	public void TheInventoryOpensChangesTabsScrollsAndAnItemDraggedOutLandsInTheWorld()
+	{
+		using (new Game())
+		{
+			InventoryManager saved = new InventoryManager();
+			saved.JellyTypes.AddRange(System.Enum.GetValues(typeof(JellyType)).Cast<JellyType>().Skip(1));
+			DataManager.SaveInventory(saved);
+			EditTests.StartGame();
+			Inventory inventory = Jellies.GuiManager.Toolbar.Inventory;
+			InventoryTab blocks = inventory.InventoryTabs.GetTabForCategory(InventoryCategory.Blocks);
+			InventoryTab misc = inventory.InventoryTabs.GetTabForCategory(InventoryCategory.Misc);
+			EditTests.Tap(EditTests.Gui(Jellies.GuiManager.Toolbar.InventoryToggle));
+			Player.Run(60);
+			Assert.True(inventory.IsActive());
+			Assert.Same(blocks.List, inventory.InventoryTabs.GetListForSelectedTab());
+
+			EditTests.Tap(GUICamera.Instance.Camera.WorldToScreenPoint(misc.GetBounds().center));
+			Assert.Same(misc.List, inventory.InventoryTabs.GetListForSelectedTab());
+			EditTests.Tap(GUICamera.Instance.Camera.WorldToScreenPoint(blocks.GetBounds().center));
+			Assert.Same(blocks.List, inventory.InventoryTabs.GetListForSelectedTab());
+
+			Transform items = blocks.List.ListTransform;
+			float top = items.position.y;
+			Vector2 item = EditTests.Gui(items.GetChild(0));
+			EditTests.Drag(item, item + new Vector2(0f, 240f));
+			Assert.True(items.position.y > top + 2f);
+
+			InventoryJellyItem water = items.GetComponentsInChildren<InventoryJellyItem>().Single(slot => slot.GetCompoundType() == new CompoundType(JellyType.Water));
+			EditTests.Drag(EditTests.Gui(water), EditTests.World(3.5f, 2.5f));
+			Assert.Equal(new CompoundType(JellyType.Water), EditTests.TypeAt(3, 2));
+		}
+	}
+}
 
 public class GuiRuleTests
 {
