@@ -15,6 +15,11 @@ public class EditTests
 		GameTests.StartGame();
 	}
 
+	internal static void AssertNoException(Game game)
+	{
+		Assert.DoesNotContain(game.Log, line => line.StartsWith("Exception"));
+	}
+
 	internal static Vector2 World(float x, float y)
 	{
 		return Camera.main.WorldToScreenPoint(new Vector3(x, y, 0f));
@@ -70,7 +75,7 @@ public class EditTests
 	[Fact]
 	public void ThePenDrawsALineCellByCellAndHoldingOnAJellyPicksItsColour()
 	{
-		using (new Game())
+		using (Game game = new Game())
 		{
 			StartGame();
 			Tap(Gui(Item(JellyType.Red)));
@@ -93,13 +98,14 @@ public class EditTests
 			Player.Run(2);
 			Assert.Equal(Grass, Jellies.GuiManager.DrawItem.DrawCompoundType);
 			Assert.Equal(Grass, TypeAt(4, -3));
+			EditTests.AssertNoException(game);
 		}
 	}
 
 	[Fact]
 	public void ATapOnEmptyWorldPlacesTheToolbarSelection()
 	{
-		using (new Game())
+		using (Game game = new Game())
 		{
 			StartGame();
 			Tap(World(4.5f, 3.5f));
@@ -107,38 +113,41 @@ public class EditTests
 			Tap(World(6.5f, 3.5f));
 			Assert.Equal(Grass, TypeAt(4, 3));
 			Assert.Equal(new CompoundType(JellyType.Yellow), TypeAt(6, 3));
+			EditTests.AssertNoException(game);
 		}
 	}
 
 	[Fact]
 	public void AJellyDraggedFromTheToolbarLandsInTheWorld()
 	{
-		using (new Game())
+		using (Game game = new Game())
 		{
 			StartGame();
 			JellyItem item = Item(JellyType.Red);
 			Drag(Gui(item), World(4.5f, 3.5f));
 			Assert.Equal(Red, TypeAt(4, 3));
 			Assert.False(item.JellyGroupController.InGameCamera);
+			EditTests.AssertNoException(game);
 		}
 	}
 
 	[Fact]
 	public void AJellyPickedUpInTheWorldLandsWhereItIsDropped()
 	{
-		using (new Game())
+		using (Game game = new Game())
 		{
 			StartGame();
 			Drag(World(5.5f, -2.5f), World(5.5f, 3.5f));
 			Assert.Equal(CompoundType.None, TypeAt(5, -3));
 			Assert.Equal(Grass, TypeAt(5, 3));
+			EditTests.AssertNoException(game);
 		}
 	}
 
 	[Fact]
 	public void AJellyDroppedOnAnotherMixesThemAndNewItemsReachTheInventoryAndItsSave()
 	{
-		using (new Game())
+		using (Game game = new Game())
 		{
 			StartGame();
 			Put(JellyType.Red, 4f, 3f);
@@ -157,6 +166,7 @@ public class EditTests
 			InventoryManager saved = DataManager.LoadInventory();
 			Assert.Equal(new[] { JellyType.Bouncy }, saved.JellyTypes);
 			Assert.True(saved.HasItem(mix));
+			EditTests.AssertNoException(game);
 		}
 	}
 
@@ -170,7 +180,7 @@ public class EditTests
 	[Fact]
 	public void ATapMakesAJellyWobbleAndADoubleTapDeletesIt()
 	{
-		using (new Game())
+		using (Game game = new Game())
 		{
 			StartGame();
 			Put(JellyType.Red, 4f, 3f);
@@ -183,13 +193,14 @@ public class EditTests
 			Tap(World(4.5f, 3.5f));
 			Tap(World(4.5f, 3.5f));
 			Assert.Equal(CompoundType.None, TypeAt(4, 3));
+			EditTests.AssertNoException(game);
 		}
 	}
 
 	[Fact]
 	public void TheEraserEatsWhatItIsDraggedOver()
 	{
-		using (new Game())
+		using (Game game = new Game())
 		{
 			StartGame();
 			Jellies.CurrentWorld.CurrentRealm.AddNewObjectAt(new Vector2(6f, -3f), Jellies.JObjects.BlueprintForType(JObjectType.Bomb));
@@ -199,13 +210,14 @@ public class EditTests
 			Assert.Equal(new[] { CompoundType.None, CompoundType.None, CompoundType.None }, new[] { TypeAt(3, -3), TypeAt(4, -3), TypeAt(5, -3) });
 			Assert.DoesNotContain(Jellies.CurrentWorld.CurrentRealm.SectionManager.SectionAtPosition(new Vector2(6f, -3f)).Objects, o => o.Blueprint.Type == JObjectType.Bomb);
 			Assert.Equal(Grass, TypeAt(3, -4));
+			EditTests.AssertNoException(game);
 		}
 	}
 
 	[Fact]
 	public void TappingAMagicJellySpreadsMagicThroughTheMagicJelliesToTheObjectsTheyTouch()
 	{
-		using (new Game())
+		using (Game game = new Game())
 		{
 			StartGame();
 			Put(JellyType.Magic, 3f, 2f);
@@ -219,6 +231,7 @@ public class EditTests
 			Player.Run(30);
 			Assert.True(lamps[0].State.ToggleOn);
 			Assert.False(lamps[1].State.ToggleOn);
+			EditTests.AssertNoException(game);
 		}
 	}
 }

@@ -9,7 +9,7 @@ public class GuiTests
 	[Fact]
 	public void OneToolIsSelectedAtATimeAndAToolShowsTheToolFrame()
 	{
-		using (new Game())
+		using (Game game = new Game())
 		{
 			EditTests.StartGame();
 			GuiToolbar toolbar = Jellies.GuiManager.Toolbar;
@@ -30,13 +30,14 @@ public class GuiTests
 			Assert.False(eraser.Selected);
 			Assert.Equal(WorldInputMode.Normal, Jellies.InputManager.Mode);
 			Assert.Equal(1.05f, frame.localScale.x, 2);
+			EditTests.AssertNoException(game);
 		}
 	}
 
 	[Fact]
 	public void TheInventoryOpensChangesTabsScrollsAndAnItemDraggedOutLandsInTheWorld()
 	{
-		using (new Game())
+		using (Game game = new Game())
 		{
 			InventoryManager saved = new InventoryManager();
 			saved.JellyTypes.AddRange(System.Enum.GetValues(typeof(JellyType)).Cast<JellyType>().Skip(1));
@@ -64,6 +65,7 @@ public class GuiTests
 			InventoryJellyItem water = items.GetComponentsInChildren<InventoryJellyItem>().Single(slot => slot.GetCompoundType() == new CompoundType(JellyType.Water));
 			EditTests.Drag(EditTests.Gui(water), EditTests.World(3.5f, 2.5f));
 			Assert.Equal(new CompoundType(JellyType.Water), EditTests.TypeAt(3, 2));
+			EditTests.AssertNoException(game);
 		}
 	}
 }
