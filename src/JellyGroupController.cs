@@ -163,10 +163,7 @@ public class JellyGroupController
 		this.position = targetPosition = position;
 		foreach (KeyValuePair<JellyController, Vector2> offset in offsets)
 		{
-			if (offset.Key.Position != position + offset.Value)
-			{
-				offset.Key.SetData(offset.Key.Jelly.DataAsInt64(), position + offset.Value);
-			}
+			offset.Key.SetData(offset.Key.Jelly.DataAsInt64(), position + offset.Value);
 		}
 	}
 
