@@ -159,6 +159,10 @@ public class EditTests
 			CompoundType mix = new CompoundType(JellyType.Magic, JellyType.Red);
 			Assert.Equal(mix, TypeAt(6, 3));
 
+			Drag(Gui(Item(JellyType.Magic)), World(4.5f, -0.5f));
+			Assert.Equal(CompoundType.None, TypeAt(4, -1));
+			Assert.Contains(Jellies.CurrentWorld.CurrentRealm.SectionManager.SectionAtPosition(new Vector2(4f, -1f)).Objects, o => o.Blueprint.Type == JObjectType.Flower);
+
 			Inventory inventory = Jellies.GuiManager.Toolbar.Inventory;
 			Assert.True(inventory.InventoryTabs.GetTabForCategory(InventoryCategory.Blocks).List.HasContent());
 			Assert.True(inventory.InventoryTabs.GetTabForCategory(InventoryCategory.PatternedBlocks).List.HasContent());
@@ -166,6 +170,7 @@ public class EditTests
 			InventoryManager saved = DataManager.LoadInventory();
 			Assert.Equal(new[] { JellyType.Bouncy }, saved.JellyTypes);
 			Assert.True(saved.HasItem(mix));
+			Assert.Contains(JObjectType.Flower, saved.JObjectTypes);
 			EditTests.AssertNoException(game);
 		}
 	}

@@ -51,6 +51,8 @@ namespace UnityEngine
 			return Load(path, typeof(T)) as T;
 		}
 
+		/// <summary>An asset already loaded from the path as another type that this type includes is the
+		/// same object, as in Unity.</summary>
 		public static Object Load(string path, Type type)
 		{
 			Object asset;
@@ -58,6 +60,13 @@ namespace UnityEngine
 			if (loaded.TryGetValue(key, out asset))
 			{
 				return asset;
+			}
+			foreach (KeyValuePair<string, Object> entry in loaded)
+			{
+				if (entry.Key.StartsWith(path + ":") && type.IsInstanceOfType(entry.Value))
+				{
+					return entry.Value;
+				}
 			}
 			asset = Read(path, type);
 			if (asset != null)
