@@ -70,11 +70,15 @@ public class AnimationPlayer : SubComponent
 	}
 
 	/// <summary>
-	/// Starts the current set again from its beginning.
+	/// Starts the current set again from its beginning, without a blend.
 	/// </summary>
 	public void ForceRestart()
 	{
-		PlayClip(0);
+		clipIndex = 0;
+		if (currentSet.Clips.Length > 0)
+		{
+			animation.Play(currentSet.Clips[0].name);
+		}
 	}
 
 	void PlayClip(int index)
@@ -82,7 +86,7 @@ public class AnimationPlayer : SubComponent
 		clipIndex = index;
 		if (index < currentSet.Clips.Length)
 		{
-			animation.Play(currentSet.Clips[index].name);
+			animation.CrossFade(currentSet.Clips[index].name, lerpDuration);
 		}
 	}
 }

@@ -83,6 +83,12 @@ namespace UnityEngine
 			return Start(this[animation]);
 		}
 
+		/// <summary>Plays the clip at once: nothing is posed, so there is nothing to blend over the fade.</summary>
+		public void CrossFade(string animation, float fadeLength)
+		{
+			Play(animation);
+		}
+
 		bool Start(AnimationState started)
 		{
 			playing = started;
