@@ -117,6 +117,9 @@ public static class Scenes
 		root.objectPool.JellyEyesTransform = new GameObject("JellyEyes").transform;
 
 		GameCamera camera = MainCamera().gameObject.AddComponent<GameCamera>();
+		// The camera keeps its depth (World.CameraPosition); it looks on from in front of all that
+		// the world holds, down to a dragged object's depth (JObjectView.MovingZ).
+		camera.transform.position = new Vector3(0f, 0f, -10f);
 		camera.SkyQuad = Art("SkyQuad", camera.transform).GetComponent<Renderer>();
 		Camera guiCamera = Add<Camera>("GUICamera", null);
 		guiCamera.orthographic = true;

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.Resources: reads the project's Resources/ folder. A prefab is a JSON file
-// (name, components with their fields, children); a data asset is JSON with its type; a texture is
+// (name, local position, components with their fields, children); a data asset is JSON with its type; a texture is
 // an image file; any other file is a TextAsset.
 using System;
 using System.Collections.Generic;
@@ -168,6 +168,10 @@ namespace UnityEngine
 			if (data["active"] != null)
 			{
 				go.SetActive((bool)data["active"]);
+			}
+			if (data["position"] != null)
+			{
+				go.transform.localPosition = data["position"].ToObject<Vector3>();
 			}
 			foreach (JObject child in (JArray)data["children"] ?? new JArray())
 			{
