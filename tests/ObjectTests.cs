@@ -6,6 +6,181 @@ using Xunit;
 public class ObjectTests
 {
 	/// <summary>
+	/// A new world: ground below y 0, the characters standing at x -2, 0 and 2.
+	/// </summary>
+	static void StartGame()
+	{
+		GameState.PrepareNewWorld(0);
+		GameTests.StartGame();
+	}
+
+	/// <summary>The object, put in the current realm as a tap on the world puts it.</summary>
+	static JObject Place(JObjectType type, int x, int y)
+	{
+		JObject jObject = new JObject(Jellies.JObjects.BlueprintForType(type), false);
+		jObject.Collider.Position = new Vector2(x, y);
+		Jellies.CurrentWorld.CurrentRealm.AddObject(jObject, false, true, true, false);
+		Player.Run(30);
+		return jObject;
+	}
+
+	/// <summary>The world saved and opened again; the object at the cell as it was read back.</summary>
+	static JObject Reload(Vector2i cell)
+	{
+		Jellies.SaveData();
+		GameState.PrepareLoadWorld(Jellies.CurrentWorld.Id);
+		GameTests.StartGame();
+		Vector2 position = new Vector2(cell.X, cell.Y);
+		return Jellies.CurrentWorld.CurrentRealm.SectionManager.SectionAtPosition(position).Objects.Find(o => o.GridPosition == cell);
+	}
+
+	static bool JellyAt(float x, float y)
+	{
+		return Jellies.JellyManager.JellyAtPosition(new Vector2(x, y)) != null;
+	}
+
+	[Fact]
+	public void ObjectsAreTappedEachToItsOwnEndAndDeletedByADoubleTap()
+	{
+		using (new Game())
+		{
+			StartGame();
+			JObject lamp = Place(JObjectType.Lamp, 4, 2);
+			Game.Tap(new Vector3(4.5f, 2.5f));
+			Assert.True(lamp.State.ToggleOn);
+			Assert.True(((LampObject)lamp.CurrentView).Bulb.gameObject.activeSelf);
+
+			JObject bomb = Place(JObjectType.Bomb, -6, 0);
+			JObject rock = Place(JObjectType.Rock, -5, 1);
+			Game.Tap(new Vector3(-5.5f, 0.5f));
+			Player.Run(150);
+			Assert.Null(bomb.CurrentView);
+			Assert.Null(rock.CurrentView);
+			Assert.False(JellyAt(-6.5f, -0.5f) || JellyAt(-4.5f, -0.5f));
+			Assert.True(JellyAt(-3.5f, -0.5f) && JellyAt(-5.5f, -1.5f));
+
+			JObject firework = Place(JObjectType.Fireworks, 6, 0);
+			JObject cloud = Place(JObjectType.Cloud, 6, 6);
+			Transform rocket = ((FireworkObject)firework.CurrentView).FireworkTransform;
+			Game.Tap(new Vector3(6.5f, 0.5f));
+			Assert.True(Player.RunUntil(() => rocket.position.y > 5f, 150));
+			Player.Run(30);
+			Assert.Null(cloud.CurrentView);
+			Assert.True(JellyAt(6.5f, -0.5f));
+			Assert.True(Player.RunUntil(() => rocket.position.y < 1f && !firework.CurrentView.Locked, 60));
+
+			Game.Tap(new Vector3(4.5f, 2.5f));
+			Game.Tap(new Vector3(4.5f, 2.5f));
+			Assert.Null(lamp.CurrentView);
+			Assert.False(Jellies.CollisionSystem.GridObjectHitTestAtPosition(new Vector2(4.5f, 2.5f), CollisionLayerMask.AllObjectsMask));
+		}
+	}
+
+	[Fact]
+	public void AToggleIsSavedWithItsObject()
+	{
+		using (new Game())
+		{
+			StartGame();
+			JObject flag = Place(JObjectType.Flag, 4, 2);
+			Game.Tap(new Vector3(4.5f, 2.5f));
+			Assert.True(Reload(new Vector2i(4, 2)).State.ToggleOn);
+		}
+	}
+
+	/// <summary>
+	/// Going in, the door clears a room of the inside's own brick around it (other jelly stays);
+	/// the character at the door goes along, and the door inside brings it back.
+	/// </summary>
+	[Fact]
+	public void ADoorTakesTheCharacterAtItToTheOtherRealmAndBack()
+	{
+		using (new Game())
+		{
+			StartGame();
+			Realm inside = Jellies.CurrentWorld.InsideRealm;
+			inside.JellyManager.DrawJellyAtPosition(new Jelly(new CompoundType(JellyType.Red)), new Vector2(1.5f, 1.5f));
+			JCharacter[] characters = Jellies.CharacterManager.Characters;
+			Place(JObjectType.Door, 2, 0);
+			TapDoorPopup();
+			Assert.True(Player.RunUntil(() => Jellies.CurrentWorld.CurrentRealm == inside, 300));
+			Assert.Equal(new[] { World.OutdoorRealmId, World.OutdoorRealmId, World.InsideRealmId }, Array.ConvertAll(characters, c => c.CurrentRealm));
+			Assert.False(JellyAt(0.5f, 0.5f) || JellyAt(4.5f, 3.5f));
+			Assert.True(JellyAt(1.5f, 1.5f) && JellyAt(-0.5f, 0.5f) && JellyAt(2.5f, 4.5f) && JellyAt(2.5f, -0.5f));
+
+			Place(JObjectType.Door, 2, 0);
+			TapDoorPopup();
+			Assert.True(Player.RunUntil(() => Jellies.CurrentWorld.CurrentRealm == Jellies.CurrentWorld.OutdoorRealm, 300));
+			Assert.Equal(World.OutdoorRealmId, characters[2].CurrentRealm);
+			Assert.True(JellyAt(2.5f, -0.5f));
+		}
+	}
+
+	[Fact]
+	public void APlatformMovesOnTheWorldClockItsDraggedEndIsSavedAndATapBrakesIt()
+	{
+		using (new Game())
+		{
+			StartGame();
+			JObject jObject = Place(JObjectType.MovingObject, -5, 2);
+			MovingPlatform platform = jObject.GetMovingPlatform();
+			Vector2 start = platform.Collider.Position;
+			Player.Run(60);
+			Assert.NotEqual(start, platform.Collider.Position);
+			Assert.Equal((Vector2)platform.PositionAtCurrentProgress(), platform.Collider.Position);
+
+			Vector2 from = Camera.main.WorldToScreenPoint(platform.Collider.Bounds.center);
+			Game.Drag(from, Camera.main.WorldToScreenPoint(new Vector3(-5.5f, 4.5f)));
+			Assert.Equal(2 * 4 + 1, jObject.MovingObjectState.MovementGridPosition);
+			Assert.True(Player.RunUntil(() => platform.Collider.Position.y < 1f, 600));
+			byte timeslot = jObject.MovingObjectState.Timeslot;
+			Game.Tap(platform.Collider.Bounds.center);
+			// Two cells from the pivot make an 8 s cycle of four 2 s slots; a brake goes one slot back.
+			Assert.Equal((timeslot + 3) % 4, jObject.MovingObjectState.Timeslot);
+			Vector2 braked = platform.Collider.Position;
+			Player.Run(30);
+			Assert.Equal(braked, platform.Collider.Position);
+			JObject loaded = Reload(new Vector2i(-5, 2));
+			Assert.Equal(jObject.MovingObjectState.MovementGridPosition, loaded.MovingObjectState.MovementGridPosition);
+			Assert.Equal(jObject.MovingObjectState.Timeslot, loaded.MovingObjectState.Timeslot);
+		}
+	}
+
+	/// <summary>
+	/// The end point is kept within three cells of the pivot and to its right: one to the left or
+	/// straight above is mirrored through the pivot, the pivot itself becomes the next cell. The
+	/// cycle takes 4 s a cell of the longer offset, in slots of 2 s.
+	/// </summary>
+	[Fact]
+	public void APlatformsEndIsKeptRightOfThePivotAndSetsItsCycle()
+	{
+		using (new Game())
+		{
+			StartGame();
+			JObject jObject = Place(JObjectType.MovingObject, -5, 2);
+			Assert.Equal(4 * 4 + 1, EndPoint(jObject, 0, 0));
+			Assert.Equal(2 * 4 + 0, EndPoint(jObject, 0, 2));
+			Assert.Equal(5 * 4 + 2, EndPoint(jObject, -2, -1));
+			Assert.Equal(1 * 4 + 3, EndPoint(jObject, 10, -10));
+			Jellies.CurrentWorld.CurrentRealm.SetObjectTimeslot(jObject, 0);
+			jObject.GetMovingPlatform().Delay();
+			Assert.Equal(5, jObject.MovingObjectState.Timeslot);
+		}
+	}
+
+	static int EndPoint(JObject jObject, float x, float y)
+	{
+		jObject.GetMovingPlatform().UpdateNewExtremePoint(jObject.Collider.Bounds.center + new Vector2(x, y));
+		return jObject.MovingObjectState.MovementGridPosition;
+	}
+
+	static void TapDoorPopup()
+	{
+		DoorPopup popup = Array.Find(UnityEngine.Object.FindObjectsOfType<DoorPopup>(), p => p.gameObject.activeInHierarchy);
+		Game.Tap(popup.transform.position);
+	}
+
+	/// <summary>
 	/// The blueprint's collider behaviour picks the object's layer; without one, a side that acts
 	/// like a jelly puts it on the jelly-behaviour layer, solid against movement onto that side.
 	/// </summary>
