@@ -131,6 +131,7 @@ public static class Scenes
 		gui.HomeButton.Icon = Art("Icon", gui.HomeButton.transform).GetComponent<Renderer>();
 		BuildGameGui(gui);
 		BuildGamePhoto(gui);
+		BuildGameCharacters(gui);
 	}
 
 	/// <summary>
@@ -261,6 +262,20 @@ public static class Scenes
 	static void SetSerialized(object target, string field, object value)
 	{
 		target.GetType().GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(target, value);
+	}
+
+	/// <summary>
+	/// The character bar with its control, the selected character's action button; the bar is off
+	/// until a character is selected.
+	/// </summary>
+	public static void BuildGameCharacters(GUIManager gui)
+	{
+		gui.CharacterBar = Add<CharacterBar>("CharacterBar", null);
+		CharacterControl control = Add<CharacterControl>("CharacterControl", gui.CharacterBar.transform);
+		control.gameObject.AddComponent<BoxCollider>();
+		Art("Icon", control.transform);
+		SetSerialized(gui, "CharacterControls", new[] { control });
+		gui.CharacterBar.gameObject.SetActive(false);
 	}
 
 	/// <summary>The template of the pooled jelly eyes, with its parts and its clips.</summary>
