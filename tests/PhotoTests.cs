@@ -91,7 +91,7 @@ public class PhotoTests
 		using (Game game = new Game())
 		{
 			StartGame();
-			Jellies.JellyManager.DrawJellyAtPosition(new Jelly(new CompoundType(JellyType.Red)), Vector2.zero);
+			Jellies.JellyManager.DrawJellyAtPosition(new Jelly(new CompoundType(JellyType.Red)), new Vector2(0f, 2f));
 			Jellies.CurrentWorld.CurrentRealm.AddNewObjectAt(new Vector2(2f, 0f), Jellies.JObjects.BlueprintForType(JObjectType.Rock));
 			Texture2D photo = new Texture2D(2, 2);
 			photo.LoadImage(TakePhoto());
@@ -101,7 +101,7 @@ public class PhotoTests
 			MeshRenderer placement = Object.FindObjectOfType<PhotoPlacementController>().PlacementMesh;
 			Assert.True(Player.RunUntil(() => placement.transform.localScale.x > 0.2f, 200));
 			TapGui(placement);
-			Assert.Equal(JellyType.Red, Jellies.JellyManager.JellyAtPosition(new Vector2(20f, 0f)).CompoundType[0]);
+			Assert.Equal(JellyType.Red, Jellies.JellyManager.JellyAtPosition(new Vector2(20f, 2f)).CompoundType[0]);
 			Assert.Contains(Jellies.CurrentWorld.CurrentRealm.SectionManager.SectionAtPosition(new Vector2(22f, 0f)).Objects, o => o.GridPosition == new Vector2i(22, 0) && o.Blueprint.Type == JObjectType.Rock);
 			Assert.Contains("Android: com.draletra.plugin.Mixpanel.trackEventWithProperties([In App]-Selected Photo, {\"Valid\":\"Yes\"})", game.Log);
 			Assert.True(InMode<JellyGUI.NormalMode>());
