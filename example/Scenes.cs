@@ -118,6 +118,9 @@ public static class Scenes
 		root.objectPool.JellyEyesTransform = new GameObject("JellyEyes").transform;
 
 		GameCamera camera = MainCamera().gameObject.AddComponent<GameCamera>();
+		// The camera keeps its depth (World.CameraPosition); it looks on from in front of all that
+		// the world holds, down to a dragged object's depth (JObjectView.MovingZ).
+		camera.transform.position = new Vector3(0f, 0f, -10f);
 		camera.SkyQuad = Art("SkyQuad", camera.transform).GetComponent<Renderer>();
 		Camera guiCamera = Add<Camera>("GUICamera", null);
 		guiCamera.orthographic = true;
@@ -128,6 +131,7 @@ public static class Scenes
 		gui.HomeButton.Icon = Art("Icon", gui.HomeButton.transform).GetComponent<Renderer>();
 		BuildGameGui(gui);
 		BuildGamePhoto(gui);
+		BuildGameCharacters(gui);
 	}
 
 	/// <summary>
@@ -261,6 +265,20 @@ public static class Scenes
 	static void SetSerialized(object target, string field, object value)
 	{
 		target.GetType().GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(target, value);
+	}
+
+	/// <summary>
+	/// The character bar with its control, the selected character's action button; the bar is off
+	/// until a character is selected.
+	/// </summary>
+	public static void BuildGameCharacters(GUIManager gui)
+	{
+		gui.CharacterBar = Add<CharacterBar>("CharacterBar", null);
+		CharacterControl control = Add<CharacterControl>("CharacterControl", gui.CharacterBar.transform);
+		control.gameObject.AddComponent<BoxCollider>();
+		Art("Icon", control.transform);
+		SetSerialized(gui, "CharacterControls", new[] { control });
+		gui.CharacterBar.gameObject.SetActive(false);
 	}
 
 	/// <summary>The template of the pooled jelly eyes, with its parts and its clips.</summary>
