@@ -138,11 +138,9 @@ public static class Scenes
 	/// The GUI's part of the game scene: the toolbar with a button for each base jelly (grass, the
 	/// default), the pen, the eraser and the inventory button, its scroll ball and plate (a flat
 	/// placeholder, as the plate is stretched to fill the toolbar's width); the inventory panel with
-	/// a tab and a list for each category, whose slots are the Gui prefabs; the tool frame, the zoom
-	/// button, and the character bar, which moves aside with the zoom button while the panel is open
-	/// (bare: the characters' part fills it). The panel rests beyond the right edge of the GUI
-	/// camera's view and opens inside it, clear of the buttons at that edge, with its tabs on the
-	/// left of its lists.
+	/// a tab and a list for each category, whose slots are the Gui prefabs; the tool frame and the
+	/// zoom button. The panel rests beyond the right edge of the GUI camera's view and opens inside
+	/// it, clear of the buttons at that edge, with its tabs on the left of its lists.
 	/// </summary>
 	public static void BuildGameGui(GUIManager gui)
 	{
@@ -221,7 +219,6 @@ public static class Scenes
 		gui.ToolFrame.OuterFrame = Art("OuterFrame", gui.ToolFrame.transform).transform;
 		gui.ZoomToggleButton = Add<ZoomToggleButton>("ZoomButton", null);
 		Art("Icon", gui.ZoomToggleButton.transform);
-		gui.CharacterBar = Add<CharacterBar>("CharacterBar", null);
 	}
 
 	/// <summary>
