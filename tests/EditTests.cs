@@ -59,7 +59,7 @@ public class EditTests
 		return jelly == null ? CompoundType.None : jelly.CompoundType;
 	}
 
-	static void Put(JellyType type, float x, float y)
+	internal static void Put(JellyType type, float x, float y)
 	{
 		Jellies.JellyManager.DropJellyAtPosition(new Jelly(new CompoundType(type)), new Vector2(x, y), JellyAnimationFlag.APPEAR_AS_POPUP, false);
 	}
@@ -243,6 +243,53 @@ public class EditTests
 
 public class EditRuleTests
 {
+	static JellyConnection Links(float x, float y)
+	{
+		return (JellyConnection)Jellies.JellyManager.JellyAtPosition(new Vector2(x, y)).Connections;
+	}
+
+	[Fact]
+	public void LinksJoinSameJelliesAndTheirFilledCornersAndGoWithARemovedJelly()
+	{
+		using (Game game = new Game())
+		{
+			EditTests.StartGame();
+			EditTests.Put(JellyType.Red, 3f, 2f);
+			EditTests.Put(JellyType.Red, 4f, 2f);
+			EditTests.Put(JellyType.Red, 3f, 3f);
+			EditTests.Put(JellyType.Red, 4f, 3f);
+			EditTests.Put(JellyType.Red, 5f, 2f);
+			EditTests.Put(JellyType.Yellow, 5f, 3f);
+			Assert.Equal(JellyConnection.Right | JellyConnection.Up | JellyConnection.UpRight, Links(3f, 2f));
+			Assert.Equal(JellyConnection.Left | JellyConnection.Up | JellyConnection.Right | JellyConnection.UpLeft, Links(4f, 2f));
+			Assert.Equal(JellyConnection.Unconnected, Links(5f, 3f));
+
+			Jellies.JellyManager.RemoveJellyAtPosition(new Vector2(4f, 3f));
+			Assert.Equal(JellyConnection.Right | JellyConnection.Up, Links(3f, 2f));
+			Assert.Equal(JellyConnection.Left | JellyConnection.Right, Links(4f, 2f));
+			EditTests.AssertNoException(game);
+		}
+	}
+
+	[Fact]
+	public void TapsOnAJellyMoreThanTheWindowApartInTimeOrPlaceDoNotDeleteIt()
+	{
+		using (Game game = new Game())
+		{
+			EditTests.StartGame();
+			EditTests.Put(JellyType.Red, 4f, 3f);
+			EditTests.Put(JellyType.Red, 5f, 3f);
+			Vector2 first = EditTests.World(4.9f, 3.5f);
+			EditTests.Tap(first);
+			Player.Run(30);
+			EditTests.Tap(first);
+			EditTests.Tap(first + new Vector2(50f, 0f));
+			Assert.Equal(new CompoundType(JellyType.Red), EditTests.TypeAt(4, 3));
+			Assert.Equal(new CompoundType(JellyType.Red), EditTests.TypeAt(5, 3));
+			EditTests.AssertNoException(game);
+		}
+	}
+
 	[Fact]
 	public void AMergeRecipeMatchesItsTypesInAnyOrderAndNothingElse()
 	{
