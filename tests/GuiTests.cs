@@ -35,6 +35,21 @@ public class GuiTests
 	}
 
 	[Fact]
+	public void TheZoomButtonTogglesBetweenCloseAndMedium()
+	{
+		using (Game game = new Game())
+		{
+			EditTests.StartGame();
+			GameCamera camera = GameCamera.Instance;
+			EditTests.Tap(EditTests.Gui(Jellies.GuiManager.ZoomToggleButton));
+			Assert.Equal(ZoomLevelType.Medium, camera.GetCurrentZoomLevelType());
+			EditTests.Tap(EditTests.Gui(Jellies.GuiManager.ZoomToggleButton));
+			Assert.Equal(camera.CloseZoomLevel, camera.TargetZoomLevel);
+			EditTests.AssertNoException(game);
+		}
+	}
+
+	[Fact]
 	public void TheInventoryOpensChangesTabsScrollsAndAnItemDraggedOutLandsInTheWorld()
 	{
 		using (Game game = new Game())
