@@ -1,7 +1,7 @@
 // The host's scene builders: each creates the behaviours that its scene's code reaches, on plain
 // GameObjects, and binds the references between them that the code dereferences. Art is a blank
 // placeholder: an object that the code sizes or shows gets a renderer, nothing more.
-using System.Reflection;
+using System.Collections.Generic;
 using UnityEngine;
 
 public static class Scenes
@@ -118,6 +118,9 @@ public static class Scenes
 		root.objectPool.JellyEyesTransform = new GameObject("JellyEyes").transform;
 
 		GameCamera camera = MainCamera().gameObject.AddComponent<GameCamera>();
+		// The camera keeps its depth (World.CameraPosition); it looks on from in front of all that
+		// the world holds, down to a dragged object's depth (JObjectView.MovingZ).
+		camera.transform.position = new Vector3(0f, 0f, -10f);
 		camera.SkyQuad = Art("SkyQuad", camera.transform).GetComponent<Renderer>();
 		Camera guiCamera = Add<Camera>("GUICamera", null);
 		guiCamera.orthographic = true;
@@ -126,27 +129,139 @@ public static class Scenes
 		gui.GuiCamera = guiCamera.gameObject.AddComponent<GUICamera>();
 		gui.HomeButton = Add<GameHomeButton>("HomeButton", null);
 		gui.HomeButton.Icon = Art("Icon", gui.HomeButton.transform).GetComponent<Renderer>();
-		gui.Toolbar = Add<GuiToolbar>("Toolbar", null);
-		gui.Toolbar.ActiveMarker = Art("ActiveMarker", gui.Toolbar.transform);
-		gui.Toolbar.ActiveMarker.AddComponent<MeshFilter>();
-		JellyItem grass = Add<JellyItem>("GrassItem", gui.Toolbar.transform);
-		grass.Type = JellyType.Grass;
-		Art("Icon", grass.transform);
-		gui.Toolbar.DefualtItem = grass;
-		gui.DrawItem = Add<DrawItem>("DrawItem", gui.Toolbar.transform);
+		BuildGameGui(gui);
+		BuildGamePhoto(gui);
+		BuildGameCharacters(gui);
+	}
+
+	/// <summary>
+	/// The GUI's part of the game scene: the toolbar with a button for each base jelly (grass, the
+	/// default), the pen, the eraser and the inventory button, its scroll ball and plate (a flat
+	/// placeholder, as the plate is stretched to fill the toolbar's width); the inventory panel with
+	/// a tab and a list for each category, whose slots are the Gui prefabs; the tool frame and the
+	/// zoom button. The panel rests beyond the right edge of the GUI camera's view and opens inside
+	/// it, clear of the buttons at that edge, with its tabs on the left of its lists.
+	/// </summary>
+	public static void BuildGameGui(GUIManager gui)
+	{
+		GuiToolbar toolbar = gui.Toolbar = Add<GuiToolbar>("Toolbar", null);
+		toolbar.ActiveMarker = Art("ActiveMarker", toolbar.transform);
+		toolbar.ActiveMarker.AddComponent<MeshFilter>();
+		List<GuiItem> left = new List<GuiItem>();
+		foreach (JellyType type in new[] { JellyType.Grass, JellyType.Red, JellyType.Yellow, JellyType.Magic })
+		{
+			JellyItem item = Add<JellyItem>(type + "Item", toolbar.transform);
+			item.Type = type;
+			Art("Icon", item.transform);
+			left.Add(item);
+		}
+		toolbar.DefualtItem = left[0];
+		gui.DrawItem = Add<DrawItem>("DrawItem", toolbar.transform);
 		gui.DrawItem.PenTransform = Art("Pen", gui.DrawItem.transform).transform;
 		gui.DrawItem.PenTipTransform = new GameObject("PenTip").transform;
 		gui.DrawItem.PenTipTransform.parent = gui.DrawItem.PenTransform;
 		gui.DrawItem.PenBody = Art("PenBody", gui.DrawItem.PenTransform).transform;
 		gui.DrawItem.PenBody.gameObject.AddComponent<MeshFilter>().sharedMesh = new Mesh();
-		gui.Toolbar.LeftItems = new GuiItem[] { gui.Toolbar.DefualtItem, gui.DrawItem };
-		gui.Toolbar.ScrollBall = Add<GuiScrollBall>("ScrollBall", gui.Toolbar.transform);
-		gui.Toolbar.ScrollBall.ballTransform = Art("Ball", gui.Toolbar.ScrollBall.transform).transform;
-		gui.Toolbar.ScrollBall.inactiveOutline = Art("InactiveOutline", gui.Toolbar.ScrollBall.transform);
-		gui.Toolbar.ScrollBall.activeOutline = Art("ActiveOutline", gui.Toolbar.ScrollBall.transform);
-		gui.Toolbar.BackgroundPlate = Add<ToolbarBackgroundPlate>("BackgroundPlate", gui.Toolbar.transform);
-		Art("Plate", gui.Toolbar.BackgroundPlate.transform);
-		BuildGameCharacters(gui);
+		left.Add(gui.DrawItem);
+		gui.DeleteItem = Add<DeleteItem>("DeleteItem", toolbar.transform);
+		gui.DeleteItem.Frame = Art("Frame", gui.DeleteItem.transform);
+		gui.DeleteItem.HeadTransform = Art("Head", gui.DeleteItem.transform).transform;
+		gui.DeleteItem.HeadTransform.gameObject.AddComponent<Animation>();
+		left.Add(gui.DeleteItem);
+		toolbar.LeftItems = left.ToArray();
+
+		InventoryToggleItem toggle = toolbar.InventoryToggle = Add<InventoryToggleItem>("InventoryToggle", toolbar.transform);
+		toggle.FlipButtonTransform = Art("FlipButton", toggle.transform).transform;
+		toggle.PlusTransform = Art("Plus", toggle.FlipButtonTransform).transform;
+		toggle.SelectionMissingIcon = Art("SelectionMissing", toggle.FlipButtonTransform);
+		toggle.BackgroundPlate_Object = Art("ObjectPlate", toggle.FlipButtonTransform);
+		toggle.BackgroundPlate_Block = Art("BlockPlate", toggle.FlipButtonTransform);
+		toggle.JellyItem = Object.Instantiate(Resources.Load<GameObject>("Gui/InventoryJellyItem").GetComponent<InventoryJellyItem>());
+		toggle.JellyItem.transform.parent = toggle.transform;
+		toggle.ObjectItem = Object.Instantiate(Resources.Load<GameObject>("Gui/InventoryObjectItem").GetComponent<InventoryObjectItem>());
+		toggle.ObjectItem.transform.parent = toggle.transform;
+		toolbar.RightItems = new GuiItem[] { toggle };
+
+		toolbar.ScrollBall = Add<GuiScrollBall>("ScrollBall", toolbar.transform);
+		toolbar.ScrollBall.ballTransform = Art("Ball", toolbar.ScrollBall.transform).transform;
+		toolbar.ScrollBall.inactiveOutline = Art("InactiveOutline", toolbar.ScrollBall.transform);
+		toolbar.ScrollBall.activeOutline = Art("ActiveOutline", toolbar.ScrollBall.transform);
+		toolbar.BackgroundPlate = Add<ToolbarBackgroundPlate>("BackgroundPlate", toolbar.transform);
+		Art("Plate", toolbar.BackgroundPlate.transform).AddComponent<MeshFilter>().sharedMesh = Resources.Load<Mesh>("Gui/Meshes/Plate");
+
+		Inventory inventory = toolbar.Inventory = Add<Inventory>("Inventory", null);
+		float viewEdge = gui.GuiCamera.GetComponent<Camera>().orthographicSize * gui.GuiCamera.GetComponent<Camera>().aspect;
+		inventory.ActiveX = viewEdge - 1.5f;
+		inventory.InactiveX = viewEdge + 2f;
+		inventory.ActiveMarker = Art("ActiveMarker", inventory.transform);
+		inventory.InventoryTabs = Add<InventoryTabs>("Tabs", inventory.transform);
+		inventory.InventoryTabs.transform.localPosition = new Vector3(-1f, 0f, 0f);
+		inventory.InventoryTabs.Tabs = new InventoryTab[6];
+		for (int i = 0; i < 6; i++)
+		{
+			InventoryCategory category = (InventoryCategory)i;
+			InventoryTab tab = inventory.InventoryTabs.Tabs[i] = Add<InventoryTab>(category + "Tab", inventory.InventoryTabs.transform);
+			tab.InventoryCategory = category;
+			tab.Shadow = Art("Shadow", tab.transform);
+			tab.StretchingBackground = Art("Background", tab.transform);
+			tab.Bottom = Art("Bottom", tab.transform);
+			tab.Icon = Art("Icon", tab.transform);
+			InventoryList list = tab.List = Add<InventoryList>(category + "List", inventory.transform);
+			list.Background = Art("Background", list.transform);
+			list.ListTransform = new GameObject("Items").transform;
+			list.ListTransform.parent = list.transform;
+			bool jellies = category == InventoryCategory.Blocks || category == InventoryCategory.PatternedBlocks;
+			list.ItemPrefab = Resources.Load<GameObject>(jellies ? "Gui/InventoryJellyItem" : "Gui/InventoryObjectItem").GetComponent<InventoryItem>();
+		}
+
+		gui.ToolFrame = Add<ToolFrameController>("ToolFrame", null);
+		gui.ToolFrame.InnerFrame = Art("InnerFrame", gui.ToolFrame.transform).transform;
+		gui.ToolFrame.OuterFrame = Art("OuterFrame", gui.ToolFrame.transform).transform;
+		gui.ZoomToggleButton = Add<ZoomToggleButton>("ZoomButton", null);
+		Art("Icon", gui.ZoomToggleButton.transform);
+	}
+
+	/// <summary>
+	/// The photo part of the game scene: the photo frame, the photo and album buttons, photo
+	/// capture, and photo placement with its photo mesh (tapped to place), search background,
+	/// placement frame and search visual, whose animator follows Photo/PhotoSearch; the salt of the
+	/// block code. What placement shows starts put away.
+	/// </summary>
+	public static void BuildGamePhoto(GUIManager gui)
+	{
+		gui.SaltImage = Resources.Load<Texture2D>("Photo/SaltImage");
+		gui.PhotoFrame = Add<PhotoFrameController>("PhotoFrame", null);
+		gui.PhotoFrame.TopFrame = Art("Top", gui.PhotoFrame.transform).transform;
+		gui.PhotoFrame.BottomFrame = Art("Bottom", gui.PhotoFrame.transform).transform;
+		gui.PhotoFrame.LeftFrame = Art("Left", gui.PhotoFrame.transform).transform;
+		gui.PhotoFrame.RightFrame = Art("Right", gui.PhotoFrame.transform).transform;
+
+		PhotoCaptureController capture = Add<PhotoCaptureController>("PhotoCapture", null);
+		SetSerialized(gui, "PhotoCaptureController", capture);
+		gui.PhotoButton = Add<GamePhotoButton>("PhotoButton", null);
+		gui.PhotoButton.PhotoCaptureController = capture;
+		Art("Icon", gui.PhotoButton.transform);
+		gui.AlbumButton = Add<GameAlbumButton>("AlbumButton", null);
+		Art("Icon", gui.AlbumButton.transform);
+
+		PhotoPlacementController placement = Add<PhotoPlacementController>("PhotoPlacement", null);
+		SetSerialized(gui, "PhotoPlacementController", placement);
+		placement.PlacementMesh = Art("PlacementMesh", placement.transform).GetComponent<MeshRenderer>();
+		placement.PlacementMesh.enabled = false;
+		placement.PlacementSearchBg = Art("SearchBg", placement.transform).GetComponent<MeshRenderer>();
+		placement.PlacementSearchBg.enabled = false;
+		placement.PlacementFrame = Art("PlacementFrame", placement.transform);
+		placement.PlacementFrame.SetActive(false);
+		placement.LoadingVisualiser = Add<Animator>("LoadingVisualiser", placement.transform);
+		placement.LoadingVisualiser.runtimeAnimatorController = Resources.Load<RuntimeAnimatorController>("Photo/PhotoSearch");
+		Art("PhotoToStampEffect", placement.transform).SetActive(false);
+		placement.AppearAnimationCurve = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f));
+	}
+
+	/// <summary>A reference the scene holds in a field that the code keeps private ([SerializeField]).</summary>
+	static void SetSerialized(object target, string field, object value)
+	{
+		target.GetType().GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(target, value);
 	}
 
 	/// <summary>
@@ -159,7 +274,7 @@ public static class Scenes
 		CharacterControl control = Add<CharacterControl>("CharacterControl", gui.CharacterBar.transform);
 		control.gameObject.AddComponent<BoxCollider>();
 		Art("Icon", control.transform);
-		typeof(GUIManager).GetField("CharacterControls", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(gui, new[] { control });
+		SetSerialized(gui, "CharacterControls", new[] { control });
 		gui.CharacterBar.gameObject.SetActive(false);
 	}
 

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.Resources: reads the project's Resources/ folder. A prefab is a JSON file
-// (name, components with their fields, children); a data asset is JSON with its type; a texture is
+// (name, local position, components with their fields, children); a data asset is JSON with its type; a texture is
 // an image file; any other file is a TextAsset.
 using System;
 using System.Collections.Generic;
@@ -51,6 +51,8 @@ namespace UnityEngine
 			return Load(path, typeof(T)) as T;
 		}
 
+		/// <summary>An asset already loaded from the path as another type that this type includes is the
+		/// same object, as in Unity.</summary>
 		public static Object Load(string path, Type type)
 		{
 			Object asset;
@@ -58,6 +60,13 @@ namespace UnityEngine
 			if (loaded.TryGetValue(key, out asset))
 			{
 				return asset;
+			}
+			foreach (KeyValuePair<string, Object> entry in loaded)
+			{
+				if (entry.Key.StartsWith(path + ":") && type.IsInstanceOfType(entry.Value))
+				{
+					return entry.Value;
+				}
 			}
 			asset = Read(path, type);
 			if (asset != null)
@@ -168,6 +177,10 @@ namespace UnityEngine
 			if (data["active"] != null)
 			{
 				go.SetActive((bool)data["active"]);
+			}
+			if (data["position"] != null)
+			{
+				go.transform.localPosition = data["position"].ToObject<Vector3>();
 			}
 			foreach (JObject child in (JArray)data["children"] ?? new JArray())
 			{
