@@ -11,13 +11,13 @@ public class CharacterTests
 	static JCharacterController XBird { get { return Jellies.CharacterManager.CharacterControllers[2]; } }
 
 	/// <summary>A new world: flat grass below y = 0, the characters at x = -2 (punch), 0 (climb) and 2 (fly).</summary>
-	internal static void StartGame()
+	static void StartGame()
 	{
 		GameState.PrepareNewWorld(0);
 		GameTests.StartGame();
 	}
 
-	internal static void Put(JellyType type, int x, int y, int width = 1, int height = 1)
+	static void Put(JellyType type, int x, int y, int width = 1, int height = 1)
 	{
 		for (int i = x; i < x + width; i++)
 		{
@@ -30,12 +30,12 @@ public class CharacterTests
 	}
 
 	/// <summary>Where the character stands, to a hundredth (a collider stops 0.0001 clear of what it meets).</summary>
-	internal static Vector2 At(JCharacterController character)
+	static Vector2 At(JCharacterController character)
 	{
 		return new Vector2((float)Math.Round(character.Data.Position.x, 2), (float)Math.Round(character.Data.Position.y, 2));
 	}
 
-	internal static CharacterState State(JCharacterController character)
+	static CharacterState State(JCharacterController character)
 	{
 		return (CharacterState)typeof(JCharacterController).GetField("state", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(character);
 	}
@@ -44,7 +44,7 @@ public class CharacterTests
 	/// A finger down on the character, moved a little (the first moment of a drag never jumps) and
 	/// then by the offset, in world units, and held for the frames or until the condition holds.
 	/// </summary>
-	internal static void Drag(JCharacterController character, Vector2 offset, int frames, Func<bool> until = null)
+	static void Drag(JCharacterController character, Vector2 offset, int frames, Func<bool> until = null)
 	{
 		Vector2 at = Camera.main.WorldToScreenPoint(character.GetFullBounds().center);
 		Vector2 to = at + offset * (Screen.height / GameCamera.Instance.GetFrustum().height);
@@ -61,7 +61,7 @@ public class CharacterTests
 	[Fact]
 	public void TheCharactersStandWalkJumpOntoAStepFallAndFlyClimbOrPunch()
 	{
-		using (new Game())
+		using (Game game = new Game())
 		{
 			StartGame();
 			Put(JellyType.Brick, 4, 0, 3);
@@ -82,6 +82,7 @@ public class CharacterTests
 			Drag(Lux, Vector2.right * 2, 300, () => At(Lux).y == 3f && State(Lux) == CharacterState.Normal);
 			Assert.Equal(CharacterState.Normal, State(Lux));
 			Assert.InRange(Lux.Data.Position.x, 10f, 11f);
+			EditTests.AssertNoException(game);
 		}
 	}
 
@@ -97,7 +98,7 @@ public class CharacterTests
 	[Fact]
 	public void StickyBouncyWaterTransportConveyorDanceAndCrumblingJelliesActOnTheCharacters()
 	{
-		using (new Game())
+		using (Game game = new Game())
 		{
 			StartGame();
 			Jonze.SetPosition(new Vector2(-19.5f, 1f));
@@ -128,13 +129,14 @@ public class CharacterTests
 			Assert.True(Lux.IsTeleporting);
 			Assert.True(Player.RunUntil(() => !Lux.IsTeleporting, 120));
 			Assert.InRange(Lux.Data.Position.x, 9f, 10f);
+			EditTests.AssertNoException(game);
 		}
 	}
 
 	[Fact]
 	public void ACharacterRidesAMovingPlatform()
 	{
-		using (new Game())
+		using (Game game = new Game())
 		{
 			StartGame();
 			Jellies.CurrentWorld.CurrentRealm.AddNewObjectAt(new Vector2(6.5f, 3.5f), Jellies.JObjects.BlueprintForType(JObjectType.MovingObject));
@@ -149,13 +151,14 @@ public class CharacterTests
 				Assert.Equal(offset.x, (Lux.Data.Position - platform.Collider.Position).x, 3);
 				Assert.Equal(platform.Collider.Bounds.yMax, Lux.Data.Position.y, 2);
 			}
+			EditTests.AssertNoException(game);
 		}
 	}
 
 	[Fact]
 	public void DraggingACharacterMovesItWithTheCameraAndATapSelectsIt()
 	{
-		using (new Game())
+		using (Game game = new Game())
 		{
 			StartGame();
 			Player.Run(10);
@@ -180,6 +183,7 @@ public class CharacterTests
 			Game.Tap(new Vector3(Lux.Data.Position.x - 4f, 4f));
 			Assert.Null(Jellies.GuiManager.GetSelectedCharacter());
 			Assert.Equal(WorldInputMode.Normal, Jellies.InputManager.Mode);
+			EditTests.AssertNoException(game);
 		}
 	}
 
