@@ -2,14 +2,14 @@ using UnityEngine;
 
 /// <summary>
 /// The bar that holds the character controls in the game GUI (GUIManager.CharacterBar): it sits in
-/// the bottom right corner of the GUI, is switched on in character control, moves to the bottom
-/// left corner while the inventory is open, and slides below the screen when hidden.
+/// the bottom right corner of the GUI, is switched on in character control, moves to the mirrored
+/// place on the left while the inventory is open (as the zoom button does), and slides below the
+/// screen when hidden.
 /// </summary>
 public class CharacterBar : MasterBehaviour
 {
 	HideLerp hideLerp;
-	Vector3 rightLocalPosition;
-	Vector3 leftLocalPosition;
+	Vector3 originalLocalPosition;
 	Vector3 hiddenOffset;
 	bool shifted;
 	bool hidden;
@@ -25,14 +25,13 @@ public class CharacterBar : MasterBehaviour
 		Bounds bounds = gameObject.TotalBounds(true);
 		Vector3 corner = new Vector3(ScreenAlign.FrustumTopRight(camera).x - bounds.extents.x, ScreenAlign.FrustumBottomLeft(camera).y + bounds.extents.y, bounds.center.z);
 		transform.position += corner - bounds.center;
-		rightLocalPosition = transform.localPosition;
-		leftLocalPosition = rightLocalPosition - Vector3.right * (ScreenAlign.FrustumTopRight(camera).x - ScreenAlign.FrustumBottomLeft(camera).x - bounds.size.x);
+		originalLocalPosition = transform.localPosition;
 		hiddenOffset = Vector3.down * bounds.size.y;
 		Place(false);
 	}
 
 	/// <summary>
-	/// Moves the bar to the left corner (left), or back to the right one.
+	/// Moves the bar to the mirrored place on the left (left), or back.
 	/// </summary>
 	public void Shift(bool left)
 	{
@@ -61,7 +60,12 @@ public class CharacterBar : MasterBehaviour
 
 	void Place(bool animated)
 	{
-		hideLerp.OriginalLocalPosition = shifted ? leftLocalPosition : rightLocalPosition;
+		Vector3 place = originalLocalPosition;
+		if (shifted)
+		{
+			place.x = -place.x;
+		}
+		hideLerp.OriginalLocalPosition = place;
 		hideLerp.HiddenLocalPosition = hideLerp.OriginalLocalPosition + hiddenOffset;
 		hideLerp.SetHidden(hidden, animated);
 	}
