@@ -14,14 +14,25 @@ public class ObjectTests
 		GameTests.StartGame();
 	}
 
-	/// <summary>The object, put in the current realm as a tap on the world puts it.</summary>
-	static JObject Place(JObjectType type, int x, int y)
+	/// <summary>The object dragged from the inventory's object tab onto the cell.</summary>
+	static JObject FromInventory(JObjectType type, int x, int y)
 	{
-		JObject jObject = new JObject(Jellies.JObjects.BlueprintForType(type), false);
-		jObject.Collider.Position = new Vector2(x, y);
-		Jellies.CurrentWorld.CurrentRealm.AddObject(jObject, false, true, true, false);
-		Player.Run(30);
-		return jObject;
+		GuiToolbar toolbar = Jellies.GuiManager.Toolbar;
+		EditTests.Tap(EditTests.Gui(toolbar.InventoryToggle));
+		Player.Run(60);
+		InventoryTab objects = toolbar.Inventory.InventoryTabs.GetTabForCategory(InventoryCategory.Misc);
+		EditTests.Tap(GUICamera.Instance.Camera.WorldToScreenPoint(objects.GetBounds().center));
+		InventoryObjectItem item = Array.Find(objects.List.ListTransform.GetComponentsInChildren<InventoryObjectItem>(), i => i.Type == type);
+		EditTests.Drag(EditTests.Gui(item), EditTests.World(x + 0.5f, y + 0.5f));
+		EditTests.Tap(EditTests.Gui(toolbar.InventoryToggle));
+		Player.Run(60);
+		return ObjectAt(new Vector2i(x, y));
+	}
+
+	static JObject ObjectAt(Vector2i cell)
+	{
+		Vector2 position = new Vector2(cell.X, cell.Y);
+		return Jellies.CurrentWorld.CurrentRealm.SectionManager.SectionAtPosition(position).Objects.Find(o => o.GridPosition == cell);
 	}
 
 	/// <summary>The world saved and opened again; the object at the cell as it was read back.</summary>
@@ -30,8 +41,7 @@ public class ObjectTests
 		Jellies.SaveData();
 		GameState.PrepareLoadWorld(Jellies.CurrentWorld.Id);
 		GameTests.StartGame();
-		Vector2 position = new Vector2(cell.X, cell.Y);
-		return Jellies.CurrentWorld.CurrentRealm.SectionManager.SectionAtPosition(position).Objects.Find(o => o.GridPosition == cell);
+		return ObjectAt(cell);
 	}
 
 	static bool JellyAt(float x, float y)
@@ -40,39 +50,42 @@ public class ObjectTests
 	}
 
 	[Fact]
-	public void ObjectsAreTappedEachToItsOwnEndAndDeletedByADoubleTap()
+	public void ObjectsArePlacedDraggedTappedEachToItsOwnEndAndDeletedByADoubleTap()
 	{
 		using (new Game())
 		{
 			StartGame();
-			JObject lamp = Place(JObjectType.Lamp, 4, 2);
-			Game.Tap(new Vector3(4.5f, 2.5f));
+			JObject lamp = FromInventory(JObjectType.Lamp, 3, 2);
+			EditTests.Drag(EditTests.World(3.5f, 2.5f), EditTests.World(4.5f, 3.5f));
+			Assert.Equal(new Vector2i(4, 3), lamp.GridPosition);
+			Assert.Same(lamp, ObjectAt(new Vector2i(4, 3)));
+			EditTests.Tap(EditTests.World(4.5f, 3.5f));
 			Assert.True(lamp.State.ToggleOn);
 			Assert.True(((LampObject)lamp.CurrentView).Bulb.gameObject.activeSelf);
 
-			JObject bomb = Place(JObjectType.Bomb, -6, 0);
-			JObject rock = Place(JObjectType.Rock, -5, 1);
-			Game.Tap(new Vector3(-5.5f, 0.5f));
+			JObject bomb = FromInventory(JObjectType.Bomb, -6, 0);
+			JObject flag = FromInventory(JObjectType.Flag, -5, 1);
+			EditTests.Tap(EditTests.World(-5.5f, 0.5f));
 			Player.Run(150);
 			Assert.Null(bomb.CurrentView);
-			Assert.Null(rock.CurrentView);
+			Assert.Null(flag.CurrentView);
 			Assert.False(JellyAt(-6.5f, -0.5f) || JellyAt(-4.5f, -0.5f));
 			Assert.True(JellyAt(-3.5f, -0.5f) && JellyAt(-5.5f, -1.5f));
 
-			JObject firework = Place(JObjectType.Fireworks, 6, 0);
-			JObject cloud = Place(JObjectType.Cloud, 6, 6);
+			JObject firework = FromInventory(JObjectType.Fireworks, 5, 0);
+			Jellies.JellyManager.DrawJellyAtPosition(new Jelly(new CompoundType(JellyType.Red)), new Vector2(5.5f, 7.5f));
 			Transform rocket = ((FireworkObject)firework.CurrentView).FireworkTransform;
-			Game.Tap(new Vector3(6.5f, 0.5f));
+			EditTests.Tap(EditTests.World(5.5f, 0.5f));
 			Assert.True(Player.RunUntil(() => rocket.position.y > 5f, 150));
 			Player.Run(30);
-			Assert.Null(cloud.CurrentView);
-			Assert.True(JellyAt(6.5f, -0.5f));
+			Assert.False(JellyAt(5.5f, 7.5f));
+			Assert.True(JellyAt(5.5f, -0.5f));
 			Assert.True(Player.RunUntil(() => rocket.position.y < 1f && !firework.CurrentView.Locked, 60));
 
-			Game.Tap(new Vector3(4.5f, 2.5f));
-			Game.Tap(new Vector3(4.5f, 2.5f));
+			EditTests.Tap(EditTests.World(4.5f, 3.5f));
+			EditTests.Tap(EditTests.World(4.5f, 3.5f));
 			Assert.Null(lamp.CurrentView);
-			Assert.False(Jellies.CollisionSystem.GridObjectHitTestAtPosition(new Vector2(4.5f, 2.5f), CollisionLayerMask.AllObjectsMask));
+			Assert.Null(ObjectAt(new Vector2i(4, 3)));
 		}
 	}
 
@@ -82,8 +95,8 @@ public class ObjectTests
 		using (new Game())
 		{
 			StartGame();
-			JObject flag = Place(JObjectType.Flag, 4, 2);
-			Game.Tap(new Vector3(4.5f, 2.5f));
+			FromInventory(JObjectType.Flag, 4, 2);
+			EditTests.Tap(EditTests.World(4.5f, 2.5f));
 			Assert.True(Reload(new Vector2i(4, 2)).State.ToggleOn);
 		}
 	}
@@ -101,14 +114,14 @@ public class ObjectTests
 			Realm inside = Jellies.CurrentWorld.InsideRealm;
 			inside.JellyManager.DrawJellyAtPosition(new Jelly(new CompoundType(JellyType.Red)), new Vector2(1.5f, 1.5f));
 			JCharacter[] characters = Jellies.CharacterManager.Characters;
-			Place(JObjectType.Door, 2, 0);
+			FromInventory(JObjectType.Door, 2, 0);
 			TapDoorPopup();
 			Assert.True(Player.RunUntil(() => Jellies.CurrentWorld.CurrentRealm == inside, 300));
 			Assert.Equal(new[] { World.OutdoorRealmId, World.OutdoorRealmId, World.InsideRealmId }, Array.ConvertAll(characters, c => c.CurrentRealm));
 			Assert.False(JellyAt(0.5f, 0.5f) || JellyAt(4.5f, 3.5f));
 			Assert.True(JellyAt(1.5f, 1.5f) && JellyAt(-0.5f, 0.5f) && JellyAt(2.5f, 4.5f) && JellyAt(2.5f, -0.5f));
 
-			Place(JObjectType.Door, 2, 0);
+			FromInventory(JObjectType.Door, 2, 0);
 			TapDoorPopup();
 			Assert.True(Player.RunUntil(() => Jellies.CurrentWorld.CurrentRealm == Jellies.CurrentWorld.OutdoorRealm, 300));
 			Assert.Equal(World.OutdoorRealmId, characters[2].CurrentRealm);
@@ -122,19 +135,18 @@ public class ObjectTests
 		using (new Game())
 		{
 			StartGame();
-			JObject jObject = Place(JObjectType.MovingObject, -5, 2);
+			JObject jObject = FromInventory(JObjectType.MovingObject, -5, 2);
 			MovingPlatform platform = jObject.GetMovingPlatform();
 			Vector2 start = platform.Collider.Position;
 			Player.Run(60);
 			Assert.NotEqual(start, platform.Collider.Position);
 			Assert.Equal((Vector2)platform.PositionAtCurrentProgress(), platform.Collider.Position);
 
-			Vector2 from = Camera.main.WorldToScreenPoint(platform.Collider.Bounds.center);
-			Game.Drag(from, Camera.main.WorldToScreenPoint(new Vector3(-5.5f, 4.5f)));
+			EditTests.Drag(EditTests.World(platform.Collider.Bounds.center.x, platform.Collider.Bounds.center.y), EditTests.World(-5.5f, 4.5f));
 			Assert.Equal(2 * 4 + 1, jObject.MovingObjectState.MovementGridPosition);
 			Assert.True(Player.RunUntil(() => platform.Collider.Position.y < 1f, 600));
 			byte timeslot = jObject.MovingObjectState.Timeslot;
-			Game.Tap(platform.Collider.Bounds.center);
+			EditTests.Tap(EditTests.World(platform.Collider.Bounds.center.x, platform.Collider.Bounds.center.y));
 			// Two cells from the pivot make an 8 s cycle of four 2 s slots; a brake goes one slot back.
 			Assert.Equal((timeslot + 3) % 4, jObject.MovingObjectState.Timeslot);
 			Vector2 braked = platform.Collider.Position;
@@ -157,7 +169,7 @@ public class ObjectTests
 		using (new Game())
 		{
 			StartGame();
-			JObject jObject = Place(JObjectType.MovingObject, -5, 2);
+			JObject jObject = FromInventory(JObjectType.MovingObject, -5, 2);
 			Assert.Equal(4 * 4 + 1, EndPoint(jObject, 0, 0));
 			Assert.Equal(2 * 4 + 0, EndPoint(jObject, 0, 2));
 			Assert.Equal(5 * 4 + 2, EndPoint(jObject, -2, -1));
@@ -177,7 +189,7 @@ public class ObjectTests
 	static void TapDoorPopup()
 	{
 		DoorPopup popup = Array.Find(UnityEngine.Object.FindObjectsOfType<DoorPopup>(), p => p.gameObject.activeInHierarchy);
-		Game.Tap(popup.transform.position);
+		EditTests.Tap(Camera.main.WorldToScreenPoint(popup.transform.position));
 	}
 
 	/// <summary>
