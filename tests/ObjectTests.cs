@@ -212,14 +212,14 @@ public class ObjectTests
 
 	/// <summary>
 	/// Versions 1 and 2 kept the cell as floats (cut toward zero), version 1 no toggle; version 4,
-	/// the one written, reads back what it wrote.
+	/// the one written, adds a moving object's timeslot and end point and reads back what it wrote.
 	/// </summary>
 	[Fact]
 	public void ObjectRecordOfEachVersion()
 	{
 		using (Game game = new Game())
 		{
-			Scenes.BuildGameObjects(new GameObject("Jellies", typeof(Jellies)).GetComponent<Jellies>());
+			StartGame();
 			JObject v1 = Record(w => { w.Write(1); w.Write((int)JObjectType.Lamp); w.Write(3.7f); w.Write(-2.5f); });
 			JObject v2 = Record(w => { w.Write(2); w.Write((int)JObjectType.Lamp); w.Write(3.7f); w.Write(-2.5f); w.Write(true); });
 			JObject v3 = Record(w => { w.Write(3); w.Write((int)JObjectType.Lamp); w.Write(3); w.Write(-2); w.Write(true); });
@@ -233,6 +233,11 @@ public class ObjectTests
 			JObject v4 = Record(v3.Write);
 			Assert.Equal(v3.GridPosition, v4.GridPosition);
 			Assert.True(v4.State.ToggleOn);
+			JObject platform = Record(w => { w.Write(4); w.Write((int)JObjectType.MovingObject); w.Write(3); w.Write(-2); w.Write(false); w.Write((byte)3); w.Write((byte)9); });
+			JObject written = Record(platform.Write);
+			Assert.Equal(3, written.MovingObjectState.Timeslot);
+			Assert.Equal(9, written.MovingObjectState.MovementGridPosition);
+			Assert.NotNull(written.GetMovingPlatform());
 		}
 	}
 
