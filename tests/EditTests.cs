@@ -15,6 +15,11 @@ public class EditTests
 		GameTests.StartGame();
 	}
 
+	internal static void AssertNoException(Game game)
+	{
+		Assert.DoesNotContain(game.Log, line => line.StartsWith("Exception"));
+	}
+
 	internal static Vector2 World(float x, float y)
 	{
 		return Camera.main.WorldToScreenPoint(new Vector3(x, y, 0f));
@@ -54,7 +59,7 @@ public class EditTests
 		return jelly == null ? CompoundType.None : jelly.CompoundType;
 	}
 
-	static void Put(JellyType type, float x, float y)
+	internal static void Put(JellyType type, float x, float y)
 	{
 		Jellies.JellyManager.DropJellyAtPosition(new Jelly(new CompoundType(type)), new Vector2(x, y), JellyAnimationFlag.APPEAR_AS_POPUP, false);
 	}
@@ -70,7 +75,7 @@ public class EditTests
 	[Fact]
 	public void ThePenDrawsALineCellByCellAndHoldingOnAJellyPicksItsColour()
 	{
-		using (new Game())
+		using (Game game = new Game())
 		{
 			StartGame();
 			Tap(Gui(Item(JellyType.Red)));
@@ -93,13 +98,14 @@ public class EditTests
 			Player.Run(2);
 			Assert.Equal(Grass, Jellies.GuiManager.DrawItem.DrawCompoundType);
 			Assert.Equal(Grass, TypeAt(4, -3));
+			EditTests.AssertNoException(game);
 		}
 	}
 
 	[Fact]
 	public void ATapOnEmptyWorldPlacesTheToolbarSelection()
 	{
-		using (new Game())
+		using (Game game = new Game())
 		{
 			StartGame();
 			Tap(World(4.5f, 3.5f));
@@ -107,38 +113,41 @@ public class EditTests
 			Tap(World(6.5f, 3.5f));
 			Assert.Equal(Grass, TypeAt(4, 3));
 			Assert.Equal(new CompoundType(JellyType.Yellow), TypeAt(6, 3));
+			EditTests.AssertNoException(game);
 		}
 	}
 
 	[Fact]
 	public void AJellyDraggedFromTheToolbarLandsInTheWorld()
 	{
-		using (new Game())
+		using (Game game = new Game())
 		{
 			StartGame();
 			JellyItem item = Item(JellyType.Red);
 			Drag(Gui(item), World(4.5f, 3.5f));
 			Assert.Equal(Red, TypeAt(4, 3));
 			Assert.False(item.JellyGroupController.InGameCamera);
+			EditTests.AssertNoException(game);
 		}
 	}
 
 	[Fact]
 	public void AJellyPickedUpInTheWorldLandsWhereItIsDropped()
 	{
-		using (new Game())
+		using (Game game = new Game())
 		{
 			StartGame();
 			Drag(World(5.5f, -2.5f), World(5.5f, 3.5f));
 			Assert.Equal(CompoundType.None, TypeAt(5, -3));
 			Assert.Equal(Grass, TypeAt(5, 3));
+			EditTests.AssertNoException(game);
 		}
 	}
 
 	[Fact]
 	public void AJellyDroppedOnAnotherMixesThemAndNewItemsReachTheInventoryAndItsSave()
 	{
-		using (new Game())
+		using (Game game = new Game())
 		{
 			StartGame();
 			Put(JellyType.Red, 4f, 3f);
@@ -150,6 +159,10 @@ public class EditTests
 			CompoundType mix = new CompoundType(JellyType.Magic, JellyType.Red);
 			Assert.Equal(mix, TypeAt(6, 3));
 
+			Drag(Gui(Item(JellyType.Magic)), World(4.5f, -0.5f));
+			Assert.Equal(CompoundType.None, TypeAt(4, -1));
+			Assert.Contains(Jellies.CurrentWorld.CurrentRealm.SectionManager.SectionAtPosition(new Vector2(4f, -1f)).Objects, o => o.Blueprint.Type == JObjectType.Flower);
+
 			Inventory inventory = Jellies.GuiManager.Toolbar.Inventory;
 			Assert.True(inventory.InventoryTabs.GetTabForCategory(InventoryCategory.Blocks).List.HasContent());
 			Assert.True(inventory.InventoryTabs.GetTabForCategory(InventoryCategory.PatternedBlocks).List.HasContent());
@@ -157,6 +170,8 @@ public class EditTests
 			InventoryManager saved = DataManager.LoadInventory();
 			Assert.Equal(new[] { JellyType.Bouncy }, saved.JellyTypes);
 			Assert.True(saved.HasItem(mix));
+			Assert.Contains(JObjectType.Flower, saved.JObjectTypes);
+			EditTests.AssertNoException(game);
 		}
 	}
 
@@ -170,7 +185,7 @@ public class EditTests
 	[Fact]
 	public void ATapMakesAJellyWobbleAndADoubleTapDeletesIt()
 	{
-		using (new Game())
+		using (Game game = new Game())
 		{
 			StartGame();
 			Put(JellyType.Red, 4f, 3f);
@@ -183,13 +198,14 @@ public class EditTests
 			Tap(World(4.5f, 3.5f));
 			Tap(World(4.5f, 3.5f));
 			Assert.Equal(CompoundType.None, TypeAt(4, 3));
+			EditTests.AssertNoException(game);
 		}
 	}
 
 	[Fact]
 	public void TheEraserEatsWhatItIsDraggedOver()
 	{
-		using (new Game())
+		using (Game game = new Game())
 		{
 			StartGame();
 			Jellies.CurrentWorld.CurrentRealm.AddNewObjectAt(new Vector2(6f, -3f), Jellies.JObjects.BlueprintForType(JObjectType.Bomb));
@@ -199,13 +215,14 @@ public class EditTests
 			Assert.Equal(new[] { CompoundType.None, CompoundType.None, CompoundType.None }, new[] { TypeAt(3, -3), TypeAt(4, -3), TypeAt(5, -3) });
 			Assert.DoesNotContain(Jellies.CurrentWorld.CurrentRealm.SectionManager.SectionAtPosition(new Vector2(6f, -3f)).Objects, o => o.Blueprint.Type == JObjectType.Bomb);
 			Assert.Equal(Grass, TypeAt(3, -4));
+			EditTests.AssertNoException(game);
 		}
 	}
 
 	[Fact]
 	public void TappingAMagicJellySpreadsMagicThroughTheMagicJelliesToTheObjectsTheyTouch()
 	{
-		using (new Game())
+		using (Game game = new Game())
 		{
 			StartGame();
 			Put(JellyType.Magic, 3f, 2f);
@@ -219,12 +236,60 @@ public class EditTests
 			Player.Run(30);
 			Assert.True(lamps[0].State.ToggleOn);
 			Assert.False(lamps[1].State.ToggleOn);
+			EditTests.AssertNoException(game);
 		}
 	}
 }
 
 public class EditRuleTests
 {
+	static JellyConnection Links(float x, float y)
+	{
+		return (JellyConnection)Jellies.JellyManager.JellyAtPosition(new Vector2(x, y)).Connections;
+	}
+
+	[Fact]
+	public void LinksJoinSameJelliesAndTheirFilledCornersAndGoWithARemovedJelly()
+	{
+		using (Game game = new Game())
+		{
+			EditTests.StartGame();
+			EditTests.Put(JellyType.Red, 3f, 2f);
+			EditTests.Put(JellyType.Red, 4f, 2f);
+			EditTests.Put(JellyType.Red, 3f, 3f);
+			EditTests.Put(JellyType.Red, 4f, 3f);
+			EditTests.Put(JellyType.Red, 5f, 2f);
+			EditTests.Put(JellyType.Yellow, 5f, 3f);
+			Assert.Equal(JellyConnection.Right | JellyConnection.Up | JellyConnection.UpRight, Links(3f, 2f));
+			Assert.Equal(JellyConnection.Left | JellyConnection.Up | JellyConnection.Right | JellyConnection.UpLeft, Links(4f, 2f));
+			Assert.Equal(JellyConnection.Unconnected, Links(5f, 3f));
+
+			Jellies.JellyManager.RemoveJellyAtPosition(new Vector2(4f, 3f));
+			Assert.Equal(JellyConnection.Right | JellyConnection.Up, Links(3f, 2f));
+			Assert.Equal(JellyConnection.Left | JellyConnection.Right, Links(4f, 2f));
+			EditTests.AssertNoException(game);
+		}
+	}
+
+	[Fact]
+	public void TapsOnAJellyMoreThanTheWindowApartInTimeOrPlaceDoNotDeleteIt()
+	{
+		using (Game game = new Game())
+		{
+			EditTests.StartGame();
+			EditTests.Put(JellyType.Red, 4f, 3f);
+			EditTests.Put(JellyType.Red, 5f, 3f);
+			Vector2 first = EditTests.World(4.9f, 3.5f);
+			EditTests.Tap(first);
+			Player.Run(30);
+			EditTests.Tap(first);
+			EditTests.Tap(first + new Vector2(50f, 0f));
+			Assert.Equal(new CompoundType(JellyType.Red), EditTests.TypeAt(4, 3));
+			Assert.Equal(new CompoundType(JellyType.Red), EditTests.TypeAt(5, 3));
+			EditTests.AssertNoException(game);
+		}
+	}
+
 	[Fact]
 	public void AMergeRecipeMatchesItsTypesInAnyOrderAndNothingElse()
 	{
