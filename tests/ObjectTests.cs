@@ -3,17 +3,12 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
+/// <summary>
+/// The object jobs, played in a new world (EditTests): ground below y 0, the characters at x -2, 0
+/// and 2.
+/// </summary>
 public class ObjectTests
 {
-	/// <summary>
-	/// A new world: ground below y 0, the characters standing at x -2, 0 and 2.
-	/// </summary>
-	static void StartGame()
-	{
-		GameState.PrepareNewWorld(0);
-		GameTests.StartGame();
-	}
-
 	/// <summary>The object dragged from the inventory's object tab onto the cell.</summary>
 	static JObject FromInventory(JObjectType type, int x, int y)
 	{
@@ -54,7 +49,7 @@ public class ObjectTests
 	{
 		using (new Game())
 		{
-			StartGame();
+			EditTests.StartGame();
 			JObject lamp = FromInventory(JObjectType.Lamp, 3, 2);
 			EditTests.Drag(EditTests.World(3.5f, 2.5f), EditTests.World(4.5f, 3.5f));
 			Assert.Equal(new Vector2i(4, 3), lamp.GridPosition);
@@ -94,7 +89,7 @@ public class ObjectTests
 	{
 		using (new Game())
 		{
-			StartGame();
+			EditTests.StartGame();
 			FromInventory(JObjectType.Flag, 4, 2);
 			EditTests.Tap(EditTests.World(4.5f, 2.5f));
 			Assert.True(Reload(new Vector2i(4, 2)).State.ToggleOn);
@@ -110,7 +105,7 @@ public class ObjectTests
 	{
 		using (new Game())
 		{
-			StartGame();
+			EditTests.StartGame();
 			Realm inside = Jellies.CurrentWorld.InsideRealm;
 			inside.JellyManager.DrawJellyAtPosition(new Jelly(new CompoundType(JellyType.Red)), new Vector2(1.5f, 1.5f));
 			JCharacter[] characters = Jellies.CharacterManager.Characters;
@@ -134,7 +129,7 @@ public class ObjectTests
 	{
 		using (new Game())
 		{
-			StartGame();
+			EditTests.StartGame();
 			JObject jObject = FromInventory(JObjectType.MovingObject, -5, 2);
 			MovingPlatform platform = jObject.GetMovingPlatform();
 			Vector2 start = platform.Collider.Position;
@@ -168,7 +163,7 @@ public class ObjectTests
 	{
 		using (new Game())
 		{
-			StartGame();
+			EditTests.StartGame();
 			JObject jObject = FromInventory(JObjectType.MovingObject, -5, 2);
 			Assert.Equal(4 * 4 + 1, EndPoint(jObject, 0, 0));
 			Assert.Equal(2 * 4 + 0, EndPoint(jObject, 0, 2));
@@ -219,7 +214,7 @@ public class ObjectTests
 	{
 		using (Game game = new Game())
 		{
-			StartGame();
+			EditTests.StartGame();
 			JObject v1 = Record(w => { w.Write(1); w.Write((int)JObjectType.Lamp); w.Write(3.7f); w.Write(-2.5f); });
 			JObject v2 = Record(w => { w.Write(2); w.Write((int)JObjectType.Lamp); w.Write(3.7f); w.Write(-2.5f); w.Write(true); });
 			JObject v3 = Record(w => { w.Write(3); w.Write((int)JObjectType.Lamp); w.Write(3); w.Write(-2); w.Write(true); });
