@@ -371,7 +371,8 @@ public class Jellies : RootBehaviour<Jellies>
         yield return new WaitForSeconds(FadeQuad.Instance.FadeInWhite(true));
 			System.GC.Collect();
 
-        if (followedCharacterId != JCharacterId.NONE)
+        // Only a followed character that came along into the new realm is followed again.
+        if (followedCharacterId != JCharacterId.NONE && CharacterManager.GetCharacterController(followedCharacterId) != null)
         {
             CharacterManager.GetCharacterController(followedCharacterId).MakeCameraFollowThis();
         }
