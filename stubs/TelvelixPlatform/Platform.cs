@@ -10,7 +10,6 @@ namespace TelvelixPlatform
 
 	public class ProductInfo
 	{
-		public string BundleId;
 		public string AnalyticsName;
 	}
 
@@ -23,7 +22,7 @@ namespace TelvelixPlatform
 
 		public static ProductInfo GetActiveProductInfo(string bundleId)
 		{
-			return new ProductInfo { BundleId = bundleId };
+			return new ProductInfo();
 		}
 	}
 }

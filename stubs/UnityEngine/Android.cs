@@ -50,11 +50,6 @@ namespace UnityEngine
 			Answer<object>(methodName, args);
 		}
 
-		public T Call<T>(string methodName, params object[] args)
-		{
-			return Answer<T>(methodName, args);
-		}
-
 		public void CallStatic(string methodName, params object[] args)
 		{
 			Answer<object>(methodName, args);

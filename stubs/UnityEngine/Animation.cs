@@ -50,7 +50,7 @@ namespace UnityEngine
 		AnimationState playing;
 
 		public AnimationClip clip { get; set; }
-		public bool playAutomatically { get; set; } = true;
+		public bool playAutomatically { get; } = true;
 
 		public bool isPlaying
 		{
@@ -260,7 +260,7 @@ namespace UnityEngine
 
 	public sealed class ParticleSystem : Component
 	{
-		public bool loop { get; set; }
+		public bool loop { get; }
 		public bool isPlaying { get; private set; }
 
 		public void Play(bool withChildren = true)

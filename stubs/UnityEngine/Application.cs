@@ -10,11 +10,6 @@ namespace UnityEngine
 		ReachableViaLocalAreaNetwork
 	}
 
-	public enum RuntimePlatform
-	{
-		Android = 11
-	}
-
 	public static class Application
 	{
 		public delegate void LogCallback(string condition, string stackTrace, LogType type);
@@ -45,11 +40,6 @@ namespace UnityEngine
 		public static string unityVersion
 		{
 			get { return "5.6.0f1"; }
-		}
-
-		public static RuntimePlatform platform
-		{
-			get { return RuntimePlatform.Android; }
 		}
 
 		public static void Quit()

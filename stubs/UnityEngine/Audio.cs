@@ -5,15 +5,12 @@ namespace UnityEngine
 {
 	public enum AudioRolloffMode
 	{
-		Logarithmic,
-		Linear,
-		Custom
 	}
 
 	public sealed class AudioClip : Object
 	{
-		public int frequency { get; private set; } = 44100;
-		public int samples { get; private set; } = 44100;
+		public int frequency { get; } = 44100;
+		public int samples { get; } = 44100;
 
 		public float length
 		{

@@ -36,11 +36,6 @@ namespace UnityEngine
 			return go.GetComponent<T>();
 		}
 
-		public Component GetComponent(Type type)
-		{
-			return go.GetComponent(type);
-		}
-
 		public T[] GetComponents<T>()
 		{
 			return go.GetComponents<T>();
@@ -56,20 +51,15 @@ namespace UnityEngine
 			return go.GetComponentsInChildren<T>(includeInactive);
 		}
 
-		public T GetComponentInParent<T>()
-		{
-			return go.GetComponentInParent<T>();
-		}
-
 		/// <summary>Calls the named method on every component of the object that has it.</summary>
-		public void SendMessage(string methodName, object value = null)
+		public void SendMessage(string methodName)
 		{
 			foreach (Component c in go.GetComponents<Component>())
 			{
 				MethodInfo method = c.GetType().GetMethod(methodName, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
 				if (method != null)
 				{
-					method.Invoke(c, method.GetParameters().Length == 0 ? null : new object[] { value });
+					method.Invoke(c, method.GetParameters().Length == 0 ? null : new object[] { null });
 				}
 			}
 		}
@@ -130,55 +120,14 @@ namespace UnityEngine
 			return Player.StartCoroutine(this, routine);
 		}
 
-		public Coroutine StartCoroutine(string methodName)
-		{
-			MethodInfo method = GetType().GetMethod(methodName, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
-			return StartCoroutine((IEnumerator)method.Invoke(this, null));
-		}
-
-		public void StopCoroutine(Coroutine routine)
-		{
-			Player.StopCoroutines(this, routine);
-		}
-
-		public void StopCoroutine(IEnumerator routine)
-		{
-			Player.StopCoroutines(this, routine);
-		}
-
 		public void StopAllCoroutines()
 		{
-			Player.StopCoroutines(this, null);
+			Player.StopCoroutines(this);
 		}
 
 		public void Invoke(string methodName, float time)
 		{
-			Player.ScheduleInvoke(this, methodName, time, -1f);
-		}
-
-		public void InvokeRepeating(string methodName, float time, float repeatRate)
-		{
-			Player.ScheduleInvoke(this, methodName, time, repeatRate);
-		}
-
-		public void CancelInvoke()
-		{
-			Player.CancelInvoke(this, null);
-		}
-
-		public void CancelInvoke(string methodName)
-		{
-			Player.CancelInvoke(this, methodName);
-		}
-
-		public bool IsInvoking(string methodName)
-		{
-			return Player.IsInvoking(this, methodName);
-		}
-
-		public static void print(object message)
-		{
-			Debug.Log(message);
+			Player.ScheduleInvoke(this, methodName, time);
 		}
 	}
 }

@@ -21,25 +21,6 @@ namespace UnityEngine
 	{
 	}
 
-	public abstract class CustomYieldInstruction : IEnumerator
-	{
-		public abstract bool keepWaiting { get; }
-
-		public object Current
-		{
-			get { return null; }
-		}
-
-		public bool MoveNext()
-		{
-			return keepWaiting;
-		}
-
-		public void Reset()
-		{
-		}
-	}
-
 	public class AsyncOperation : YieldInstruction
 	{
 		internal readonly string sceneName;
@@ -111,11 +92,6 @@ namespace UnityEngine
 			if (operation != null)
 			{
 				return operation.isDone;
-			}
-			CustomYieldInstruction custom = waitingFor as CustomYieldInstruction;
-			if (custom != null)
-			{
-				return !custom.keepWaiting;
 			}
 			return Time.frameCount > yieldFrame;
 		}

@@ -6,8 +6,7 @@ namespace UnityEngine
 	public enum LogType
 	{
 		Error,
-		Assert,
-		Warning,
+		Warning = 2,
 		Log,
 		Exception
 	}

@@ -16,14 +16,6 @@ namespace UnityEngine
 		public int layer { get; set; }
 		public string tag { get; set; }
 
-		public GameObject() : this("New Game Object")
-		{
-		}
-
-		public GameObject(string name) : this(name, false)
-		{
-		}
-
 		public GameObject(string name, params Type[] components) : this(name, false)
 		{
 			foreach (Type type in components)
@@ -178,19 +170,6 @@ namespace UnityEngine
 			{
 				ownTransform.GetChild(i).gameObject.CollectInChildren(found, includeInactive);
 			}
-		}
-
-		public T GetComponentInParent<T>()
-		{
-			for (Transform t = ownTransform; t != null; t = t.parent)
-			{
-				T found = t.gameObject.GetComponent<T>();
-				if (found != null)
-				{
-					return found;
-				}
-			}
-			return default(T);
 		}
 
 		public static GameObject Find(string name)

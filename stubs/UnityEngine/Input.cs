@@ -17,7 +17,6 @@ namespace UnityEngine
 
 	public enum KeyCode
 	{
-		None = 0,
 		Escape = 27,
 		Menu = 319
 	}
@@ -26,7 +25,6 @@ namespace UnityEngine
 	{
 		public int fingerId { get; set; }
 		public Vector2 position { get; set; }
-		public Vector2 deltaPosition { get; set; }
 		public TouchPhase phase { get; set; }
 	}
 
@@ -38,19 +36,9 @@ namespace UnityEngine
 		static readonly List<KeyCode> keysDown = new List<KeyCode>();
 		static readonly List<KeyCode> keysUp = new List<KeyCode>();
 
-		public static int touchCount
-		{
-			get { return touchList.Count; }
-		}
-
 		public static Touch[] touches
 		{
 			get { return touchList.ToArray(); }
-		}
-
-		public static Touch GetTouch(int index)
-		{
-			return touchList[index];
 		}
 
 		/// <summary>The mouse follows the first finger, as on a device.</summary>
@@ -67,11 +55,6 @@ namespace UnityEngine
 		public static bool GetMouseButtonDown(int button)
 		{
 			return button == 0 && touchList.Count > 0 && touchList[0].phase == TouchPhase.Began;
-		}
-
-		public static bool GetKeyDown(KeyCode key)
-		{
-			return keysDown.Contains(key);
 		}
 
 		public static bool GetKeyUp(KeyCode key)
@@ -107,7 +90,6 @@ namespace UnityEngine
 			{
 				Touch t = touchList[i];
 				t.phase = TouchPhase.Stationary;
-				t.deltaPosition = Vector2.zero;
 				touchList[i] = t;
 			}
 			List<int> fingers = new List<int>();
@@ -120,14 +102,12 @@ namespace UnityEngine
 				fingers.Add(e.fingerId);
 				queued.Remove(e);
 				int index = touchList.FindIndex(t => t.fingerId == e.fingerId);
-				Touch touch = e;
 				if (index < 0)
 				{
-					touchList.Add(touch);
+					touchList.Add(e);
 					continue;
 				}
-				touch.deltaPosition = e.position - touchList[index].position;
-				touchList[index] = touch;
+				touchList[index] = e;
 			}
 			keysUp.Clear();
 			keysUp.AddRange(keysDown);

@@ -21,9 +21,9 @@ namespace UnityEngine
 			return JsonConvert.DeserializeObject<T>(json, Settings);
 		}
 
-		public static string ToJson(object obj, bool prettyPrint = false)
+		public static string ToJson(object obj)
 		{
-			return JsonConvert.SerializeObject(obj, prettyPrint ? Formatting.Indented : Formatting.None, Settings);
+			return JsonConvert.SerializeObject(obj, Formatting.None, Settings);
 		}
 
 		public static void FromJsonOverwrite(string json, object objectToOverwrite)

@@ -7,15 +7,11 @@ namespace UnityEngine
 	[Flags]
 	public enum HideFlags
 	{
-		None = 0,
 		HideInHierarchy = 1,
-		HideInInspector = 2,
 		DontSaveInEditor = 4,
 		NotEditable = 8,
 		DontSaveInBuild = 16,
-		DontUnloadUnusedAsset = 32,
-		DontSave = 52,
-		HideAndDontSave = 61
+		DontUnloadUnusedAsset = 32
 	}
 
 	public class Object
@@ -33,11 +29,6 @@ namespace UnityEngine
 		}
 
 		public HideFlags hideFlags { get; set; }
-
-		public int GetInstanceID()
-		{
-			return instanceId;
-		}
 
 		static bool IsNull(Object o)
 		{
@@ -107,12 +98,12 @@ namespace UnityEngine
 		{
 		}
 
-		public static Object Instantiate(Object original)
+		public static T Instantiate<T>(T original) where T : Object
 		{
-			return original.CloneObject();
+			return (T)original.CloneObject();
 		}
 
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
+		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
 		{
 			Object copy = original.CloneObject();
 			Transform t = TransformOf(copy);
@@ -121,43 +112,18 @@ namespace UnityEngine
 				t.position = position;
 				t.rotation = rotation;
 			}
-			return copy;
+			return (T)copy;
 		}
 
-		public static Object Instantiate(Object original, Transform parent)
-		{
-			return Instantiate(original, parent, false);
-		}
-
-		public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace)
+		public static T Instantiate<T>(T original, Transform parent) where T : Object
 		{
 			Object copy = original.CloneObject();
 			Transform t = TransformOf(copy);
 			if (t != null)
 			{
-				t.SetParent(parent, instantiateInWorldSpace);
+				t.SetParent(parent, false);
 			}
-			return copy;
-		}
-
-		public static T Instantiate<T>(T original) where T : Object
-		{
-			return (T)Instantiate((Object)original);
-		}
-
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-		{
-			return (T)Instantiate((Object)original, position, rotation);
-		}
-
-		public static T Instantiate<T>(T original, Transform parent) where T : Object
-		{
-			return (T)Instantiate((Object)original, parent);
-		}
-
-		public static T Instantiate<T>(T original, Transform parent, bool instantiateInWorldSpace) where T : Object
-		{
-			return (T)Instantiate((Object)original, parent, instantiateInWorldSpace);
+			return (T)copy;
 		}
 
 		static Transform TransformOf(Object o)
@@ -171,20 +137,20 @@ namespace UnityEngine
 			return c != null ? c.transform : null;
 		}
 
-		/// <summary>Destroys at the end of the frame, or after t seconds.</summary>
-		public static void Destroy(Object obj, float t = 0f)
+		/// <summary>Destroys at the end of the frame.</summary>
+		public static void Destroy(Object obj)
 		{
 			if (IsNull(obj))
 			{
 				return;
 			}
-			Player.ScheduleDestroy(obj, t);
+			Player.ScheduleDestroy(obj);
 		}
 
 		/// <summary>The old name of Destroy.</summary>
-		public static void DestroyObject(Object obj, float t = 0f)
+		public static void DestroyObject(Object obj)
 		{
-			Destroy(obj, t);
+			Destroy(obj);
 		}
 
 		public static void DestroyImmediate(Object obj)

@@ -9,7 +9,7 @@ namespace UnityEngine
 
 	public abstract class Collider : Component
 	{
-		public bool enabled { get; set; } = true;
+		public bool enabled { get; } = true;
 
 		/// <summary>Where along the ray, in the collider's own space, it enters the shape; -1 for a miss.</summary>
 		internal abstract float Enter(Vector3 origin, Vector3 direction);
@@ -32,8 +32,8 @@ namespace UnityEngine
 
 	public class BoxCollider : Collider
 	{
-		public Vector3 center { get; set; }
-		public Vector3 size { get; set; } = Vector3.one;
+		public Vector3 center { get; }
+		public Vector3 size { get; } = Vector3.one;
 
 		internal override float Enter(Vector3 origin, Vector3 direction)
 		{
@@ -63,8 +63,8 @@ namespace UnityEngine
 
 	public class SphereCollider : Collider
 	{
-		public Vector3 center { get; set; }
-		public float radius { get; set; } = 0.5f;
+		public Vector3 center { get; }
+		public float radius { get; } = 0.5f;
 
 		internal override float Enter(Vector3 origin, Vector3 direction)
 		{

@@ -42,16 +42,10 @@ namespace UnityEngine
 			return Values.TryGetValue(key, out value) && (value is long || value is int) ? System.Convert.ToInt32(value) : defaultValue;
 		}
 
-		public static float GetFloat(string key, float defaultValue = 0f)
+		public static string GetString(string key)
 		{
 			object value;
-			return Values.TryGetValue(key, out value) && value is double ? System.Convert.ToSingle(value) : defaultValue;
-		}
-
-		public static string GetString(string key, string defaultValue = "")
-		{
-			object value;
-			return Values.TryGetValue(key, out value) && value is string ? (string)value : defaultValue;
+			return Values.TryGetValue(key, out value) && value is string ? (string)value : "";
 		}
 
 		public static void SetInt(string key, int value)
@@ -59,20 +53,9 @@ namespace UnityEngine
 			Set(key, (long)value);
 		}
 
-		public static void SetFloat(string key, float value)
-		{
-			Set(key, (double)value);
-		}
-
 		public static void SetString(string key, string value)
 		{
 			Set(key, value);
-		}
-
-		public static void DeleteKey(string key)
-		{
-			Values.Remove(key);
-			Save();
 		}
 
 		static void Set(string key, object value)

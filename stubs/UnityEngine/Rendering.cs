@@ -8,8 +8,7 @@ namespace UnityEngine
 	public enum FilterMode
 	{
 		Point,
-		Bilinear,
-		Trilinear
+		Bilinear
 	}
 
 	public sealed class Shader : Object
@@ -74,11 +73,6 @@ namespace UnityEngine
 		public void SetFloat(int nameID, float value)
 		{
 			properties[nameID] = value;
-		}
-
-		public float GetFloat(int nameID)
-		{
-			return Get<float>(nameID);
 		}
 
 		public void SetColor(int nameID, Color value)

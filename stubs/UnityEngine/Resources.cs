@@ -25,7 +25,6 @@ namespace UnityEngine
 				}
 				return root;
 			}
-			set { root = value; }
 		}
 
 		static string Find(string start)

@@ -3,19 +3,13 @@ namespace UnityEngine
 {
 	public enum ScreenOrientation
 	{
-		Portrait = 1,
-		PortraitUpsideDown = 2,
-		LandscapeLeft = 3,
-		LandscapeRight = 4,
-		AutoRotation = 5
+		LandscapeLeft = 3
 	}
 
 	public enum DeviceType
 	{
-		Unknown,
-		Handheld,
-		Console,
-		Desktop
+		Handheld = 1,
+		Desktop = 3
 	}
 
 	public static class Screen

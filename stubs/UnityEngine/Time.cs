@@ -15,19 +15,9 @@ namespace UnityEngine
 		{
 			get { return deltaTime; }
 		}
-		public static float unscaledDeltaTime
-		{
-			get { return Step; }
-		}
 		public static float realtimeSinceStartup { get; private set; }
-		public static float timeSinceLevelLoad
-		{
-			get { return time - levelLoadTime; }
-		}
 		public static float timeScale { get; set; } = 1f;
 		public static int frameCount { get; private set; }
-
-		static float levelLoadTime;
 
 		internal static void NextFrame()
 		{
@@ -36,18 +26,12 @@ namespace UnityEngine
 			realtimeSinceStartup += Step;
 		}
 
-		internal static void SceneLoaded()
-		{
-			levelLoadTime = time;
-		}
-
 		internal static void Reset()
 		{
 			time = 0f;
 			realtimeSinceStartup = 0f;
 			frameCount = 0;
 			timeScale = 1f;
-			levelLoadTime = 0f;
 		}
 	}
 }

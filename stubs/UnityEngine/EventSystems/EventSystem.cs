@@ -4,8 +4,8 @@ namespace UnityEngine.EventSystems
 {
 	public class EventSystem : MonoBehaviour
 	{
-		public static EventSystem current { get; private set; }
+		public static EventSystem current { get; }
 
-		public bool alreadySelecting { get; private set; }
+		public bool alreadySelecting { get; }
 	}
 }

@@ -1,6 +1,5 @@
 // Stand-in for UnityEngine.Bounds: only the members this game calls.
 using System;
-using System.Globalization;
 using System.Runtime.Serialization;
 
 namespace UnityEngine
@@ -59,11 +58,6 @@ namespace UnityEngine
 			return point.x >= lo.x && point.x <= hi.x
 				&& point.y >= lo.y && point.y <= hi.y
 				&& point.z >= lo.z && point.z <= hi.z;
-		}
-
-		public override string ToString()
-		{
-			return string.Format(CultureInfo.InvariantCulture, "Center: {0}, Extents: {1}", center, extents);
 		}
 	}
 }

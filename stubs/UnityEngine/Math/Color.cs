@@ -43,20 +43,9 @@ namespace UnityEngine
 		// Unity's yellow is not pure: RGBA (1, 0.92, 0.016, 1).
 		public static Color yellow { get { return new Color(1f, 0.92156863f, 0.015686275f, 1f); } }
 
-		// Each component is clamped to 0..1 and scaled to 0..255, rounded as Mathf.Round does.
-		public static implicit operator Color32(Color c)
-		{
-			return new Color32(ToByte(c.r), ToByte(c.g), ToByte(c.b), ToByte(c.a));
-		}
-
 		public static implicit operator Color(Color32 c)
 		{
 			return new Color(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f);
-		}
-
-		static byte ToByte(float f)
-		{
-			return (byte)Mathf.Round(Mathf.Clamp01(f) * 255f);
 		}
 
 		public override string ToString()

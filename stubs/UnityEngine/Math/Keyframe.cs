@@ -24,14 +24,6 @@ namespace UnityEngine
 			outTangent = float.NaN;
 		}
 
-		public Keyframe(float time, float value, float inTangent, float outTangent)
-		{
-			this.time = time;
-			this.value = value;
-			this.inTangent = inTangent;
-			this.outTangent = outTangent;
-		}
-
 		// Newtonsoft.Json calls this before it reads a key, so a key read without tangents has none.
 		[OnDeserializing]
 		void ClearTangents(StreamingContext context)

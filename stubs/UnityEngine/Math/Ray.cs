@@ -1,6 +1,4 @@
 // Stand-in for UnityEngine.Ray: only the members this game and the engine's physics call.
-using System.Globalization;
-
 namespace UnityEngine
 {
 	// A half-line from origin; direction is always kept normalized.
@@ -23,11 +21,6 @@ namespace UnityEngine
 		public Vector3 direction
 		{
 			get { return m_Direction; }
-		}
-
-		public override string ToString()
-		{
-			return string.Format(CultureInfo.InvariantCulture, "Origin: {0}, Dir: {1}", m_Origin, m_Direction);
 		}
 	}
 }
