@@ -93,12 +93,12 @@ public class PrimitiveCollider : ICollider
 
 	public CollisionDirection CollisionDirection { get; set; }
 
-	public bool Collides(Rect bounds)
+	public virtual bool Collides(Rect bounds)
 	{
 		return Bounds.HitTest(bounds);
 	}
 
-	public bool Collides(Vector2 point)
+	public virtual bool Collides(Vector2 point)
 	{
 		return Bounds.HitTest(point);
 	}
@@ -106,7 +106,7 @@ public class PrimitiveCollider : ICollider
 	/// <summary>
 	/// How far the bounds, moving along the direction, must go back to leave this collider.
 	/// </summary>
-	public float CollisionDisplacement(Rect bounds, Vector2 direction)
+	public virtual float CollisionDisplacement(Rect bounds, Vector2 direction)
 	{
 		Rect own = Bounds;
 		if (direction.x > 0f)
