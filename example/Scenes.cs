@@ -335,7 +335,6 @@ public static class Scenes
 	{
 		T button = Add<T>(name, parent);
 		button.gameObject.AddComponent<BoxCollider>();
-		Art("Icon", button.transform);
 		return button;
 	}
 

@@ -5,15 +5,15 @@ public class DeleteModeToggleButton : BaseButton
 {
 	public WorldGrid WorldGrid;
 
-	public bool DeleteMode { get; private set; }
-
 	public override void PerformAction()
 	{
 		WorldGrid.ToggleDeleteMode();
 	}
 
+	/// <summary>
+	/// The world grid keeps the mode; the button has no look of its own to change.
+	/// </summary>
 	public void SetDeleteMode(bool deleteMode)
 	{
-		DeleteMode = deleteMode;
 	}
 }

@@ -8,11 +8,4 @@ public class FakeTouch
 	public Vector2 From;
 	public Vector2 To;
 	public float Duration;
-
-	public FakeTouch(Vector2 from, Vector2 to, float duration)
-	{
-		From = from;
-		To = to;
-		Duration = duration;
-	}
 }

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 /// free ones; new objects come from the create delegate, or the default constructor without one.
 /// A released object's PrepareForReuse runs as it goes back.
 /// </summary>
-public class ReusePool<T> : IReusablePool where T : class, IReusable, new()
+public class ReusePool<T> where T : class, IReusable, new()
 {
 	readonly Stack<T> free = new Stack<T>();
 	readonly int maxSize;
@@ -38,15 +38,5 @@ public class ReusePool<T> : IReusablePool where T : class, IReusable, new()
 		{
 			free.Push(reusable);
 		}
-	}
-
-	public object Acquire()
-	{
-		return AcquireReusable();
-	}
-
-	public void Release(object handle)
-	{
-		ReleaseReusable((T)handle);
 	}
 }

@@ -14,11 +14,6 @@ public class SubComponent
 		get { return master.transform; }
 	}
 
-	public GameObject gameObject
-	{
-		get { return master.gameObject; }
-	}
-
 	public virtual void Init()
 	{
 	}

@@ -125,22 +125,6 @@ namespace MelreDor
             Raise(OnWebViewDidDisappear);
         }
 
-        public void InvokeOnWebNavigation(string url)
-        {
-            if (OnWebNavigation != null)
-            {
-                OnWebNavigation(url);
-            }
-        }
-
-        public void InvokeDeferOpenWebView(string url)
-        {
-            if (DeferOpenWebView != null)
-            {
-                DeferOpenWebView(url);
-            }
-        }
-
         static void Raise(Action handlers)
         {
             if (handlers != null)
