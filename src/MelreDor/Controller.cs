@@ -125,6 +125,22 @@ namespace MelreDor
             Raise(OnWebViewDidDisappear);
         }
 
+        public void InvokeOnWebNavigation(string url)
+        {
+            if (OnWebNavigation != null)
+            {
+                OnWebNavigation(url);
+            }
+        }
+
+        public void InvokeDeferOpenWebView(string url)
+        {
+            if (DeferOpenWebView != null)
+            {
+                DeferOpenWebView(url);
+            }
+        }
+
         static void Raise(Action handlers)
         {
             if (handlers != null)
