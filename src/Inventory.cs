@@ -124,7 +124,7 @@ public class Inventory : MasterBehaviour
 	public void AddInventoryItem(JellyType type, bool relayout = true)
 	{
 		InventoryTab tab = InventoryTabs.GetTabForCategory(InventoryCategory.Blocks);
-		// A single jelly becomes a compound with its other three slots set to Empty.
+		// A single jelly becomes a compound with its other three slots set to None.
 		tab.List.AddInventoryItem(new CompoundType(type, JellyType.None, JellyType.None, JellyType.None), relayout);
 		if (relayout)
 			InventoryTabs.Layout();

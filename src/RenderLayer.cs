@@ -31,7 +31,8 @@ public class RenderLayer
 		
 		// Counter 0 yields 0, avoiding division by zero; with Counter 4, this frame's third call
 		// gives 2/4 = 0.5.
-		float slab =  Counter>0? (float)GetNumberInQueue() / Counter: 0;
+		int numberInQueue = GetNumberInQueue();
+		float slab =  Counter>0? (float)numberInQueue / Counter: 0;
 		return slab;
 	}
 
