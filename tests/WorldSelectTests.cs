@@ -22,6 +22,23 @@ public class WorldSelectTests
 	}
 
 	[Fact]
+	public void TheCrossPromoOverlayShowsAndHidesTheSdkTiles()
+	{
+		using (Game game = new Game())
+		{
+			game.StartWorldSelect();
+			CrossPromo promo = new GameObject("CrossPromo").AddComponent<CrossPromo>();
+			Player.Run(2);
+			MelreDor.Native native = MelreDor.Controller.Instance.Native;
+			promo.Hide();
+			Assert.False(native.isSettingsTileVisible || native.isParentsTileVisible || native.isPromoTileVisible);
+			promo.Show();
+			Assert.True(native.isSettingsTileVisible && native.isParentsTileVisible && native.isPromoTileVisible);
+			Assert.Contains("Android: com.draletra.crosspromo.PromoTile.ShowPromoTile()", game.Log);
+		}
+	}
+
+	[Fact]
 	public void PlayWithSavedWorldsOpensTheGridAndATapOpensAWorld()
 	{
 		using (Game game = new Game())
