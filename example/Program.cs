@@ -4,7 +4,9 @@
 //   dotnet run --project example -- [script] [data folder]
 //
 // Script lines: "down X Y", "move X Y", "up X Y" (a finger at a screen point), "key NAME",
-// "pause", "resume", "wait N" (run N frames), "quit". Each input line is followed by one frame.
+// "pause", "resume", "wait N" (run N frames), "quit", and "send OBJECT METHOD [TEXT]", a message that
+// the device sends to the game by name (a web view closed by its user). Each input line is followed by
+// one frame.
 using System;
 using System.IO;
 using UnityEngine;
@@ -44,6 +46,9 @@ public static class Program
 				break;
 			case "up":
 				Input.TouchUp(0, Point(words));
+				break;
+			case "send":
+				GameObject.Find(words[1]).transform.SendMessage(words[2], words.Length > 3 ? words[3] : "");
 				break;
 			case "key":
 				Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), words[1]));

@@ -28,7 +28,13 @@ public static class Scenes
 	public static void BuildWorldSelect()
 	{
 		Camera camera = MainCamera();
-		camera.gameObject.AddComponent<WorldSelectCamera>();
+		WorldSelectCamera mover = camera.gameObject.AddComponent<WorldSelectCamera>();
+		mover.MoveCurve = Rise();
+		mover.JumpCurve = Bump(0.5f);
+		// The grid lays its cells out about the origin; the start screen, where the camera begins,
+		// sits some screens to its left.
+		float halfWidth = camera.orthographicSize * camera.aspect;
+		camera.transform.position = new Vector3(-4f * halfWidth, 0f, 0f);
 		Add<FadeQuad>("FadeQuad", null).gameObject.AddComponent<MeshRenderer>();
 		Add<JelliesAudioHubWorldSelect>("Audio", null);
 
@@ -38,7 +44,10 @@ public static class Scenes
 		root.premadeWorldsPattern = Resources.Load("PremadeWorlds/Pattern") as PremadeWorldsPattern;
 
 		StartScreen start = Add<StartScreen>("StartScreen", null);
+		start.transform.position = camera.transform.position;
 		start._Camera = camera;
+		start.FadeInCurve = Rise();
+		start.BounceCurve = Bump(0.2f);
 		start.StarQuad = Art("StarQuad", start.transform);
 		start.Logo = new GameObject("Logo");
 		start.Logo.transform.parent = start.transform;
@@ -51,7 +60,14 @@ public static class Scenes
 		start.LogoTelvelix_K = Art("K", start.LogoTelvelix.transform);
 		start.LogoTelvelix_S = Art("S", start.LogoTelvelix.transform);
 		start.Background = Art("Background", start.transform);
-		start.PhotoTutorialButton = Art("PhotoTutorialButton", start.transform);
+		// StartScreen puts the button where it puts the play button, but within a holder to the right.
+		Transform tutorialHolder = new GameObject("PhotoTutorialHolder").transform;
+		tutorialHolder.parent = start.transform;
+		tutorialHolder.localPosition = new Vector3(halfWidth - 2f, 0f, 0f);
+		PhotoTutorialButton tutorial = Button<PhotoTutorialButton>("PhotoTutorialButton", tutorialHolder);
+		tutorial.gameObject.AddComponent<MeshRenderer>();
+		tutorial.Url = "https://example.com/photo-tutorial";
+		start.PhotoTutorialButton = tutorial.gameObject;
 		start.eyeAnimation = Art("Eyes", start.Logo.transform).AddComponent<Animation>();
 		start.eyeAnimationNames = new[] { "anim_eyeBlink", "anim_eyeLookAround" };
 
@@ -61,6 +77,7 @@ public static class Scenes
 		BeatButton pulse = Art("Button", play.transform).AddComponent<BeatButton>();
 		pulse.musicBeats = beats;
 		pulse.beatLength = 0.5f;
+		pulse.beatScaleCurve = Bump(0.1f);
 
 		WorldGrid grid = Add<WorldGrid>("WorldGrid", null);
 		grid.CellsTransform = new GameObject("Cells").transform;
@@ -80,12 +97,15 @@ public static class Scenes
 		grid.PageIndicatorMoreTemplate = Indicator("PageIndicatorMore", grid.transform);
 		grid.DeleteModeButton = Button<DeleteModeToggleButton>("DeleteModeButton", grid.transform);
 		grid.DeleteModeButton.WorldGrid = grid;
+		grid.DeleteModeButton.transform.localPosition = new Vector3(halfWidth - 1f, camera.orthographicSize - 1f, 0f);
 		grid.LeftPageButton = Button<WorldPageButton>("LeftPageButton", grid.transform);
 		grid.LeftPageButton.WorldGrid = grid;
 		grid.LeftPageButton.Direction = -1;
+		grid.LeftPageButton.transform.localPosition = new Vector3(1f - halfWidth, 0f, 0f);
 		grid.RightPageButton = Button<WorldPageButton>("RightPageButton", grid.transform);
 		grid.RightPageButton.WorldGrid = grid;
 		grid.RightPageButton.Direction = 1;
+		grid.RightPageButton.transform.localPosition = new Vector3(halfWidth - 1f, 0f, 0f);
 
 		root.Controller.StartScreen = start;
 		root.Controller.StartScreenTransform = start.transform;
@@ -255,7 +275,7 @@ public static class Scenes
 		placement.LoadingVisualiser = Add<Animator>("LoadingVisualiser", placement.transform);
 		placement.LoadingVisualiser.runtimeAnimatorController = Resources.Load<RuntimeAnimatorController>("Photo/PhotoSearch");
 		Art("PhotoToStampEffect", placement.transform).SetActive(false);
-		placement.AppearAnimationCurve = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f));
+		placement.AppearAnimationCurve = Rise();
 	}
 
 	/// <summary>A reference the scene holds in a field that the code keeps private ([SerializeField]).</summary>
@@ -308,6 +328,18 @@ public static class Scenes
 	{
 		JsonUtility.FromJsonOverwrite(Resources.Load<TextAsset>("Objects/Hub").text, jellies.JObjectHub);
 		jellies.objectPool.DoorPopup = Resources.Load<GameObject>("Objects/DoorPopup").GetComponent<DoorPopup>();
+	}
+
+	/// <summary>A curve that rises from 0 to 1.</summary>
+	static AnimationCurve Rise()
+	{
+		return new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f));
+	}
+
+	/// <summary>A curve that goes up to the height halfway and back to 0.</summary>
+	static AnimationCurve Bump(float height)
+	{
+		return new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(0.5f, height), new Keyframe(1f, 0f));
 	}
 
 	static Camera MainCamera()

@@ -38,6 +38,32 @@ public class LoadingTests
 	}
 
 	[Fact]
+	public void TheStartScreensTutorialButtonOpensTheWebViewWhichClosesOrLinksBack()
+	{
+		using (Game game = new Game())
+		{
+			game.StartWorldSelect();
+			OpenTutorial(game, 1);
+			Controller.Instance.InvokeOnWebNavigation(Controller.Instance.Native.UrlScheme + "://play");
+			Controller.Instance.InvokeOnWebViewDidDisappear("");
+			Assert.True(Player.RunUntil(() => Player.ActiveScene == "WorldSelect", 10));
+			Assert.False(WorldSelect.FromWorld);
+
+			Assert.True(Player.RunUntil(() => WorldSelect.Instance.touchInputSystem.IsRunning(), 200));
+			OpenTutorial(game, 2);
+			Controller.Instance.InvokeOnWebViewDidDisappear("");
+			Assert.True(Player.RunUntil(() => Player.ActiveScene == "WorldSelect", 10));
+			EditTests.AssertNoException(game);
+		}
+	}
+
+	static void OpenTutorial(Game game, int times)
+	{
+		Game.Tap(WorldSelect.Instance.Controller.StartScreen.PhotoTutorialButton.transform.position);
+		Assert.True(Player.RunUntil(() => Player.ActiveScene == Scenes.Webview && game.Log.FindAll(line => line == "Android: com.draletra.NativeBridge.getInstance.OpenWebView(https://example.com/photo-tutorial, InvokeOnWebViewWillAppear, InvokeOnWebViewDidDisappear, False, True, True)").Count == times, 100));
+	}
+
+	[Fact]
 	public void QaLanguagesCycleBackToTheSystemDefault()
 	{
 		using (new Game())

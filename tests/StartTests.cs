@@ -54,6 +54,11 @@ public class StartTests
 			Controller.Instance.InvokeOnWebViewDidDisappear("");
 			Assert.Equal(1, closed);
 			Assert.False(Facade.IsModalOpen());
+
+			Facade.PlayMovie("help.mp4", Color.black);
+			Assert.True(Facade.isVideoVisible);
+			Controller.Instance.InvokeOnVideoDidDisappear("");
+			Assert.False(Facade.isVideoVisible);
 		}
 	}
 

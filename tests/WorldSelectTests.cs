@@ -11,6 +11,9 @@ public class WorldSelectTests
 		using (Game game = new Game())
 		{
 			game.StartWorldSelect();
+			StartScreen start = WorldSelect.Instance.Controller.StartScreen;
+			Transform pulse = PlayButton.Instance.GetComponentInChildren<BeatButton>().transform;
+			Assert.True(Player.RunUntil(() => start.LogoTelvelix_S.activeSelf && start.LogoTelvelix_S.transform.localScale.x == 1f && pulse.localScale.x > 1.01f, 120));
 			Game.Tap(PlayButton.Instance.transform.position);
 			Assert.True(Player.RunUntil(() => Player.ActiveScene == "Game" && Jellies.CurrentWorld != null, 400));
 			Assert.Equal(1, DataManager.LoadApplicationData().CreatedWorldsCount);

@@ -28,7 +28,7 @@ namespace MelreDor
         public Analytics Analytics { get; private set; }
         public Promo Promo { get; private set; }
         public Service Service { get; private set; }
-        public bool IsVideoPlaying { get; private set; }
+        public bool IsVideoPlaying { get; internal set; }
 
         Settings settings;
         Parents parents;
@@ -123,6 +123,12 @@ namespace MelreDor
         {
             Native.isWebViewVisible = false;
             Raise(OnWebViewDidDisappear);
+        }
+
+        /// <summary>The movie that Native plays as a view has closed.</summary>
+        public void InvokeOnVideoDidDisappear(string message)
+        {
+            IsVideoPlaying = false;
         }
 
         public void InvokeOnWebNavigation(string url)

@@ -402,6 +402,7 @@ namespace MelreDor
         /// </summary>
         public void PlayMovie(string path, Color backgroundColor, float startTime, VideoAspectMode aspect, bool isStreamingAsset) {
             AndroidNativeBridge.Call("PlayMovieAsView", path, backgroundColor.r, backgroundColor.g, backgroundColor.b, backgroundColor.a, startTime, (int)aspect, isStreamingAsset);
+            Controller.Instance.IsVideoPlaying = true;
         }
 
         /// <summary>
@@ -410,6 +411,7 @@ namespace MelreDor
         /// </summary>
         public void PlayMovieWithProperties(string path, Color backgroundColor, float startTime, VideoAspectMode aspect, bool isStreamingAsset, bool closeButton = false, bool closeOnTouch = false, bool closeOnFinish = true, bool showMediaControls = false) {
             AndroidNativeBridge.Call("PlayMovieAsView", path, backgroundColor.r, backgroundColor.g, backgroundColor.b, backgroundColor.a, startTime, (int)aspect, isStreamingAsset, closeButton, closeOnTouch, closeOnFinish, showMediaControls);
+            Controller.Instance.IsVideoPlaying = true;
         }
 
         public bool HasMixpanel {
