@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -299,6 +300,55 @@ public class EditRuleTests
 		Assert.Same(result, database.MergeResultFromCompoundType(new CompoundType(JellyType.Grass, JellyType.Red)));
 		Assert.Null(database.MergeResultFromCompoundType(new CompoundType(JellyType.Grass, JellyType.Red, JellyType.Yellow)));
 		Assert.Null(database.MergeResultFromCompoundType(new CompoundType(JellyType.Grass)));
+	}
+
+	/// <summary>
+	/// From the toolbar's jelly types, every two jellies a player can hold, one of them of one type,
+	/// mixed as a drop mixes them: a recipe's jelly type, or a mix that no recipe turns (kept once
+	/// whatever its order), is held in turn; a recipe's object is made.
+	/// </summary>
+	[Fact]
+	public void TheRecipesMakeEveryJellyTypeAndObjectStepByStepFromTheToolbarsJellies()
+	{
+		using (new Game())
+		{
+			EditTests.StartGame();
+			List<CompoundType> held = Jellies.GuiManager.Toolbar.LeftItems.OfType<JellyItem>().Select(item => new CompoundType(item.Type)).ToList();
+			HashSet<int> mixes = new HashSet<int>(held.Select(Mask));
+			HashSet<JObjectType> objects = new HashSet<JObjectType>();
+			for (int i = 0; i < held.Count; i++)
+			{
+				for (int j = 0; j < i; j++)
+				{
+					if (held[i].FilledCount > 1 && held[j].FilledCount > 1)
+					{
+						continue;
+					}
+					CompoundType mix = new Jelly(held[i]).TypeAfterMergeWithJelly(new Jelly(held[j]));
+					Blueprint result = Jellies.JellyHub.JellyMergeDatabase.MergeResultFromCompoundType(mix);
+					if (result is JObjectBlueprint)
+					{
+						objects.Add(((JObjectBlueprint)result).Type);
+						continue;
+					}
+					if (result is JellyBlueprint)
+					{
+						mix = new CompoundType(((JellyBlueprint)result).Type);
+					}
+					if (mixes.Add(Mask(mix)))
+					{
+						held.Add(mix);
+					}
+				}
+			}
+			Assert.Equal(System.Enum.GetValues(typeof(JellyType)).Cast<JellyType>().Except(new[] { JellyType.None, JellyType.Brick }), held.Where(jelly => jelly.FilledCount == 1).Select(jelly => jelly[0]).OrderBy(type => type));
+			Assert.Equal(System.Enum.GetValues(typeof(JObjectType)).Cast<JObjectType>().Skip(1), objects.OrderBy(type => type));
+		}
+	}
+
+	static int Mask(CompoundType mix)
+	{
+		return mix.Aggregate(0, (mask, type) => mask | 1 << (int)type);
 	}
 
 	[Fact]

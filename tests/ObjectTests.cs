@@ -9,13 +9,13 @@ using Xunit;
 /// </summary>
 public class ObjectTests
 {
-	/// <summary>The object dragged from the inventory's object tab onto the cell.</summary>
+	/// <summary>The object dragged from its tab of the inventory onto the cell.</summary>
 	static JObject FromInventory(JObjectType type, int x, int y)
 	{
 		GuiToolbar toolbar = Jellies.GuiManager.Toolbar;
 		EditTests.Tap(EditTests.Gui(toolbar.InventoryToggle));
 		Player.Run(60);
-		InventoryTab objects = toolbar.Inventory.InventoryTabs.GetTabForCategory(InventoryCategory.Misc);
+		InventoryTab objects = toolbar.Inventory.InventoryTabs.GetTabForCategory(Jellies.JObjects.BlueprintForType(type).InventoryCategory);
 		EditTests.Tap(GUICamera.Instance.Camera.WorldToScreenPoint(objects.GetBounds().center));
 		InventoryObjectItem item = Array.Find(objects.List.ListTransform.GetComponentsInChildren<InventoryObjectItem>(), i => i.Type == type);
 		EditTests.Drag(EditTests.Gui(item), EditTests.World(x + 0.5f, y + 0.5f));
