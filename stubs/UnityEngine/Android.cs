@@ -1,7 +1,13 @@
 // Stand-in for Unity's Android bridge: a device without the studio's Java plugins. Each call is
-// logged and answered with a default: 0, false, "", or a new object for a Java object.
+// logged and answered with a default: 0, false, "", or a new object for a Java object; save for the
+// photo album, the folder Album under Application.persistentDataPath: a PNG saved to the album is
+// written there, and the picker answers with the newest picture there.
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Newtonsoft.Json;
+using StbImageSharp;
 
 namespace UnityEngine
 {
@@ -34,6 +40,10 @@ namespace UnityEngine
 		T Answer<T>(string method, object[] args)
 		{
 			Log(className + "." + method, args);
+			if (method == "LoadImageFromAlbum")
+			{
+				return (T)(object)AndroidJNI.PickPhoto((string)args[1], (string)args[2]);
+			}
 			if (typeof(T) == typeof(string))
 			{
 				return (T)(object)"";
@@ -104,9 +114,17 @@ namespace UnityEngine
 	public static class AndroidJNI
 	{
 		static readonly List<object> handles = new List<object>();
+		static int handlesFrame;
+		static ImageResult picked;
 
+		/// <summary>A local reference: as JNI's, it lasts until the frame is over.</summary>
 		internal static IntPtr Handle(object value)
 		{
+			if (handlesFrame != Time.frameCount)
+			{
+				handles.Clear();
+				handlesFrame = Time.frameCount;
+			}
 			handles.Add(value);
 			return new IntPtr(handles.Count);
 		}
@@ -116,10 +134,42 @@ namespace UnityEngine
 			return handles[handle.ToInt32() - 1];
 		}
 
+		static DirectoryInfo Album
+		{
+			get { return Directory.CreateDirectory(Path.Combine(Application.persistentDataPath, "Album")); }
+		}
+
+		/// <summary>
+		/// The picker sends the callback the newest picture's size in RGBA bytes, or no size when the
+		/// album is empty.
+		/// </summary>
+		internal static bool PickPhoto(string callbackObject, string callbackMethod)
+		{
+			FileInfo newest = Album.GetFiles().OrderBy(f => f.LastWriteTimeUtc).ThenBy(f => f.Name).LastOrDefault();
+			picked = newest == null ? null : ImageResult.FromMemory(File.ReadAllBytes(newest.FullName), ColorComponents.RedGreenBlueAlpha);
+			GameObject.Find(callbackObject).transform.SendMessage(callbackMethod, picked == null ? "{}" : JsonConvert.SerializeObject(new { width = picked.Width, height = picked.Height, size = picked.Data.Length }));
+			return true;
+		}
+
+		/// <summary>The album's calls: a PNG saved as a new file, the picked picture's pixels, top row first.</summary>
 		public static bool CallStaticBooleanMethod(IntPtr javaClass, IntPtr methodID, jvalue[] args)
 		{
-			Debug.Log("Android: " + Resolve(methodID) + " (no plugin: false)");
-			return false;
+			string method = (string)Resolve(methodID);
+			byte[] array = (byte[])Resolve(args[0].l);
+			bool done = false;
+			if (method.EndsWith(".SavePngToAlbum([B)Z"))
+			{
+				File.WriteAllBytes(Path.Combine(Album.FullName, DateTime.UtcNow.Ticks + ".png"), array);
+				done = true;
+			}
+			else if (method.EndsWith(".CollectImageData([B)Z") && picked != null)
+			{
+				picked.Data.CopyTo(array, 0);
+				picked = null;
+				done = true;
+			}
+			Debug.Log("Android: " + method + " (" + done + ")");
+			return done;
 		}
 
 		public static byte[] FromByteArray(IntPtr array)

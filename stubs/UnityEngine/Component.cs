@@ -52,14 +52,14 @@ namespace UnityEngine
 		}
 
 		/// <summary>Calls the named method on every component of the object that has it.</summary>
-		public void SendMessage(string methodName)
+		public void SendMessage(string methodName, object value = null)
 		{
 			foreach (Component c in go.GetComponents<Component>())
 			{
 				MethodInfo method = c.GetType().GetMethod(methodName, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
 				if (method != null)
 				{
-					method.Invoke(c, method.GetParameters().Length == 0 ? null : new object[] { null });
+					method.Invoke(c, method.GetParameters().Length == 0 ? null : new object[] { value });
 				}
 			}
 		}
