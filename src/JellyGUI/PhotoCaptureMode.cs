@@ -2,13 +2,15 @@ namespace JellyGUI
 {
 	/// <summary>
 	/// Photo capture: the toolbar and the home button slide away, the photo frame shows in the
-	/// capture colour with the album button, and the PhotoCaptureController frames the world until
-	/// the photo button takes the photo; the zoom button stays, as the zoom sets the area's size
-	/// (entered from the photo button, or by Jellies when the game opens in camera state).
+	/// capture colour with the album button, and the PhotoCaptureController frames the world, which
+	/// only pans, until the photo button takes the photo; the zoom button stays, as the zoom sets
+	/// the area's size (entered from the photo button, or by Jellies when the game opens in camera
+	/// state).
 	/// </summary>
 	public class PhotoCaptureMode : IModeController
 	{
 		readonly PhotoCaptureController photoCaptureController;
+		WorldInputMode inputMode;
 
 		public PhotoCaptureMode(PhotoCaptureController photoCaptureController)
 		{
@@ -43,6 +45,8 @@ namespace JellyGUI
 			gui.PhotoFrame.SetFrameColor(gui.PhotoCaptureModeFrameColor);
 			gui.PhotoFrame.Show();
 			photoCaptureController.StartFraming();
+			inputMode = Jellies.InputManager.Mode;
+			Jellies.InputManager.Mode = WorldInputMode.OnlyPan;
 		}
 
 		public void Process(StateMachine.IStateContext context)
@@ -53,6 +57,7 @@ namespace JellyGUI
 		{
 			GUIManager gui = Jellies.GuiManager;
 			photoCaptureController.StopFraming();
+			Jellies.InputManager.Mode = inputMode;
 			gui.PhotoFrame.Hide();
 			gui.AlbumButton.gameObject.SetActive(false);
 			gui.HideToolbar(false, true);

@@ -4,12 +4,13 @@ namespace JellyGUI
 	/// Photo placement: the toolbar, the home and the photo button slide away, the photo frame
 	/// shows in the placement colour, and the photo in Context.PhotoToPlace goes to the
 	/// PhotoPlacementController, whose states search it for a block code and place the area it
-	/// carries. When they are done, or the close button cancels them, the GUI goes back to normal
-	/// mode.
+	/// carries; meanwhile the world only pans. When they are done, or the close button cancels
+	/// them, the GUI goes back to normal mode.
 	/// </summary>
 	public class PhotoPlacementMode : IModeController
 	{
 		readonly PhotoPlacementController photoPlacementController;
+		WorldInputMode inputMode;
 
 		public PhotoPlacementMode(PhotoPlacementController photoPlacementController)
 		{
@@ -46,6 +47,8 @@ namespace JellyGUI
 			gui.PhotoFrame.Show();
 			photoPlacementController.PlacePhoto(guiContext.PhotoToPlace);
 			guiContext.PhotoToPlace = null;
+			inputMode = Jellies.InputManager.Mode;
+			Jellies.InputManager.Mode = WorldInputMode.OnlyPan;
 		}
 
 		public void Process(StateMachine.IStateContext context)
@@ -68,6 +71,7 @@ namespace JellyGUI
 			gui.HideToolbar(false, true);
 			gui.HideHomeButton(false, true);
 			gui.HidePhotoButton(false, true);
+			Jellies.InputManager.Mode = inputMode;
 		}
 
 		public void OnCameraPanStopped()
