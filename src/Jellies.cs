@@ -136,6 +136,7 @@ public class Jellies : RootBehaviour<Jellies>
 
 		this.objectPool.InitObjectPool();
         this.currentWorld.Setup();
+		SingleMasterBehaviour<HardwareButtons>.Instance.OnHardwareButtonClick += OnHardwareButtonClicked;
 
 		// A photo waiting to be placed takes priority over entering camera mode; only one of the
 		// two starts.
@@ -154,6 +155,17 @@ public class Jellies : RootBehaviour<Jellies>
 		if (gameObject.GetComponent<HardwareButtons>()==null){
 				GameObject hardwareButtons =  Resources.Load("Utils/HardwareButtons") as GameObject;
 				GameObject hbinstantiated = (GameObject)Instantiate(hardwareButtons);
+		}
+	}
+
+	/// <summary>
+	/// The back key closes what the GUI has open (photo capture, photo placement, character mode).
+	/// </summary>
+	private void OnHardwareButtonClicked(HardwareButtons.HardwareButton button)
+	{
+		if (button == HardwareButtons.HardwareButton.Back)
+		{
+			GuiManager.OnCloseButton();
 		}
 	}
 
