@@ -235,8 +235,16 @@ public class GameCamera : SingleMasterBehaviour<GameCamera>
 		}
 	}
 
+	/// <summary>
+	/// Moves the camera to a place over the time; a call with the place it is moving to goes on
+	/// with that move.
+	/// </summary>
 	public void PanCameraTo(Vector2 position, float time)
 	{
+		if (animating && animationTarget == position)
+		{
+			return;
+		}
 		animating = true;
 		animationStart = GetCurrentPosition();
 		animationTarget = position;
