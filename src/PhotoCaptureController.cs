@@ -65,7 +65,7 @@ public class PhotoCaptureController : MasterBehaviour, NativeImagePicker.ImagePi
 		{
 			NativeUtils.SavePngToAlbum(png);
 		}
-		Analytics.SendPhotoTakenEvent(GameCamera.Instance.ZoomLevel);
+		Analytics.SendPhotoTakenEvent(GameCamera.Instance.TargetZoomLevel);
 		Jellies.GuiManager.RequestGUIModeSwitch<JellyGUI.NormalMode>();
 	}
 
