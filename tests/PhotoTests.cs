@@ -53,16 +53,11 @@ public class PhotoTests
 		Player.Run(2);
 	}
 
-	/// <summary>
-	/// Enters photo capture with the photo button and takes the photo with it; gives back the PNG
-	/// that the game handed to the album, read from the device stand-in's Java array.
-	/// </summary>
-	static byte[] TakePhoto()
+	/// <summary>Enters photo capture with the photo button and takes the photo with it.</summary>
+	static void TakePhoto()
 	{
 		TapGui(Jellies.GuiManager.PhotoButton);
-		System.IntPtr mark = AndroidJNIHelper.ConvertToJNIArray(new byte[0]);
 		TapGui(Jellies.GuiManager.PhotoButton);
-		return AndroidJNI.FromByteArray(new System.IntPtr(mark.ToInt64() + 1));
 	}
 
 	/// <summary>Whether the GUI is in the mode: a switch to the current mode is refused.</summary>
@@ -72,34 +67,38 @@ public class PhotoTests
 	}
 
 	[Fact]
-	public void ThePhotoButtonFramesTheWorldAndTakesAPhotoForTheAlbum()
+	public void ThePhotoButtonFramesTheWorldWhereTapsEditNothingAndSavesThePhotoToTheAlbum()
 	{
 		using (Game game = new Game())
 		{
 			StartGame();
-			byte[] png = TakePhoto();
+			TapGui(Jellies.GuiManager.ZoomToggleButton);
+			TapGui(Jellies.GuiManager.PhotoButton);
+			Game.Tap(new Vector3(4.5f, 3.5f, 0f));
+			TapGui(Jellies.GuiManager.PhotoButton);
+			Assert.Null(Jellies.JellyManager.JellyAtPosition(new Vector2(4.5f, 3.5f)));
+			byte[] png = File.ReadAllBytes(Assert.Single(Directory.GetFiles(Path.Combine(Application.persistentDataPath, "Album"))));
 			Assert.Equal(new Vector2i(534, 534 + 168), ImageHeader.GetDimensions(png));
-			Assert.Contains("Android: com.draletra.blocks.nativebridge.NativeBridge.SavePngToAlbum([B)Z (no plugin: false)", game.Log);
-			Assert.Contains("Android: com.draletra.plugin.Mixpanel.trackEventWithProperties([In App]-Photo Taken, {\"Zoom Level\":\"1\"})", game.Log);
+			Assert.Contains("Android: com.draletra.plugin.Mixpanel.trackEventWithProperties([In App]-Photo Taken, {\"Zoom Level\":\"2\"})", game.Log);
 			Assert.True(InMode<JellyGUI.NormalMode>());
 		}
 	}
 
 	[Fact]
-	public void APhotoWithABlockCodeIsSearchedAndItsAreaPlacedWhereTheCameraIs()
+	public void APhotoFromTheAlbumIsSearchedAndItsAreaPlacedWhereTheCameraIs()
 	{
 		using (Game game = new Game())
 		{
 			StartGame();
 			Jellies.JellyManager.DrawJellyAtPosition(new Jelly(new CompoundType(JellyType.Red)), new Vector2(0f, 2f));
 			Jellies.CurrentWorld.CurrentRealm.AddNewObjectAt(new Vector2(2f, 0f), Jellies.JObjects.BlueprintForType(JObjectType.Rock));
-			Texture2D photo = new Texture2D(2, 2);
-			photo.LoadImage(TakePhoto());
+			TakePhoto();
 
 			GameCamera.Instance.PanByAmount(new Vector2(20f, 0f));
-			Jellies.GuiManager.OpenPhotoPlacementWithPhoto(photo);
+			TapGui(Jellies.GuiManager.PhotoButton);
+			TapGui(Jellies.GuiManager.AlbumButton);
 			MeshRenderer placement = Object.FindObjectOfType<PhotoPlacementController>().PlacementMesh;
-			Assert.True(Player.RunUntil(() => placement.transform.localScale.x > 0.2f, 200));
+			Assert.True(Player.RunUntil(() => placement.transform.localScale.x > 0.2f && GameCamera.Instance.GetCurrentPosition() == new Vector2(20.5f, 0.5f), 200));
 			TapGui(placement);
 			Assert.Equal(JellyType.Red, Jellies.JellyManager.JellyAtPosition(new Vector2(20f, 2f)).CompoundType[0]);
 			Assert.Contains(Jellies.CurrentWorld.CurrentRealm.SectionManager.SectionAtPosition(new Vector2(22f, 0f)).Objects, o => o.GridPosition == new Vector2i(22, 0) && o.Blueprint.Type == JObjectType.Rock);
@@ -157,10 +156,26 @@ public class PhotoTests
 			TapGui(Jellies.GuiManager.AlbumButton);
 			Assert.Contains("Android: com.draletra.blocks.nativebridge.ImagePicker.LoadImageFromAlbum(com.unity3d.player.UnityPlayer.currentActivity, PhotoPicker, PickedPhoto)", game.Log);
 			Assert.Contains("Android: com.draletra.plugin.Mixpanel.trackEvent([In App]-Pressed Camera Roll)", game.Log);
-
-			GameObject.Find("PhotoPicker").GetComponent<NativeImagePicker>().PickedPhoto("{\"width\":2,\"height\":2,\"size\":16}");
-			Assert.Contains("Android: com.draletra.blocks.nativebridge.ImagePicker.CollectImageData([B)Z (no plugin: false)", game.Log);
 			Assert.True(InMode<JellyGUI.PhotoCaptureMode>());
+		}
+	}
+
+	[Fact]
+	public void TheBackKeyLeavesPhotoCaptureAndPhotoPlacement()
+	{
+		using (Game game = new Game())
+		{
+			StartGame();
+			TapGui(Jellies.GuiManager.PhotoButton);
+			Input.PressKey(KeyCode.Escape);
+			Player.Run(2);
+			Assert.True(InMode<JellyGUI.NormalMode>());
+
+			Jellies.GuiManager.OpenPhotoPlacementWithPhoto(new Texture2D(64, 64));
+			Input.PressKey(KeyCode.Escape);
+			Player.Run(3);
+			Assert.True(InMode<JellyGUI.NormalMode>());
+			Assert.False(Object.FindObjectOfType<PhotoPlacementController>().PlacementMesh.enabled);
 		}
 	}
 
