@@ -3,8 +3,8 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// A pan that starts only once the finger has moved more than panThreshold screen pixels from
-/// where it went down; a release before that is a tap.
+/// A pan that starts only once the finger has moved more than panThreshold from where it went
+/// down, measured in the units of positionFunc's positions; a release before that is a tap.
 /// </summary>
 public class PanTapGesture : PanGesture
 {
@@ -23,7 +23,7 @@ public class PanTapGesture : PanGesture
 	{
 		bool hadTouch = HasTouch();
 		base.OnUpdateInput(touches);
-		if ((HasTouch() || hadTouch) && !panning && (currentTouchPosRaw - startTouchPosRaw).magnitude > panThreshold)
+		if ((HasTouch() || hadTouch) && !panning && (currentTouchPos - startTouchPos).magnitude > panThreshold)
 		{
 			panning = true;
 			pendingPanPress = true;

@@ -129,7 +129,9 @@ public class WorldGrid : MasterBehaviour
     {
         screenWidth = ScreenAlign.ScreenSizeInWorld(Camera.main).x;
         touchReceiver = new TouchReceiver(TouchPriority.WORLD, null, debugMode: false);
-        panTapGesture = new PanTapGesture(touchReceiver, panThreshold: 10, positionFunc: touch => Camera.main.ScreenToWorldPoint(touch.Position));
+        // The threshold is in world units, as positionFunc gives them (10 would span most of the
+        // screen, so no swipe would page).
+        panTapGesture = new PanTapGesture(touchReceiver, panThreshold: 0.4f, positionFunc: touch => Camera.main.ScreenToWorldPoint(touch.Position));
 
         // WorldsPerPage * 3 matches the three page lists kept in loadedPages.
         gridCellPool = new ReusePool<WorldGridCell>(WorldsPerPage, WorldsPerPage * 3, () =>

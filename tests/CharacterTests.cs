@@ -41,8 +41,9 @@ public class CharacterTests
 	}
 
 	/// <summary>
-	/// A finger down on the character, moved a little (the first moment of a drag never jumps) and
-	/// then by the offset, in world units, and held for the frames or until the condition holds.
+	/// A finger down on the character, moved a quarter of the way (past the pan's threshold; the
+	/// first moment of a drag never jumps) and then by the offset, in world units, and held for the
+	/// frames or until the condition holds.
 	/// </summary>
 	static void Drag(JCharacterController character, Vector2 offset, int frames, Func<bool> until = null)
 	{
@@ -50,7 +51,7 @@ public class CharacterTests
 		Vector2 to = at + offset * (Screen.height / GameCamera.Instance.GetFrustum().height);
 		Input.TouchDown(0, at);
 		Player.Run(1);
-		Input.TouchMove(0, Vector2.Lerp(at, to, 0.1f));
+		Input.TouchMove(0, Vector2.Lerp(at, to, 0.25f));
 		Player.Run(10);
 		Input.TouchMove(0, to);
 		Player.RunUntil(until ?? (() => false), frames);

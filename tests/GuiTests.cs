@@ -83,6 +83,33 @@ public class GuiTests
 			EditTests.AssertNoException(game);
 		}
 	}
+
+	[Fact]
+	public void ATapWithAFewPixelsOfJitterChoosesAnInventoryItem()
+	{
+		using (Game game = new Game())
+		{
+			InventoryManager saved = new InventoryManager();
+			saved.JellyTypes.Add(JellyType.Water);
+			DataManager.SaveInventory(saved);
+			EditTests.StartGame();
+			Inventory inventory = Jellies.GuiManager.Toolbar.Inventory;
+			EditTests.Tap(EditTests.Gui(Jellies.GuiManager.Toolbar.InventoryToggle));
+			Player.Run(60);
+			InventoryJellyItem item = inventory.InventoryTabs.GetListForSelectedTab().ListTransform.GetComponentInChildren<InventoryJellyItem>();
+			Assert.NotEqual(item.GetCompoundType(), inventory.GetCompoundType());
+
+			Vector2 at = EditTests.Gui(item);
+			Input.TouchDown(0, at);
+			Player.Run(2);
+			Input.TouchMove(0, at + new Vector2(3f, 2f));
+			Player.Run(2);
+			Input.TouchUp(0, at + new Vector2(3f, 2f));
+			Player.Run(2);
+			Assert.Equal(item.GetCompoundType(), inventory.GetCompoundType());
+			EditTests.AssertNoException(game);
+		}
+	}
 }
 
 public class GuiRuleTests

@@ -18,12 +18,12 @@ public class TouchTests
 	}
 
 	[Fact]
-	public void APanStartsOnlyPastItsThresholdInScreenPixels()
+	public void APanStartsOnlyPastItsThresholdInTheUnitsOfItsPositions()
 	{
 		using (new Game())
 		{
 			TouchInputSystem system = NewSystem();
-			PanTapGesture gesture = new PanTapGesture(new TouchReceiver(TouchPriority.WORLD, null), 10f, touch => touch.Position / 100f);
+			PanTapGesture gesture = new PanTapGesture(new TouchReceiver(TouchPriority.WORLD, null), 0.1f, touch => touch.Position / 100f);
 
 			Input.TouchDown(0, new Vector2(100, 100));
 			Frame(system);
