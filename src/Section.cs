@@ -72,10 +72,12 @@ public class Section : IReusable
 	
 	private int PositionToJellyGridIndex(Vector2 position)
 	{
-		// Truncating casts map a world position to a row-major cell index. Example: SectionSize.X
-		// 16, GridSize 1, ColumnRow (1,0), position (18.5, 3.2) gives x 2, y 3, i 3*16+2 = 50.
-		int x = (int)((position.x - ColumnRow.X * settings.SectionSize.X) / settings.GridSize);
-		int y = (int)((position.y - ColumnRow.Y * settings.SectionSize.Y) / settings.GridSize);
+		// The world cell is floored, as SectionManager.SectionAtPosition floors the section, so a
+		// point a hair left of or below the section's edge falls in its last column or row.
+		// Example: SectionSize.X 16, GridSize 1, ColumnRow (1,0), position (18.5, 3.2) gives x 2,
+		// y 3, i 3*16+2 = 50.
+		int x = Mathf.FloorToInt(position.x / settings.GridSize) - ColumnRow.X * settings.SectionSize.X;
+		int y = Mathf.FloorToInt(position.y / settings.GridSize) - ColumnRow.Y * settings.SectionSize.Y;
 		
 		int i = ((int)y) * settings.SectionSize.X + (int)x;
 		

@@ -118,6 +118,22 @@ public class EditTests
 	}
 
 	[Fact]
+	public void ATapAHairBelowASectionEdgePlacesInTheRowBelowIt()
+	{
+		using (Game game = new Game())
+		{
+			StartGame();
+			Jellies.JellyManager.RemoveJellyAtPosition(new Vector2(0.5f, -0.5f));
+			GameCamera.Instance.PanByAmount(new Vector2(0f, 3f));
+			Player.Run(2);
+			// (640,160) is a hair below y 0, the top edge of section row -1.
+			Tap(new Vector2(640f, 160f));
+			Assert.Equal(Grass, TypeAt(0.5f, -0.5f));
+			EditTests.AssertNoException(game);
+		}
+	}
+
+	[Fact]
 	public void AJellyDraggedFromTheToolbarLandsInTheWorld()
 	{
 		using (Game game = new Game())
