@@ -151,12 +151,14 @@ public static class DataManager
 	}
 
 	/// <summary>
-	/// Writes a screenshot of the game camera into the world's folder, a quarter of the screen's
-	/// size. Nothing is drawn here, so it is a blank image.
+	/// Writes a screenshot of the game camera into the world's folder, the screen read as photo
+	/// capture reads it and point-sampled to a quarter of its size.
 	/// </summary>
 	public static void SaveWorldScreenshot(World world)
 	{
-		Texture2D screenshot = new Texture2D(Screen.width / 4, Screen.height / 4);
+		Texture2D screen = new Texture2D(Screen.width, Screen.height, TextureFormat.RGB24, false);
+		screen.ReadPixels(new Rect(0, 0, Screen.width, Screen.height), 0, 0);
+		Texture2D screenshot = TextureBlitter.PointResize(new Texture2D(Screen.width / 4, Screen.height / 4), screen);
 		File.WriteAllBytes(Path.Combine(WorldPath(world.Id), ScreenshotFile), screenshot.EncodeToPNG());
 	}
 
