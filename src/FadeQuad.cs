@@ -2,7 +2,8 @@ using UnityEngine;
 
 /// <summary>
 /// A quad over the whole screen that fades the scene in from, or out to, white or the loading
-/// screen's colour. The fades that are waited for give their length.
+/// screen's colour. The fades that are waited for give their length. A fade in is animated when
+/// asked, a fade out unless asked to be immediate.
 /// </summary>
 public class FadeQuad : SingleMasterBehaviour<FadeQuad>
 {
@@ -27,9 +28,9 @@ public class FadeQuad : SingleMasterBehaviour<FadeQuad>
 		return Fade(Color.white, 1f, 0f, animated ? FadeInDuration : 0f);
 	}
 
-	public float FadeOutWhite(bool animated)
+	public float FadeOutWhite(bool immediate)
 	{
-		return Fade(Color.white, 0f, 1f, animated ? FadeOutDuration : 0f);
+		return Fade(Color.white, 0f, 1f, immediate ? 0f : FadeOutDuration);
 	}
 
 	public void FadeInLoading(bool animated)
@@ -37,9 +38,9 @@ public class FadeQuad : SingleMasterBehaviour<FadeQuad>
 		Fade(LoadingColor, 1f, 0f, animated ? FadeInDuration : 0f);
 	}
 
-	public void FadeOutLoading(bool animated)
+	public void FadeOutLoading(bool immediate)
 	{
-		Fade(LoadingColor, 0f, 1f, animated ? FadeOutDuration : 0f);
+		Fade(LoadingColor, 0f, 1f, immediate ? 0f : FadeOutDuration);
 	}
 
 	float Fade(Color color, float from, float to, float duration)
