@@ -131,10 +131,22 @@ public class GUIManager: SubComponent
 	public void ShiftCharacterBar(bool left) {
 		CharacterBar.Shift(left);
 		ZoomToggleButton.Shift(left);
+		HideToolbarUnderCharacterBar(left);
 	}
 
 	public void SetCharacterBarActive(bool active) {
 		CharacterBar.SetActive(active);
+		HideToolbarUnderCharacterBar(Toolbar.Inventory.IsActive());
+	}
+
+	/// <summary>
+	/// While the character bar is on, the side of the toolbar that it covers hides: the right, or
+	/// the left while the inventory is open and the bar is shifted there.
+	/// </summary>
+	void HideToolbarUnderCharacterBar(bool left) {
+		bool active = CharacterBar.IsActive();
+		HideLeftSideToolbar(active && left, true);
+		HideRightSideToolbar(active && !left, true);
 	}
 
 	public void ToggleCharacterBar()

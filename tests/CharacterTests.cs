@@ -180,6 +180,8 @@ public class CharacterTests
 			Input.TouchDown(0, control);
 			Assert.True(Player.RunUntil(() => Lux.Data.Position.y > 1f, 30));
 			Input.TouchUp(0, control);
+			Player.Run(2);
+			Assert.False(Jellies.GuiManager.Toolbar.Inventory.IsActive());
 
 			Game.Tap(new Vector3(Lux.Data.Position.x - 4f, 4f));
 			Assert.Null(Jellies.GuiManager.GetSelectedCharacter());
