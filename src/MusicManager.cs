@@ -3,7 +3,8 @@ using UnityEngine;
 /// <summary>
 /// The music of the current realm (a prefab per realm, loaded by Jellies): the realm's music and
 /// the dance music play together, the dance music heard while a character dances; it fades out
-/// on leaving, pauses with the app, and tells the time since the last beat of the dance music.
+/// on leaving, pauses with the app, and tells the time since the last beat of the dance music. It
+/// plays only while the music_enabled setting is on.
 /// </summary>
 public class MusicManager : MasterBehaviour
 {
@@ -38,8 +39,19 @@ public class MusicManager : MasterBehaviour
 		AudioSource source = gameObject.AddComponent<AudioSource>();
 		source.clip = clip;
 		source.loop = true;
-		source.Play();
+		if (MusicEnabled())
+		{
+			source.Play();
+		}
 		return source;
+	}
+
+	/// <summary>
+	/// The music_enabled setting, on when never set, read again on each resume as WorldSelect does.
+	/// </summary>
+	static bool MusicEnabled()
+	{
+		return PlayerPrefs.GetInt("music_enabled", 1) != 0;
 	}
 
 	/// <summary>
@@ -71,7 +83,7 @@ public class MusicManager : MasterBehaviour
 			musicSource.Pause();
 			danceSource.Pause();
 		}
-		else
+		else if (MusicEnabled())
 		{
 			musicSource.UnPause();
 			danceSource.UnPause();

@@ -147,6 +147,11 @@ public class GameTests
 			Assert.False(music.isPlaying);
 			Player.Pause(false);
 			Assert.True(music.isPlaying);
+
+			Player.Pause(true);
+			PlayerPrefs.SetInt("music_enabled", 0);
+			Player.Pause(false);
+			Assert.False(music.isPlaying);
 		}
 	}
 
