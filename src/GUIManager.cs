@@ -163,6 +163,17 @@ public class GUIManager: SubComponent
 		CurrentMode.OnOpenAlbumButton();
 	}
 
+	/// <summary>
+	/// A photo mode that ends while the pen or the eraser is still selected goes back to the tool
+	/// frame, where DrawItem and DeleteItem put the GUI.
+	/// </summary>
+	public void EndPhotoMode() {
+		if (Toolbar.SelectedItem == DrawItem || Toolbar.SelectedItem == DeleteItem)
+			RequestGUIModeSwitch<ToolFrameMode>();
+		else
+			RequestGUIModeSwitch<NormalMode>();
+	}
+
 	public void OpenPhotoPlacementWithPhoto(Texture2D photo) {
 		// The photo must be on the context before the switch request, because the placement mode
 		// reads it from there.

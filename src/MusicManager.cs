@@ -87,6 +87,12 @@ public class MusicManager : MasterBehaviour
 		{
 			musicSource.UnPause();
 			danceSource.UnPause();
+			// Music switched on while the app was away was never started.
+			if (!musicSource.isPlaying)
+			{
+				musicSource.Play();
+				danceSource.Play();
+			}
 		}
 	}
 

@@ -66,7 +66,7 @@ public class PhotoCaptureController : MasterBehaviour, NativeImagePicker.ImagePi
 			NativeUtils.SavePngToAlbum(png);
 		}
 		Analytics.SendPhotoTakenEvent(GameCamera.Instance.TargetZoomLevel);
-		Jellies.GuiManager.RequestGUIModeSwitch<JellyGUI.NormalMode>();
+		Jellies.GuiManager.EndPhotoMode();
 	}
 
 	/// <summary>

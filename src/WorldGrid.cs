@@ -128,7 +128,7 @@ public class WorldGrid : MasterBehaviour
     public override void Setup()
     {
         screenWidth = ScreenAlign.ScreenSizeInWorld(Camera.main).x;
-        touchReceiver = new TouchReceiver(TouchPriority.WORLD, null, debugMode: false);
+        touchReceiver = new TouchReceiver(TouchPriority.WORLD, null, enabled: false, debugMode: false);
         // The threshold is in world units, as positionFunc gives them (10 would span most of the
         // screen, so no swipe would page).
         panTapGesture = new PanTapGesture(touchReceiver, panThreshold: 0.4f, positionFunc: touch => Camera.main.ScreenToWorldPoint(touch.Position));

@@ -152,6 +152,16 @@ public class GameTests
 			PlayerPrefs.SetInt("music_enabled", 0);
 			Player.Pause(false);
 			Assert.False(music.isPlaying);
+
+			// The next realm's music, never started, starts once the setting is on again.
+			Jellies.Instance.SwitchRealm(null, Vector3.zero, null, null);
+			Assert.True(Player.RunUntil(() => Jellies.CurrentWorld.CurrentRealm.Id == World.InsideRealmId, 120));
+			music = Jellies.MusicManager.GetComponents<AudioSource>()[0];
+			Assert.False(music.isPlaying);
+			Player.Pause(true);
+			PlayerPrefs.SetInt("music_enabled", 1);
+			Player.Pause(false);
+			Assert.True(music.isPlaying);
 		}
 	}
 

@@ -171,10 +171,18 @@ public class PhotoTests
 			Player.Run(2);
 			Assert.True(InMode<JellyGUI.NormalMode>());
 
+			// With the pen still selected, each photo mode gives the GUI back to the tool frame.
+			TapGui(Jellies.GuiManager.DrawItem);
+			TapGui(Jellies.GuiManager.PhotoButton);
+			Input.PressKey(KeyCode.Escape);
+			Player.Run(2);
+			Assert.True(InMode<JellyGUI.ToolFrameMode>());
+
 			Jellies.GuiManager.OpenPhotoPlacementWithPhoto(new Texture2D(64, 64));
 			Input.PressKey(KeyCode.Escape);
 			Player.Run(3);
-			Assert.True(InMode<JellyGUI.NormalMode>());
+			Assert.True(InMode<JellyGUI.ToolFrameMode>());
+			Assert.Equal(WorldInputMode.Draw, Jellies.InputManager.Mode);
 			Assert.False(Object.FindObjectOfType<PhotoPlacementController>().PlacementMesh.enabled);
 		}
 	}

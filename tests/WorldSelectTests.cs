@@ -70,6 +70,8 @@ public class WorldGridTests
 	{
 		game.SaveWorlds(savedWorlds);
 		game.StartWorldSelect();
+		// A flick across the start screen, where the grid is off screen, must leave its page alone.
+		Game.Drag(new Vector2(900, 400), new Vector2(300, 400));
 		Game.Tap(PlayButton.Instance.transform.position);
 		Assert.True(Player.RunUntil(() => !WorldSelect.Instance.Controller.IsInTransition(), 200));
 		return WorldSelect.Instance.Controller.WorldGrid;

@@ -78,7 +78,7 @@ namespace JellyGUI
 
 		public void OnCloseButton()
 		{
-			Jellies.GuiManager.RequestGUIModeSwitch<NormalMode>();
+			Jellies.GuiManager.EndPhotoMode();
 		}
 
 		public void OnOpenAlbumButton()

@@ -5,7 +5,8 @@ namespace JellyGUI
 	/// shows in the placement colour, and the photo in Context.PhotoToPlace goes to the
 	/// PhotoPlacementController, whose states search it for a block code and place the area it
 	/// carries; meanwhile the world only pans. When they are done, or the close button cancels
-	/// them, the GUI goes back to normal mode.
+	/// them, the GUI goes back to normal mode, or to the tool frame while the pen or the eraser
+	/// is selected.
 	/// </summary>
 	public class PhotoPlacementMode : IModeController
 	{
@@ -56,7 +57,7 @@ namespace JellyGUI
 			photoPlacementController.Process();
 			if (photoPlacementController.IsInactive())
 			{
-				Jellies.GuiManager.RequestGUIModeSwitch<NormalMode>();
+				Jellies.GuiManager.EndPhotoMode();
 			}
 		}
 

@@ -29,6 +29,7 @@ namespace UnityEngine
 	public sealed class AudioSource : Behaviour, IAdvancing
 	{
 		AudioClip playedClip;
+		bool paused;
 
 		/// <summary>Another clip stops the source, as in Unity.</summary>
 		public AudioClip clip
@@ -57,24 +58,29 @@ namespace UnityEngine
 		public void Play()
 		{
 			isPlaying = clip != null;
+			paused = false;
 			time = 0f;
 		}
 
 		public void Stop()
 		{
 			isPlaying = false;
+			paused = false;
 			time = 0f;
 		}
 
 		/// <summary>Stops where it is; UnPause goes on from there.</summary>
 		public void Pause()
 		{
+			paused |= isPlaying;
 			isPlaying = false;
 		}
 
+		/// <summary>Starts only a paused source, as in Unity.</summary>
 		public void UnPause()
 		{
-			isPlaying = clip != null;
+			isPlaying = paused;
+			paused = false;
 		}
 
 		void IAdvancing.Advance(float deltaTime)
