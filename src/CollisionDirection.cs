@@ -12,7 +12,7 @@ public enum CollisionDirection
 	Right			= 1 << 2,
 	Down			= 1 << 3,
 	Undirectional	= 1 << 4,
-	All				= 69905,
-	Vertical		= 257,
-	Horizontal		= 4112
+	All				= Left | Up | Right | Down | Undirectional,
+	Vertical		= Up | Down,
+	Horizontal		= Left | Right
 }

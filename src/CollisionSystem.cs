@@ -114,14 +114,14 @@ public class CollisionSystem
 
 		public void Visit (ICollider objectCollider)
 		{
-			if (!objectCollider.CollisionDirection.IsValidForDirection(signedDirection))
+			// A jelly controller that is passed over still goes back to the pool.
+			if (!objectCollider.CollisionDirection.IsValidForDirection(signedDirection) ||
+                !objectCollider.IsValidBetweenBounds(collider.LocalBounds.Translate(oldPosition), -0.01f) ||
+                collider.IsColliderIgnored(objectCollider)) {
+				if (objectCollider.Owner is JellyController)
+					Jellies.ObjectPool.ReleaseJellyController((JellyController)objectCollider.Owner);
                 return;
-
-            if (!objectCollider.IsValidBetweenBounds(collider.LocalBounds.Translate(oldPosition), -0.01f))
-                return;
-
-            if (collider.IsColliderIgnored(objectCollider))
-                return;
+			}
 
 			// For jellies the layer mask is checked here. Other objects were already filtered by
 			// the layer mask of the query.

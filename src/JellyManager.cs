@@ -363,7 +363,10 @@ public class JellyManager
 	}
 	public JellyManager.JellyConnectionResult DrawJellyAtPosition(Jelly originalJelly, Vector2 position)
 	{
-		this.IsAllowedToDrop(position);
+		if (!this.IsAllowedToDrop(position))
+		{
+			return default(JellyManager.JellyConnectionResult);
+		}
 		Jelly jelly = this.JellyAtPosition(position);
 		// Drawing over an identical jelly changes nothing and reports no connection change.
 		if (jelly != null && originalJelly.SameAsJelly(jelly))
@@ -771,7 +774,6 @@ public class JellyManager
 				{
 					JellyManager.DisconnectJellies(jelly, jelly2, connection);
 					result.didDisconnect = true;
-					continue;
 				}
 				else if (jelly != null && jelly.SameAsJelly(jelly2) && !remove)
 				{

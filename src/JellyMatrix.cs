@@ -132,7 +132,7 @@ public class JellyMatrix
                 sb.Append(" ");
             }
 
-            if ((i + 1) % Jellies.Settings.SectionSize.X == 0)
+            if ((i + 1) % Size.X == 0)
             {
                 sb.Append("\n");
             }
@@ -203,11 +203,11 @@ public class JellyMatrix
 
     public void DebugDrawMatrix(Rect bounds)
     {
-        float xUnitSize = bounds.width / Jellies.Settings.SectionSize.X;
-        float yUnitSize = bounds.height / Jellies.Settings.SectionSize.Y;
-        for (int x = 0; x < Jellies.Settings.SectionSize.X; x++)
+        float xUnitSize = bounds.width / Size.X;
+        float yUnitSize = bounds.height / Size.Y;
+        for (int x = 0; x < Size.X; x++)
         {
-            for (int y = 0; y < Jellies.Settings.SectionSize.Y; y++)
+            for (int y = 0; y < Size.Y; y++)
             {
                 if (!IsEmpty(x, y))
                 {

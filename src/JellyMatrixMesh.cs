@@ -1130,7 +1130,7 @@ public class JellyMatrixMesh {
     /// takes effect at the node's next StartBlend.
     /// </summary>
     public void SetAnimationFlag(Vector2 position, JellyAnimationFlag animationFlag, int existingConnections = 0) {
-        int nodeY = (int)position.y / nodeSize.X;
+        int nodeY = (int)position.y / nodeSize.Y;
         int nodeX = (int)position.x / nodeSize.X;
         int nodeI = nodeY * nodeWidthCount + nodeX;
 

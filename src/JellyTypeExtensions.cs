@@ -4,8 +4,9 @@ public static class JellyTypeExtensions
 {
     public static string DebugColorString(this JellyType type)
     {
-        // Prepends a hash to the colour's ToString output.
-        return "#" + DebugColor(type);
+        // A hash and the colour's red, green and blue as two hex digits each, as in markup.
+        Color color = DebugColor(type);
+        return string.Format("#{0:X2}{1:X2}{2:X2}", (int)Mathf.Round(color.r * 255f), (int)Mathf.Round(color.g * 255f), (int)Mathf.Round(color.b * 255f));
     }
     
     /// <summary>

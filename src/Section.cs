@@ -195,7 +195,7 @@ public class Section : IReusable
                 // middle, right
                 connections &= ~JellyConnection.Right;
                 connections &= ~JellyConnection.UpRight;
-                connections &= ~JellyConnection.UpLeft;
+                connections &= ~JellyConnection.DownRight;
             }
 		}
         // corners and edge cases
@@ -213,7 +213,7 @@ public class Section : IReusable
         }
         else if (roomPositionX == roomSize.X && roomPositionY == roomSize.Y)
         {
-            connections &= ~JellyConnection.UpLeft;
+            connections &= ~JellyConnection.DownRight;
         }
 		
 		return (int)connections;

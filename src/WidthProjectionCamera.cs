@@ -14,11 +14,9 @@ public class WidthProjectionCamera : MonoBehaviour
 
     public void Reset(float orthoSize)
     {
-        // The value is always 1 or more, so the half-height is never larger than the half-width.
         // For example, an aspect of 2 with a size of 5 gives a half-height of 2.5 and a half-width
-        // of 5.
-        float scale = camera.aspect >= 1f ? camera.aspect : 1f / camera.aspect;
-        this.orthoSize = orthoSize / scale;
+        // of 5; an aspect of 0.5 gives a half-height of 10.
+        this.orthoSize = orthoSize / camera.aspect;
         projectionMatrix = Matrix4x4.Ortho(-orthoSize, orthoSize, -this.orthoSize, this.orthoSize, camera.nearClipPlane, camera.farClipPlane);
     }
 

@@ -212,6 +212,10 @@ public class CharacterTests
 			Assert.True(Player.RunUntil(() => Lux.Data.Position.y > 2.2f, 60));
 			Assert.True(Player.RunUntil(() => Lux.Collider.Velocity.y == 0f, 60));
 			Assert.Equal(2.2f, At(Lux).y);
+
+			// The vertical and horizontal masks take their own two directions and no other.
+			Assert.True(CollisionDirection.Vertical.IsValidForDirection(Vector2.down) && CollisionDirection.Horizontal.IsValidForDirection(Vector2.left));
+			Assert.False(CollisionDirection.Vertical.IsValidForDirection(Vector2.right) || CollisionDirection.Horizontal.IsValidForDirection(Vector2.up));
 		}
 	}
 

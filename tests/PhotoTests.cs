@@ -91,6 +91,7 @@ public class PhotoTests
 		{
 			StartGame();
 			Jellies.JellyManager.DrawJellyAtPosition(new Jelly(new CompoundType(JellyType.Red)), new Vector2(0f, 2f));
+			Jellies.JellyManager.DrawJellyAtPosition(new Jelly(new CompoundType(JellyType.Red)), new Vector2(1f, 3f));
 			Jellies.CurrentWorld.CurrentRealm.AddNewObjectAt(new Vector2(2f, 0f), Jellies.JObjects.BlueprintForType(JObjectType.Rock));
 			TakePhoto();
 
@@ -99,8 +100,11 @@ public class PhotoTests
 			TapGui(Jellies.GuiManager.AlbumButton);
 			MeshRenderer placement = Object.FindObjectOfType<PhotoPlacementController>().PlacementMesh;
 			Assert.True(Player.RunUntil(() => placement.transform.localScale.x > 0.2f && GameCamera.Instance.GetCurrentPosition() == new Vector2(20.5f, 0.5f), 200));
+			// A character falls through where a jelly of the photo would go: the cell is left to it.
+			Jellies.CharacterManager.CharacterControllers[1].SetPosition(new Vector2(21.5f, 2f));
 			TapGui(placement);
 			Assert.Equal(JellyType.Red, Jellies.JellyManager.JellyAtPosition(new Vector2(20f, 2f)).CompoundType[0]);
+			Assert.Null(Jellies.JellyManager.JellyAtPosition(new Vector2(21f, 3f)));
 			Assert.Contains(Jellies.CurrentWorld.CurrentRealm.SectionManager.SectionAtPosition(new Vector2(22f, 0f)).Objects, o => o.GridPosition == new Vector2i(22, 0) && o.Blueprint.Type == JObjectType.Rock);
 			Assert.Contains("Android: com.draletra.plugin.Mixpanel.trackEventWithProperties([In App]-Selected Photo, {\"Valid\":\"Yes\"})", game.Log);
 			Assert.True(InMode<JellyGUI.NormalMode>());
