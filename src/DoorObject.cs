@@ -136,9 +136,9 @@ public class DoorObject : JObjectView
         if (openingDoor)
         {
             var rot = Door.eulerAngles;
-            // The door eases toward 90 degrees below its starting yaw, closing a share of the
-            // remaining gap each frame.
-            rot.y = Mathf.Lerp(rot.y, doorOrgRot.y - 90, 4 * Time.deltaTime);
+            // The door eases the short way round toward 90 degrees below its starting yaw, closing a
+            // share of the remaining gap each frame.
+            rot.y = Mathf.LerpAngle(rot.y, doorOrgRot.y - 90, 4 * Time.deltaTime);
             Door.eulerAngles = rot;
 
              

@@ -94,9 +94,9 @@ public class FireworkObject : JObjectView
                 Vector3.up * UpwardsMovement * Mathf.Pow(progress, 3) +
                 new Vector3(rand(), rand(), 0) * (1 - progress);
 
-            // Stops rising early when the rocket touches a character; the explosion then happens
-            // where it stopped.
-            if (Jellies.CollisionSystem.HitTest((Vector2)(FireworkTransform.position + fireworkOrgLocalPos), CollisionLayerMask.CharacterLayerMask))
+            // Stops rising early when the rocket touches what a character collides with (jelly, the
+            // world, a blocking object or a platform); the explosion then happens where it stopped.
+            if (Jellies.CollisionSystem.HitTest((Vector2)FireworkTransform.position, CollisionLayerMask.CharacterLayerMask))
             {
                 collided = true;
                 break;
@@ -182,7 +182,7 @@ public class FireworkObject : JObjectView
         yield return StartCoroutine(MoveCo(moveDuration));
         
         // Phase 3: Explode
-        Vector3 explosionPosition = FireworkTransform.position + fireworkOrgLocalPos;
+        Vector3 explosionPosition = FireworkTransform.position;
         PerformExplosion(explosionPosition);
         
         // Phase 4: Respawn

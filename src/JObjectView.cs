@@ -285,7 +285,7 @@ public class JObjectView : MasterBehaviour {
 		guiScale += GuiScaleFactor * Mathf.Abs (rootObject.Size.y - rootObject.Size.x) / 8f;
 		UpdateViewLayer ();
 		UpdateTargetScale ();
-		SetScale (targetScale);
+		SetScale (1f);
 
 		transform.localScale = Vector3.one * Scale;
 		
@@ -360,7 +360,7 @@ public class JObjectView : MasterBehaviour {
 	}
 	
 	public void AnimateTapCreate() {
-		base.StopAllCoroutines ();
+		StopAllCoroutines ();
 		StartCoroutine (AnimateScale (Jellies.JObjects.TapCreateCurve, Jellies.JObjects.TapCreateLength, 0.2f, 1f));
 	}
 

@@ -68,12 +68,15 @@ public class ObjectTests
 			Assert.True(JellyAt(-3.5f, -0.5f) && JellyAt(-5.5f, -1.5f));
 
 			JObject firework = FromInventory(JObjectType.Fireworks, 5, 0);
-			Jellies.JellyManager.DrawJellyAtPosition(new Jelly(new CompoundType(JellyType.Red)), new Vector2(5.5f, 7.5f));
+			Jellies.JellyManager.DrawJellyAtPosition(new Jelly(new CompoundType(JellyType.Red)), new Vector2(6.5f, 4.5f));
+			Jellies.JellyManager.DrawJellyAtPosition(new Jelly(new CompoundType(JellyType.Red)), new Vector2(6.5f, 7.5f));
 			Transform rocket = ((FireworkObject)firework.CurrentView).FireworkTransform;
 			EditTests.Tap(EditTests.World(5.5f, 0.5f));
 			Assert.True(Player.RunUntil(() => rocket.position.y > 5f, 150));
 			Player.Run(30);
-			Assert.False(JellyAt(5.5f, 7.5f));
+			// The rocket bursts in the cell (5, 5) it rose to, and blasts the cells around it.
+			Assert.False(JellyAt(6.5f, 4.5f));
+			Assert.True(JellyAt(6.5f, 7.5f));
 			Assert.True(JellyAt(5.5f, -0.5f));
 			Assert.True(Player.RunUntil(() => rocket.position.y < 1f && !firework.CurrentView.Locked, 60));
 
@@ -121,6 +124,35 @@ public class ObjectTests
 			Assert.True(Player.RunUntil(() => Jellies.CurrentWorld.CurrentRealm == Jellies.CurrentWorld.OutdoorRealm, 300));
 			Assert.Equal(World.OutdoorRealmId, characters[2].CurrentRealm);
 			Assert.True(JellyAt(2.5f, -0.5f));
+		}
+	}
+
+	/// <summary>A door turned below 90 degrees swings the short way to 90 below its yaw, never past it.</summary>
+	[Fact]
+	public void ADoorTurnedBelowNinetyDegreesSwingsOpenTheShortWay()
+	{
+		using (new Game())
+		{
+			EditTests.StartGame();
+			DoorObject door = (DoorObject)FromInventory(JObjectType.Door, 2, 0).CurrentView;
+			door.Door.rotation = Quaternion.identity;
+			door.Setup();
+			TapDoorPopup();
+			// The swing runs while the screen fades out, before the realms switch.
+			Assert.False(Player.RunUntil(() => door.Door.eulerAngles.y > 1f && door.Door.eulerAngles.y < 270f, 20));
+		}
+	}
+
+	/// <summary>An object's view shown outside the game camera takes the inventory's scale once.</summary>
+	[Fact]
+	public void AnObjectShownInTheInventoryTakesItsGuiScaleOnce()
+	{
+		using (new Game())
+		{
+			EditTests.StartGame();
+			JObject lamp = new JObject(Jellies.JObjects.BlueprintForType(JObjectType.Lamp), true);
+			lamp.LoadView();
+			Assert.Equal(JObjectView.GuiScaleFactor, lamp.CurrentView.transform.localScale.x, 4);
 		}
 	}
 

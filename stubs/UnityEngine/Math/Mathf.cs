@@ -70,6 +70,15 @@ namespace UnityEngine
 			return a + (b - a) * t;
 		}
 
+		// Lerps between angles in degrees the short way round, so 350 to 10 passes through 0.
+		public static float LerpAngle(float a, float b, float t)
+		{
+			float delta = Repeat(b - a, 360f);
+			if (delta > 180f)
+				delta -= 360f;
+			return a + delta * Clamp01(t);
+		}
+
 		// Wraps t into [0, length], like a modulo that is never negative.
 		public static float Repeat(float t, float length)
 		{
