@@ -195,14 +195,14 @@ public class DeleteItem : GuiItem
         // This is assigned before IsWarpingOut runs, so the check uses the new duration.
         this.warpOutDuration = warpOutDuration;
 
-        // The destination's scale is set first because the next block saves it as warpStartScale.
+        // The destination's scale is what the head grows back to when it pops in.
         UpdateTargetScaleOnInGui(Jellies.GuiManager.IsPositionInGui(position));
 
         // if we are not currently warping, we save the current progress
         if (!IsWarpingOut())
         {
             warpTime = Time.time;
-            warpStartScale = targetScale;
+            warpStartScale = HeadTransform.localScale.x;
         }
 
         state = DeleteItemState.Warp;

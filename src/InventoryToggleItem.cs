@@ -184,7 +184,7 @@ public class InventoryToggleItem : GuiItem
 	{
 		base.Setup();
 		button = new PanGesture(touchReceiver, touch => touch.Position);
-	    startRotation = targetRotation = transform.rotation;
+	    startRotation = targetRotation = Quaternion.Euler(0.0f, 180f, 0);
 	    startScale = targetScale = 1f;
 		
 		JellyItem.SetHidden(true);

@@ -110,6 +110,24 @@ public class GuiTests
 			EditTests.AssertNoException(game);
 		}
 	}
+
+	[Fact]
+	public void TheInventoryButtonFlipsOverOnOpeningAndBackOnClosing()
+	{
+		using (new Game())
+		{
+			EditTests.StartGame();
+			InventoryToggleItem toggle = Jellies.GuiManager.Toolbar.InventoryToggle;
+			Player.Run(2);
+			float closed = (toggle.FlipButtonTransform.rotation * Vector3.forward).z;
+			EditTests.Tap(EditTests.Gui(toggle));
+			Player.Run(30);
+			Assert.Equal(-closed, (toggle.FlipButtonTransform.rotation * Vector3.forward).z, 2);
+			EditTests.Tap(EditTests.Gui(toggle));
+			Player.Run(30);
+			Assert.Equal(closed, (toggle.FlipButtonTransform.rotation * Vector3.forward).z, 2);
+		}
+	}
 }
 
 public class GuiRuleTests
