@@ -23,6 +23,7 @@ public static class NativeUtils {
 			
 			saveSuccessful = AndroidJNI.CallStaticBooleanMethod(sender, toastMethodID, parameters);
 		}
+		AndroidJNI.DeleteLocalRef(bytePointer);
 
 		return saveSuccessful;
 	}

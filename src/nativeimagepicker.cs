@@ -43,6 +43,7 @@ public class NativeImagePicker : MonoBehaviour
 			byte[] tmpArray = AndroidJNI.FromByteArray(arrayPtr);
 			Buffer.BlockCopy(tmpArray, 0, outBuffer, 0, tmpArray.Length);
 		}
+		AndroidJNI.DeleteLocalRef(arrayPtr);
 		return succeeded;
 	}
 
@@ -57,6 +58,9 @@ public class NativeImagePicker : MonoBehaviour
 		{
 			invokeSucceeded = nativeImagePickerClass.CallStatic<bool>("LoadImageFromAlbum", currentActivity, callbackGameObjectName, callbackMethodName);
 		}
+		currentActivity?.Dispose();
+		unityPlayerClass.Dispose();
+		nativeImagePickerClass.Dispose();
 		return invokeSucceeded;
 	}
 	

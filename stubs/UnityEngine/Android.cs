@@ -117,7 +117,7 @@ namespace UnityEngine
 		static int handlesFrame;
 		static ImageResult picked;
 
-		/// <summary>A local reference: as JNI's, it lasts until the frame is over.</summary>
+		/// <summary>A local reference: it lasts until DeleteLocalRef, or here at most until the frame is over.</summary>
 		internal static IntPtr Handle(object value)
 		{
 			if (handlesFrame != Time.frameCount)
@@ -175,6 +175,11 @@ namespace UnityEngine
 		public static byte[] FromByteArray(IntPtr array)
 		{
 			return (byte[])((byte[])Resolve(array)).Clone();
+		}
+
+		public static void DeleteLocalRef(IntPtr obj)
+		{
+			handles[obj.ToInt32() - 1] = null;
 		}
 	}
 }
