@@ -422,7 +422,7 @@ public class WorldGrid : MasterBehaviour
             }
         }
 
-        while (GetTargetPageIndicatorCount() < pageIndicators.Count)
+        while (GetTargetPageIndicatorCount() + (PageCount > MAX_PAGE_INDICATORS ? 1 : 0) < pageIndicators.Count)
         {
             var index = pageIndicators.Count - 1;
             var indicator = pageIndicators[index];
