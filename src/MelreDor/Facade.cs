@@ -125,8 +125,8 @@ namespace MelreDor
         }
 
         /// <summary>
-        /// Despite its name, this event forwards to the controller's OnWebViewDidAppear, so
-        /// handlers run on the controller's "did appear" signal rather than a "will appear" one.
+        /// Forwards to the controller's OnWebViewDidAppear, which it raises on the web view's
+        /// "will appear" callback, before the web view shows.
         /// </summary>
         public static event Action OnWebViewWillAppear
         {

@@ -737,14 +737,14 @@ namespace MelreDor
         public void SetUseAnimatedAutorotation(bool useAnimatedAutorotation) {}
 
         /// <summary>
-        /// Swaps every dot for the current culture's decimal separator so float.Parse accepts it,
-        /// then keeps the first three characters: "5.6.3f1" becomes 5.6. Any parse failure is
-        /// logged and gives -1.
+        /// Joins the major and minor numbers with the current culture's decimal separator so
+        /// float.Parse accepts them: "5.6.3f1" becomes 5.6, "2019.4.1f1" 2019.4. Any parse failure
+        /// is logged and gives -1.
         /// </summary>
         float UnityVersion() {
             float result;
             try {
-                result = float.Parse(Application.unityVersion.Replace(".", System.Globalization.NumberFormatInfo.CurrentInfo.NumberDecimalSeparator).Substring(0, 3));
+                result = float.Parse(string.Join(System.Globalization.NumberFormatInfo.CurrentInfo.NumberDecimalSeparator, Application.unityVersion.Split('.'), 0, 2));
             } catch(System.Exception ex) {
                 DebugUtil.Log("Exception while parsing unity version: " + Application.unityVersion);
                 DebugUtil.LogException(ex);
